@@ -1,0 +1,5 @@
+namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents.ActionButtons;
+
+public partial class BeViewActionButtons : SilverSolutionComponentBase
+{
+}
