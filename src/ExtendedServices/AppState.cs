@@ -41,3 +41,69 @@ public interface IAppState
     Task SetDebugLanguageState(bool debugLanguage);
     string Translate(string englishTerm);
 }
+
+/// <summary>
+/// The per-circuit state: kept in the browser's local storage under the user's id.
+/// </summary>
+public class AppState : IAppState
+{
+    private readonly ILocalStorageService localStorage;
+
+    public AppState(ILocalStorageService localStorage)
+    {
+        this.localStorage = localStorage;
+    }
+
+    public bool DebugLanguage { get; set; }
+    public string MarketToken { get; set; }
+    public string UserId { get; set; }
+    public List<NotificationModel> Notifications { get; set; } = new();
+    public bool AllowCrossAuthentication { get; init; }
+    public FormViewMode FormView { get; set; } = FormViewMode.Form;
+
+    public event Action OnChange, OnSidebarClose, OnSideBarOpen;
+    public event Action<string> OnThemeChange;
+
+    private string StorageKey => "AppState:" + UserId;
+
+    public async Task LoadAsync(string userId)
+    {
+        if (userId == UserId) return;
+        UserId = userId;
+        try
+        {
+            DebugLanguage = await localStorage.GetItemAsync<bool>(StorageKey + ":DebugLanguage");
+            FormView = await localStorage.ContainKeyAsync(StorageKey + ":FormView") ? await localStorage.GetItemAsync<FormViewMode>(StorageKey + ":FormView") : FormViewMode.Form;
+        }
+        catch (InvalidOperationException)
+        {
+            // No browser yet (prerendering): the defaults stand until the next load.
+            UserId = null;
+        }
+    }
+
+    public async Task SaveAsync()
+    {
+        await localStorage.SetItemAsync(StorageKey + ":DebugLanguage", DebugLanguage);
+        await localStorage.SetItemAsync(StorageKey + ":FormView", FormView);
+    }
+
+    public void NotifySidebarClosed() => OnSidebarClose?.Invoke();
+    public void NotifyThemeChanged(string theme) => OnThemeChange?.Invoke(theme);
+    public void NotifySideBarOpened() => OnSideBarOpen?.Invoke();
+
+    public async Task SetCompactView(FormViewMode view)
+    {
+        FormView = view;
+        OnChange?.Invoke();
+        await SaveAsync();
+    }
+
+    public async Task SetDebugLanguageState(bool debugLanguage)
+    {
+        DebugLanguage = debugLanguage;
+        await SaveAsync();
+    }
+
+    public string Translate(string englishTerm) => englishTerm;
+}

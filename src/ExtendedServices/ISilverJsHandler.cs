@@ -6,7 +6,7 @@ using Silver.Models.ViewModels;
 /// <summary>
 ///   <para> JavaScript Handler.</para>
 /// </summary>
-public interface ISilverJsHandler
+public partial interface ISilverJsHandler
 {
     /// <summary>
     /// Alert the specified MSG.

@@ -175,7 +175,7 @@ public sealed class InteractiveAuthorizationOperations : IInteractiveAuthorizati
                 return new InteractiveOperationResult<T> { Problem = problem };
             }
             var result = await coordinator.RequestAsync(problem, identity, cancellationToken);
-            if (result != InteractiveAuthorizationResult.Completed) return new InteractiveOperationResult<T> { Problem = problem };
+            if (result != InteractiveAuthorizationResult.Authorized) return new InteractiveOperationResult<T> { Problem = problem };
             try { return new InteractiveOperationResult<T> { Succeeded = true, Value = await operation() }; }
             catch (OutgoingAuthorizationProblemException retryProblem) { coordinator.Report(retryProblem); return new InteractiveOperationResult<T> { Problem = retryProblem }; }
         }

@@ -9,6 +9,11 @@ namespace Silver.Blazor.Models
     /// </summary>
     public class CustomComponentInfo
     {
+        public CustomComponentInfo(Type type)
+        {
+            Type = type;
+        }
+
         public string Name { get; set; }
         public string FullName { get; set; }
         public string ComponentName { get; set; }

@@ -2,7 +2,6 @@ using Microsoft.AspNetCore.Components;
 using Silver.BusinessControllers;
 using Silver.Blazor.Models;
 using Silver.Services;
-using Silver.Blazor.Exceptions;
 using Silver.Blazor.Components;
 using System.Dynamic;
 using Silver.BusinessEntities;
@@ -10,7 +9,7 @@ using Silver.Blazor.ExtendedServices;
 
 namespace Silver.Blazor.Pages;
 
-public partial class CSVImport
+public partial class CsvImport
 {
     [Inject]
     private ISilverCsvManager silverCsvManager { get; set; }

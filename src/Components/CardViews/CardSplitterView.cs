@@ -115,7 +115,7 @@ namespace Silver.Blazor.Components.CardViews
             {
                 // Only edit models carry a change tracker; other splitter models render once per
                 // parameter set and never re-render on edits.
-                if (Splitter is Models.EditModel.BaseEditModel m)
+                if (Splitter is Silver.Models.EditModel.BaseEditModel m)
                 {
                     tracker = m.ChangeTracker;
                     tracker.Changed += StateHasChanged;

@@ -210,7 +210,7 @@ namespace Silver.Blazor.Components.CardViews
             if (TabsContainer is not null)
             {
                 // Only edit models are tracked; other containers do not re-render on change.
-                if (TabsContainer is Models.EditModel.BaseEditModel m)
+                if (TabsContainer is Silver.Models.EditModel.BaseEditModel m)
                 {
                     tracker = m.ChangeTracker;
                     tracker.Changed += StateHasChanged;

@@ -24,7 +24,7 @@ public class BusinessEntityDataViewer : SilverSolutionComponentBase
         }
         
         base.OnParametersSet();
-        var x = typeof(BusinessEntity).GetProperties().Where(x => x.Name == "KeyProperty" || x.Name == "UiProperties" || x.Name == "Properties" || x.Name == "Errors" || x.Name == "Configuration" || x.Name == "SearchFields" || x.Name == "DisplayText" || x.Name == "ConfigurationName");
+        var x = typeof(Silver.BusinessEntities.BusinessEntity).GetProperties().Where(x => x.Name == "KeyProperty" || x.Name == "UiProperties" || x.Name == "Properties" || x.Name == "Errors" || x.Name == "Configuration" || x.Name == "SearchFields" || x.Name == "DisplayText" || x.Name == "ConfigurationName");
         var text = x.First().GetValue(BusinessEntity);
     }
     /// <summary>

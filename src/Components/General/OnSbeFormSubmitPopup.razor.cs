@@ -85,7 +85,7 @@ namespace Silver.Blazor.Components.General
             var sbe = (request.Parameters["SilverBusinessEntity"] as SilverBusinessEntity);
             var updateEntityFormAction = request.Parameters["IEntityFormAction"] as IEntityFormAction;
 
-            Models.Template.BeCard card = null;
+            Silver.Models.Template.BeCard card = null;
             // A card is looked up only when the entity configuration names a card template; the
             // match compares ControlId as a string with that template value.
             if (silverBc.MainBusinessEntity.Data.Configuration.CardTemplate != null)

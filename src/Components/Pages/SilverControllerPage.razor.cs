@@ -67,7 +67,7 @@ namespace Silver.Blazor.Components.Pages
                         selectBuilder.AddComponentParameter(11, "ChildContent", (RenderFragment)(controllerBuilder =>
                         {
                             controllerBuilder.OpenComponent<Silver.Blazor.Components.BusinessController.SilverController>(12);
-                            controllerBuilder.AddComponentParameter(13, "IsSelectionMode", Silver.Blazor.Models.TableSelectionMode.None);
+                            controllerBuilder.AddComponentParameter(13, "IsSelectionMode", Silver.Blazor.Models.TableSelectionMode.Inline);
                             controllerBuilder.AddComponentParameter(14, "ControllerName", ControllerName);
                             controllerBuilder.SetKey(ControllerKey);
                             controllerBuilder.CloseComponent();

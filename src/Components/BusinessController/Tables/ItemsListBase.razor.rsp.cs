@@ -207,7 +207,7 @@ namespace Silver.Blazor.Components.BusinessController.Tables
             __builder.AddMarkupContent(14, "\n\n");
             // Placed after the row element, not inside it, and keyed by the entity so each menu
             // stays with its record.
-            __builder.OpenComponent<global::Silver.Blazor.Components.BusinessEntity.SilverContextMenu>(15);
+            __builder.OpenComponent<global::Silver.Blazor.Components.BusinessController.Tables.SilverContextMenu>(15);
             __builder.AddComponentParameter(16, "Sbe", (SilverBusinessEntity));
             __builder.SetKey(SilverBusinessEntity);
             __builder.CloseComponent();

@@ -14,7 +14,7 @@ namespace Silver.Blazor.Components.DynamicMenus.SilverDynamicAccordion;
 public class SilverDynamicMenuAccordionComponent : SilverSolutionComponentBase
 {
     [Parameter]
-    public SilverDynamicMenu Menu { get; set; }
+    public Silver.Models.SilverMenus.SilverDynamicMenu Menu { get; set; }
 
     [Inject] private ISilverJsHandler jsHandler { get; set; } = null!;
 

@@ -26,7 +26,7 @@ namespace Silver.Blazor.Components.DynamicMenus.SilverDynamicMenu
         private bool isLoading;
 
         [Parameter]
-        public SilverDynamicMenu Menu { get; set; }
+        public Silver.Models.SilverMenus.SilverDynamicMenu Menu { get; set; }
 
         [Inject]
         private IToastService toastService { get; set; } = null;

@@ -1,0 +1,2 @@
+global using Silver.Blazor.Infra;
+global using Silver.Blazor.ExtendedServices;

@@ -1,0 +1,33 @@
+using Silver.BusinessEntities;
+using Silver.Configuration;
+using Silver.Models.Actions;
+using Silver.Models.EditModel.Controller;
+
+namespace Silver.BusinessControllers;
+
+/// <summary>Configuration of a business controller.</summary>
+public class BusinessControllerConfiguration
+{
+    public string Name { get; set; }
+
+    public string UiName { get; set; }
+
+    public string Icon { get; set; }
+
+    public bool ShowSaveAndNew { get; set; }
+
+    public bool ShowSaveAndCopy { get; set; }
+
+    public BusinessEntityListConfiguration MainListConfiguration { get; set; } = new();
+
+    public List<BusinessSubController> SubControllers { get; set; } = new();
+
+    public KanbanModel Kanban { get; set; }
+
+    public EventTriggers EventTriggers { get; set; }
+}
+
+public class EventTriggers
+{
+    public List<EventTrigger> EventTrigger { get; set; } = new();
+}

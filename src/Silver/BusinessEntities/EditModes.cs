@@ -1,0 +1,13 @@
+namespace Silver.BusinessEntities;
+
+public enum EditModes
+{
+    View,
+    New,
+    AddNew,
+    Create,
+    Edit,
+    Update,
+    SaveAndNew,
+    Full
+}

@@ -1,0 +1,48 @@
+namespace Silver.Models.Actions;
+
+/// <summary>An action context holding its local variables.</summary>
+public class BaseAction
+{
+    public List<ActionVariable> LocalVariables { get; set; } = new();
+}
+
+/// <summary>The result of a method: its returned variables.</summary>
+public class ReturnAction : BaseAction
+{
+    public List<ActionVariable> ReturnResults { get; set; } = new();
+}
+
+/// <summary>A named value inside an action.</summary>
+public class ActionVariable
+{
+    public ActionVariable() { }
+
+    /// <summary>A variable of <paramref name="action"/> named <paramref name="name"/> (also its ID).</summary>
+    public ActionVariable(BaseAction action, string name, object variable, ActionVariableTypes type)
+    {
+        ID = Name = name;
+        Variable = variable;
+        Type = type;
+    }
+
+    public string ID { get; set; }
+    public string Name { get; set; }
+    public ActionVariableTypes Type { get; set; }
+    public object Variable { get; set; }
+}
+
+public enum ActionVariableTypes { String, BusinessEntity, BusinessEntityList, DataTable, FileDictionary }
+
+/// <summary>Declares a variable a method returns.</summary>
+public class ActionVariableMeta
+{
+    public string ID { get; set; }
+    public string Name { get; set; }
+}
+
+/// <summary>A configured method call (visibility, data source); run by the method evaluator when active.</summary>
+public class MethodAction
+{
+    public bool IsActive { get; set; }
+    public List<ActionVariableMeta> ReturnParameters { get; set; } = new();
+}

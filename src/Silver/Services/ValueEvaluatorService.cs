@@ -1,0 +1,36 @@
+using Silver.BusinessEntities;
+using Silver.Core;
+using Silver.Models.Actions;
+using Silver.Models.SilverModels;
+
+namespace Silver.Services;
+
+/// <summary>Resolves configured texts and expressions against an action context or a record.</summary>
+public interface IValueEvaluatorService
+{
+    Errors Errors { get; }
+    string GetParameterValue(string expression, BaseAction context);
+    string GetParameterValue(SilverParameter parameter, BaseAction context);
+    string GetParameterValue(SilverParameter parameter, IBusinessEntity data);
+    bool EvaluateBoolean(string expression);
+}
+
+/// <summary>Texts are returned as written; booleans are empty (true), "true" or "false".</summary>
+public class ValueEvaluatorService : IValueEvaluatorService
+{
+    public Errors Errors { get; } = new();
+
+    public string GetParameterValue(string expression, BaseAction context) => expression;
+    public string GetParameterValue(SilverParameter parameter, BaseAction context) => parameter?.Value;
+    public string GetParameterValue(SilverParameter parameter, IBusinessEntity data) => parameter?.Value;
+
+    public bool EvaluateBoolean(string expression)
+    {
+        if (string.IsNullOrWhiteSpace(expression))
+            return true;
+        if (bool.TryParse(expression.Trim(), out bool value))
+            return value;
+        Errors.Add(new Error($"Cannot evaluate \"{expression}\"."));
+        return false;
+    }
+}

@@ -1,0 +1,166 @@
+// Stand-in for the Syncfusion package, written from the project's calls: a file input that reads the chosen files.
+using System.Net.Http;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Forms;
+using Microsoft.AspNetCore.Components.Rendering;
+
+namespace Syncfusion.Blazor.Inputs;
+
+/// <summary>
+/// Chosen files are read into memory at once (skipping those over MaxFileSize or with another extension), then BeforeUpload runs.
+/// Without a SaveUrl, ValueChange gets the files; with one, each file is posted there as a form field named ID and
+/// Success or OnChunkFailure reports the server's answer. Each listed file can be removed (OnRemove).
+/// </summary>
+public class SfUploader : ComponentBase
+{
+    private readonly List<FileInfo> files = new();
+    private CancellationTokenSource cancel;
+
+    [Inject] private NavigationManager Navigation { get; set; }
+    [Parameter] public string ID { get; set; }
+    [Parameter] public bool AutoUpload { get; set; } = true;
+    [Parameter] public bool AllowMultiple { get; set; } = true;
+    [Parameter] public bool Multiple { get; set; } = true;
+    [Parameter] public bool Enabled { get; set; } = true;
+    [Parameter] public string AllowedExtensions { get; set; }
+    [Parameter] public double MaxFileSize { get; set; } = 30000000;
+    [Parameter] public DropEffect DropEffect { get; set; }
+    [Parameter] public RenderFragment ChildContent { get; set; }
+
+    internal UploaderEvents Events { get; set; }
+    internal UploaderAsyncSettings AsyncSettings { get; set; }
+
+    public Task CancelAsync(FileInfo[] fileData = null)
+    {
+        cancel?.Cancel();
+        return Task.CompletedTask;
+    }
+
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
+    {
+        builder.OpenElement(0, "div");
+        builder.OpenComponent<InputFile>(1);
+        builder.AddComponentParameter(2, "OnChange", EventCallback.Factory.Create<InputFileChangeEventArgs>(this, OnChange));
+        builder.AddComponentParameter(3, "id", ID);
+        builder.AddComponentParameter(4, "multiple", AllowMultiple && Multiple);
+        builder.AddComponentParameter(5, "accept", AllowedExtensions);
+        builder.AddComponentParameter(6, "disabled", !Enabled);
+        builder.CloseComponent();
+        foreach (var file in files)
+        {
+            builder.OpenElement(7, "div");
+            builder.SetKey(file);
+            builder.AddContent(8, file.Name);
+            builder.OpenElement(9, "button");
+            builder.AddAttribute(10, "type", "button");
+            builder.AddAttribute(11, "onclick", EventCallback.Factory.Create(this, () => Remove(file)));
+            builder.AddContent(12, "×");
+            builder.CloseElement();
+            builder.CloseElement();
+        }
+        builder.OpenComponent<CascadingValue<SfUploader>>(13);
+        builder.AddComponentParameter(14, "Value", this);
+        builder.AddComponentParameter(15, "IsFixed", true);
+        builder.AddComponentParameter(16, "ChildContent", ChildContent);
+        builder.CloseComponent();
+        builder.CloseElement();
+    }
+
+    private async Task Remove(FileInfo file)
+    {
+        files.Remove(file);
+        if (Events != null)
+            await Events.OnRemove.InvokeAsync(new RemovingEventArgs { FilesData = [file] });
+    }
+
+    private async Task OnChange(InputFileChangeEventArgs e)
+    {
+        var extensions = AllowedExtensions?.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+        var chosen = new List<UploadFiles>();
+        foreach (var file in AllowMultiple && Multiple ? e.GetMultipleFiles(int.MaxValue) : [e.File])
+        {
+            if (file.Size > MaxFileSize || extensions?.Length > 0 && !extensions.Contains(Path.GetExtension(file.Name), StringComparer.OrdinalIgnoreCase))
+                continue;
+            var bytes = new byte[file.Size];
+            await using (var read = file.OpenReadStream(file.Size))
+                await read.ReadExactlyAsync(bytes);
+            var info = new FileInfo { Id = Guid.NewGuid().ToString("N"), Name = file.Name, Size = file.Size };
+            chosen.Add(new UploadFiles { FileInfo = info, Stream = new MemoryStream(bytes), File = new ReadFile(file, bytes) });
+        }
+        if (!AllowMultiple || !Multiple)
+            files.Clear();
+        files.AddRange(chosen.Select(f => f.FileInfo));
+        if (chosen.Count == 0)
+            return;
+        var before = new BeforeUploadEventArgs { CustomFormData = new() };
+        if (Events != null)
+            await Events.BeforeUpload.InvokeAsync(before);
+        if (string.IsNullOrEmpty(AsyncSettings?.SaveUrl))
+        {
+            if (Events != null)
+                await Events.ValueChange.InvokeAsync(new UploadChangeEventArgs { Files = chosen });
+            return;
+        }
+        foreach (var file in chosen)
+            await PostAsync(file, before.CustomFormData);
+    }
+
+    private async Task PostAsync(UploadFiles file, List<object> formData)
+    {
+        cancel = new CancellationTokenSource();
+        using var form = new MultipartFormDataContent { { new ByteArrayContent(file.Stream.ToArray()), ID ?? "UploadFiles", file.FileInfo.Name } };
+        foreach (var item in formData ?? [])
+            foreach (var property in item.GetType().GetProperties())
+                form.Add(new StringContent(property.GetValue(item)?.ToString() ?? ""), property.Name);
+        ResponseEventArgs response = null;
+        try
+        {
+            using var http = new HttpClient();
+            using var answer = await http.PostAsync(Navigation.ToAbsoluteUri(AsyncSettings.SaveUrl), form, cancel.Token);
+            response = new ResponseEventArgs { StatusCode = (int)answer.StatusCode, ResponseText = await answer.Content.ReadAsStringAsync() };
+            if (answer.IsSuccessStatusCode)
+            {
+                if (Events != null)
+                    await Events.Success.InvokeAsync(new SuccessEventArgs { Response = response });
+                return;
+            }
+        }
+        catch (Exception ex) when (ex is HttpRequestException or OperationCanceledException)
+        {
+        }
+        if (Events != null)
+            await Events.OnChunkFailure.InvokeAsync(new FailureEventArgs { Response = response });
+    }
+}
+
+public class UploaderEvents : ComponentBase
+{
+    [CascadingParameter] public SfUploader Uploader { get; set; }
+    [Parameter] public EventCallback<UploadChangeEventArgs> ValueChange { get; set; }
+    [Parameter] public EventCallback<RemovingEventArgs> OnRemove { get; set; }
+    [Parameter] public EventCallback<BeforeUploadEventArgs> BeforeUpload { get; set; }
+    [Parameter] public EventCallback<SuccessEventArgs> Success { get; set; }
+    [Parameter] public EventCallback<FailureEventArgs> OnChunkFailure { get; set; }
+
+    protected override void OnInitialized()
+    {
+        if (Uploader != null)
+            Uploader.Events = this;
+    }
+}
+
+/// <summary>Where the uploader posts files; chunking and retries are not imitated (each file goes in one request).</summary>
+public class UploaderAsyncSettings : ComponentBase
+{
+    [CascadingParameter] public SfUploader Uploader { get; set; }
+    [Parameter] public string SaveUrl { get; set; }
+    [Parameter] public int ChunkSize { get; set; }
+    [Parameter] public int RetryCount { get; set; }
+    [Parameter] public int RetryAfterDelay { get; set; }
+
+    protected override void OnInitialized()
+    {
+        if (Uploader != null)
+            Uploader.AsyncSettings = this;
+    }
+}
