@@ -1,4 +1,5 @@
 using Newtonsoft.Json;
+using Silver.BusinessControllers;
 using Silver.Core;
 using Silver.Models;
 
@@ -11,6 +12,8 @@ public class SilverSolution
     public BuildingConfiguration BuildingConfiguration { get; set; } = new();
     public SolutionConfigurations SolutionConfigurations { get; set; } = new();
     public SolutionConfigurationManager ConfigurationManager { get; set; } = new();
+    /// <summary>The controllers of the solution as configured (controllers/*.json); the controller service hands out copies.</summary>
+    public List<SilverBusinessController> Controllers { get; set; } = new();
     public Errors Errors { get; } = new();
 
     public string GetLogo() =>
@@ -31,8 +34,15 @@ public class SilverSolution
             BuildingConfiguration = ReadOptional<BuildingConfiguration>(folder, "building.json", errors),
             SolutionConfigurations = ReadOptional<SolutionConfigurations>(folder, "configurations.json", errors),
             ConfigurationManager = new SolutionConfigurationManager { Path = folder },
+            Controllers = LoadControllers(Path.Combine(folder, "controllers"), errors),
         };
     }
+
+    private static List<SilverBusinessController> LoadControllers(string folder, Errors errors) =>
+        Directory.Exists(folder)
+            ? Directory.GetFiles(folder, "*.json").OrderBy(f => f, StringComparer.Ordinal)
+                .Select(file => SilverApplication.ReadJson<SilverBusinessController>(file, errors)).Where(c => c != null).ToList()
+            : new();
 
     private static T ReadOptional<T>(string folder, string name, Errors errors) where T : class, new()
     {

@@ -17,6 +17,8 @@ public class SolutionConfiguration
 
 public class SolutionUserManagement
 {
+    /// <summary>Name of the controller whose records are the solution's users.</summary>
+    public string UserController { get; set; }
     /// <summary>Outside sign-in providers; null when there are none.</summary>
     public List<OAuth2Authentication> ExternalAuthentications { get; set; }
 }

@@ -1,4 +1,5 @@
 using System.Data;
+using Newtonsoft.Json;
 using Silver.Application;
 using Silver.BusinessControllers;
 using Silver.BusinessEntities;
@@ -36,27 +37,115 @@ public interface IControllerService
     void ExecuteExtendedMethod(string methodName, SilverBusinessEntity sbe, bool commit, bool reloadSbe);
 }
 
-/// <summary>Controllers and record storage are not configured yet: lookups find nothing and writes report an error.</summary>
-public class ControllerService(ISolutionService solutionService) : IControllerService
+/// <summary>
+/// Hands out copies of the solution's configured controllers and keeps their records with RecordStore, keyed by the
+/// main entity's key property.
+/// </summary>
+public class ControllerService(ISolutionService solutionService, IUserService userService) : IControllerService
 {
     public Errors Errors { get; } = new();
 
-    public SilverBusinessController GetController(string controllerName, string listName = null) => null;
-    public SilverBusinessController GetController(IBusinessEntity entity, string listName = null) => null;
-    public IEnumerable<string> GetControllersName() => [];
+    public SilverBusinessController GetController(string controllerName, string listName = null)
+    {
+        Errors.Clear();
+        var definition = GetCurrentSolution()?.Controllers.FirstOrDefault(c => string.Equals(c.Configuration?.Name, controllerName, StringComparison.OrdinalIgnoreCase));
+        if (definition == null)
+        {
+            Errors.Add(new Error($"Controller {controllerName} not found!"));
+            return null;
+        }
+        var sbc = Copy(definition);
+        sbc.BusinessEntityListName = listName;
+        sbc.MainList = sbc.InstantiateSilverBusinessEntityList(sbc.Configuration.MainListConfiguration);
+        return sbc;
+    }
+
+    public SilverBusinessController GetController(IBusinessEntity entity, string listName = null)
+    {
+        var definition = GetCurrentSolution()?.Controllers.FirstOrDefault(c => c.MainBusinessEntity?.Data?.Configuration?.Name == entity?.Configuration?.Name);
+        return definition == null ? null : GetController(definition.Configuration.Name, listName);
+    }
+
+    public IEnumerable<string> GetControllersName() => GetCurrentSolution()?.Controllers.Select(c => c.Configuration.Name) ?? [];
+
     public SilverSolution GetCurrentSolution() => solutionService.GetCurrentSolution();
-    public SilverBusinessController GetUserBusinessController() => null;
-    public Task<SilverBusinessEntity> GetUserSbeAsync() => Task.FromResult<SilverBusinessEntity>(null);
-    public Task<SilverBusinessEntity> GetNewSbe(SilverBusinessController sbc, IBusinessEntity values = null) => Task.FromResult<SilverBusinessEntity>(null);
-    public Task<SilverBusinessEntity> GetNewSbe(string controllerName) => Task.FromResult<SilverBusinessEntity>(null);
-    public Task<SilverBusinessEntity> GetSbeAsync(string controllerName, string id) => Task.FromResult<SilverBusinessEntity>(null);
-    public Task<SilverBusinessEntity> GetSbeAsync(SilverBusinessController sbc, string id) => Task.FromResult<SilverBusinessEntity>(null);
 
-    public Task<SilverBusinessEntityList> GetSbelAsync(SilverBusinessController sbc, List<SearchFieldModel> searchFields = null, SortFieldsModel sortField = null, string groupBy = null, int skip = 0, int take = 20, object options = null) =>
-        Task.FromResult(new SilverBusinessEntityList());
+    public SilverBusinessController GetUserBusinessController()
+    {
+        string name = GetCurrentSolution()?.Configuration.SolutionUserManagement.UserController;
+        return name == null ? null : GetController(name);
+    }
 
-    public Task<SilverBusinessEntityList> GetSbelAsync(string controllerName, List<SearchFieldModel> searchFields = null, SortFieldsModel sortField = null, string groupBy = null, int skip = 0, int take = 20, object options = null) =>
-        Task.FromResult(new SilverBusinessEntityList());
+    public async Task<SilverBusinessEntity> GetUserSbeAsync()
+    {
+        var sbc = GetUserBusinessController();
+        var user = userService.GetLoggedInUser();
+        return sbc == null || user == null ? null : await GetSbeAsync(sbc, user.CurrentUser);
+    }
+
+    public Task<SilverBusinessEntity> GetNewSbe(SilverBusinessController sbc, IBusinessEntity values = null)
+    {
+        var sbe = Copy(sbc.MainBusinessEntity);
+        sbe.Data.EditMode = EditModes.New;
+        foreach (var property in sbe.Data.Properties)
+            property.Value = values?.Property(property.Name)?.Value;
+        return Task.FromResult(sbe);
+    }
+
+    public Task<SilverBusinessEntity> GetNewSbe(string controllerName)
+    {
+        var sbc = GetController(controllerName);
+        return sbc == null ? Task.FromResult<SilverBusinessEntity>(null) : GetNewSbe(sbc);
+    }
+
+    public async Task<SilverBusinessEntity> GetSbeAsync(string controllerName, string id)
+    {
+        var sbc = GetController(controllerName);
+        return sbc == null ? null : await GetSbeAsync(sbc, id);
+    }
+
+    /// <summary>The record whose key is id; when there is none, an entity marked NotFound with the error.</summary>
+    public Task<SilverBusinessEntity> GetSbeAsync(SilverBusinessController sbc, string id)
+    {
+        var keyName = sbc.MainBusinessEntity.Data.KeyProperty?.Name;
+        var record = RecordStore.Read(GetCurrentSolution(), EntityName(sbc)).FirstOrDefault(r => KeyOf(r, keyName) == id);
+        if (record != null)
+            return Task.FromResult(ToSbe(sbc, record));
+        var missing = Copy(sbc.MainBusinessEntity);
+        missing.NotFound = true;
+        missing.Errors.Add(new Error($"{sbc.Configuration.Name} with id {id} not found!"));
+        return Task.FromResult(missing);
+    }
+
+    /// <summary>One page (skip, take) of the records matching every search field, in the sort order; Base.SelectCount is the number matching.</summary>
+    public Task<SilverBusinessEntityList> GetSbelAsync(SilverBusinessController sbc, List<SearchFieldModel> searchFields = null, SortFieldsModel sortField = null, string groupBy = null, int skip = 0, int take = 20, object options = null)
+    {
+        IEnumerable<Dictionary<string, object>> records = RecordStore.Read(GetCurrentSolution(), EntityName(sbc));
+        foreach (var field in searchFields ?? [])
+            records = records.Where(r => SearchRules.Matches(field, r.GetValueOrDefault(field.PropertyName ?? "")));
+        if (!string.IsNullOrEmpty(groupBy))
+            records = records.OrderBy(r => r.GetValueOrDefault(groupBy), SearchRules.ValueComparer);
+        if (!string.IsNullOrEmpty(sortField?.Name))
+        {
+            var ordered = records as IOrderedEnumerable<Dictionary<string, object>>;
+            Func<Dictionary<string, object>, object> key = r => r.GetValueOrDefault(sortField.Name);
+            bool descending = string.Equals(sortField.Direction, "descending", StringComparison.OrdinalIgnoreCase);
+            records = ordered == null
+                ? descending ? records.OrderByDescending(key, SearchRules.ValueComparer) : records.OrderBy(key, SearchRules.ValueComparer)
+                : descending ? ordered.ThenByDescending(key, SearchRules.ValueComparer) : ordered.ThenBy(key, SearchRules.ValueComparer);
+        }
+        var matching = records.ToList();
+        var list = sbc.InstantiateSilverBusinessEntityList(sbc.MainList?.Configuration ?? sbc.Configuration.MainListConfiguration);
+        list.Base.SelectCount = matching.Count;
+        list.AddRange(matching.Skip(skip).Take(take).Select(r => ToSbe(sbc, r)));
+        return Task.FromResult(list);
+    }
+
+    public async Task<SilverBusinessEntityList> GetSbelAsync(string controllerName, List<SearchFieldModel> searchFields = null, SortFieldsModel sortField = null, string groupBy = null, int skip = 0, int take = 20, object options = null)
+    {
+        var sbc = GetController(controllerName);
+        return sbc == null ? new SilverBusinessEntityList { Errors = [.. Errors] } : await GetSbelAsync(sbc, searchFields, sortField, groupBy, skip, take, options);
+    }
 
     public Task<SilverBusinessEntityList> GetSubController(SilverBusinessController subController, IBusinessEntity parentData, BusinessSubController subControllerConfig) =>
         Task.FromResult(new SilverBusinessEntityList());
@@ -64,24 +153,85 @@ public class ControllerService(ISolutionService solutionService) : IControllerSe
     public Task<DataTable> GetLookup(string lookupName, SilverLookUpFilters filters, string solutionName = null) => Task.FromResult(new DataTable());
     public Task<List<SilverComboBoxModel>> GetLookupComboBox(SilverSolution solution, string lookupName) => Task.FromResult(new List<SilverComboBoxModel>());
 
-    public Task InsertSbeAsync(IBusinessEntity data) => Unavailable();
-    public Task UpdateSbeAsync(IBusinessEntity data, bool commit = true, bool reloadSbe = true) => Unavailable();
-    public Task UpsertSbeAsync(SilverBusinessEntity sbe, bool commit = true, bool reloadSbe = true) => Unavailable();
-    public void ExecuteExtendedMethod(string methodName, SilverBusinessEntity sbe, bool commit, bool reloadSbe) => Unavailable();
+    /// <summary>Stores a new record; an empty key gets the next number (numeric keys) or a new GUID.</summary>
+    public Task InsertSbeAsync(IBusinessEntity data)
+    {
+        Errors.Clear();
+        var sbc = GetController(data);
+        if (sbc == null) return Task.CompletedTask;
+        var key = data.KeyProperty;
+        RecordStore.Change(GetCurrentSolution(), EntityName(sbc), records =>
+        {
+            if (key != null && string.IsNullOrEmpty(key.ValueToString))
+                key.Value = key.MappingDataType == "int"
+                    ? records.Select(r => long.TryParse(KeyOf(r, key.Name), out long n) ? n : 0).DefaultIfEmpty(0).Max() + 1
+                    : Guid.NewGuid().ToString("N");
+            if (key != null && records.Any(r => KeyOf(r, key.Name) == key.ValueToString))
+                Errors.Add(new Error($"A record with key {key.ValueToString} exists already."));
+            else
+                records.Add(ToRecord(data));
+            return 0;
+        });
+        if (Errors.Count == 0) data.EditMode = EditModes.View;
+        return Task.CompletedTask;
+    }
+
+    public Task UpdateSbeAsync(IBusinessEntity data, bool commit = true, bool reloadSbe = true)
+    {
+        Errors.Clear();
+        var sbc = GetController(data);
+        if (sbc == null) return Task.CompletedTask;
+        string keyName = data.KeyProperty?.Name;
+        bool found = RecordStore.Change(GetCurrentSolution(), EntityName(sbc), records =>
+        {
+            int index = records.FindIndex(r => KeyOf(r, keyName) == data.EntityIdentifier);
+            if (index >= 0) records[index] = ToRecord(data);
+            return index >= 0;
+        });
+        if (!found) Errors.Add(new Error($"{sbc.Configuration.Name} with id {data.EntityIdentifier} not found!"));
+        return Task.CompletedTask;
+    }
+
+    public Task UpsertSbeAsync(SilverBusinessEntity sbe, bool commit = true, bool reloadSbe = true) =>
+        sbe.Data.EditMode is EditModes.New or EditModes.AddNew or EditModes.Create ? InsertSbeAsync(sbe.Data) : UpdateSbeAsync(sbe.Data, commit, reloadSbe);
+
+    public void ExecuteExtendedMethod(string methodName, SilverBusinessEntity sbe, bool commit, bool reloadSbe)
+    {
+        Errors.Clear();
+        Errors.Add(new Error($"The method {methodName} is not available."));
+    }
 
     public Task<SilverActionResult> DeleteSbeAsync(IBusinessEntity data, SilverBusinessController sbc = null, bool commit = true, bool reloadSbe = true) =>
         Task.FromResult(DeleteSbe(data, commit, reloadSbe));
 
     public SilverActionResult DeleteSbe(IBusinessEntity data, bool commit, bool reloadSbe)
     {
-        Unavailable();
-        return new SilverActionResult { Result = SilverActionResult.SilverActionsResults.error, Errors = [.. Errors] };
+        Errors.Clear();
+        var sbc = GetController(data);
+        string keyName = data.KeyProperty?.Name;
+        int removed = sbc == null ? 0 : RecordStore.Change(GetCurrentSolution(), EntityName(sbc), records => records.RemoveAll(r => KeyOf(r, keyName) == data.EntityIdentifier));
+        if (sbc != null && removed == 0) Errors.Add(new Error($"{sbc.Configuration.Name} with id {data.EntityIdentifier} not found!"));
+        return new SilverActionResult { Result = Errors.Count == 0 ? SilverActionResult.SilverActionsResults.Success : SilverActionResult.SilverActionsResults.error, Errors = [.. Errors] };
     }
 
-    private Task Unavailable()
+    private static string EntityName(SilverBusinessController sbc) => sbc.MainBusinessEntity.Data.Configuration.Name;
+
+    private static string KeyOf(Dictionary<string, object> record, string keyName) =>
+        keyName != null && record.TryGetValue(keyName, out object value) ? Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture) : null;
+
+    private static Dictionary<string, object> ToRecord(IBusinessEntity data) =>
+        data.Properties.Where(p => p.Name != null).ToDictionary(p => p.Name, p => p.Value);
+
+    private static SilverBusinessEntity ToSbe(SilverBusinessController sbc, Dictionary<string, object> record)
     {
-        Errors.Clear();
-        Errors.Add(new Error("Records cannot be stored yet."));
-        return Task.CompletedTask;
+        var sbe = Copy(sbc.MainBusinessEntity);
+        sbe.Data.EditMode = EditModes.View;
+        foreach (var property in sbe.Data.Properties)
+            property.Value = record.GetValueOrDefault(property.Name ?? "");
+        return sbe;
     }
+
+    /// <summary>A deep copy of a configured object, so a caller's changes never reach the solution's configuration.</summary>
+    private static T Copy<T>(T configured) =>
+        JsonConvert.DeserializeObject<T>(JsonConvert.SerializeObject(configured, SilverApplication.JsonSettings), SilverApplication.JsonSettings);
 }

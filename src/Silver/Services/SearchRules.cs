@@ -1,0 +1,49 @@
+using System.Collections;
+using System.Globalization;
+using Silver.Models;
+
+namespace Silver.Services;
+
+/// <summary>
+/// How a stored value meets a search field: the operators the search inputs offer, numbers and dates compared as such,
+/// text without regard to case. A field without a value matches every record.
+/// </summary>
+public static class SearchRules
+{
+    public static readonly IComparer<object> ValueComparer = Comparer<object>.Create(Compare);
+
+    public static bool Matches(SearchFieldModel field, object value)
+    {
+        var wanted = field.Value is string or null ? new List<string> { field.Value as string } : ((IEnumerable)field.Value).Cast<object>().Select(v => Convert.ToString(v, CultureInfo.InvariantCulture)).ToList();
+        wanted.RemoveAll(string.IsNullOrEmpty);
+        if (wanted.Count == 0) return true;
+        string text = Convert.ToString(value, CultureInfo.InvariantCulture) ?? "";
+        string first = wanted[0];
+        switch ((field.Operator ?? "EQ").ToLowerInvariant())
+        {
+            case "contains": return text.Contains(first, StringComparison.OrdinalIgnoreCase);
+            case "startswith": return text.StartsWith(first, StringComparison.OrdinalIgnoreCase);
+            case "endswith": return text.EndsWith(first, StringComparison.OrdinalIgnoreCase);
+            case "ne": return Compare(value, first) != 0;
+            case "in": return wanted.Any(w => Compare(value, w) == 0);
+            case "notin": return wanted.All(w => Compare(value, w) != 0);
+            case "between": return value != null && Compare(value, first) >= 0 && (string.IsNullOrEmpty(field.ValueEnd) || Compare(value, field.ValueEnd) <= 0);
+            case "notbetween": return value == null || Compare(value, first) < 0 || (!string.IsNullOrEmpty(field.ValueEnd) && Compare(value, field.ValueEnd) > 0);
+            default: return Compare(value, first) == 0;
+        }
+    }
+
+    /// <summary>Numbers by value, then dates by time, else text without regard to case; null first.</summary>
+    public static int Compare(object left, object right)
+    {
+        if (left == null || right == null) return left == null ? (right == null ? 0 : -1) : 1;
+        string a = Convert.ToString(left, CultureInfo.InvariantCulture), b = Convert.ToString(right, CultureInfo.InvariantCulture);
+        if (double.TryParse(a, NumberStyles.Float, CultureInfo.InvariantCulture, out double x) && double.TryParse(b, NumberStyles.Float, CultureInfo.InvariantCulture, out double y))
+            return x.CompareTo(y);
+        if (left is DateTime || right is DateTime || (a.Contains('-') && b.Contains('-')))
+            if (DateTime.TryParse(a, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime d) && DateTime.TryParse(b, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime e))
+                return d.CompareTo(e);
+        if (bool.TryParse(a, out bool p) && bool.TryParse(b, out bool q)) return p.CompareTo(q);
+        return string.Compare(a, b, StringComparison.OrdinalIgnoreCase);
+    }
+}
