@@ -44,5 +44,7 @@ public class ActionVariableMeta
 public class MethodAction
 {
     public bool IsActive { get; set; }
+    /// <summary>What the method computes: an expression as Silver.Services.Expressions reads it.</summary>
+    public string Expression { get; set; }
     public List<ActionVariableMeta> ReturnParameters { get; set; } = new();
 }

@@ -1,0 +1,39 @@
+using System.Data;
+using System.Globalization;
+using System.Text.RegularExpressions;
+using Silver.BusinessEntities;
+
+namespace Silver.Services;
+
+/// <summary>
+/// The configuration's expressions: System.Data expression syntax (as DataTable.Compute reads it), with {Property}
+/// placeholders filled from a record: numbers and booleans as they are, anything else as a quoted text. For example
+/// "{Quantity} * {Price}" or "{Status} &lt;&gt; 'Closed' AND {Total} &gt; 100".
+/// </summary>
+public static partial class Expressions
+{
+    [GeneratedRegex(@"\{([A-Za-z_][A-Za-z0-9_.]*)\}")]
+    private static partial Regex Placeholder();
+
+    public static string Fill(string expression, IBusinessEntity data) =>
+        Placeholder().Replace(expression ?? "", match => Literal(data?.Property(match.Groups[1].Value)?.Value));
+
+    /// <summary>The value of the filled expression; throws when it can't be read.</summary>
+    public static object Compute(string expression, IBusinessEntity data) =>
+        new DataTable { Locale = CultureInfo.InvariantCulture }.Compute(Fill(expression, data), null);
+
+    /// <summary>An empty expression is true.</summary>
+    public static bool IsTrue(string expression, IBusinessEntity data) =>
+        string.IsNullOrWhiteSpace(expression) || Convert.ToBoolean(Compute(expression, data), CultureInfo.InvariantCulture);
+
+    private static string Literal(object value) => value switch
+    {
+        null => "NULL",
+        bool b => b ? "true" : "false",
+        sbyte or byte or short or ushort or int or uint or long or ulong or float or double or decimal => Convert.ToString(value, CultureInfo.InvariantCulture),
+        DateTime d => "#" + d.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture) + "#",
+        _ => double.TryParse(Convert.ToString(value, CultureInfo.InvariantCulture), NumberStyles.Float, CultureInfo.InvariantCulture, out _)
+            ? Convert.ToString(value, CultureInfo.InvariantCulture)
+            : "'" + Convert.ToString(value, CultureInfo.InvariantCulture).Replace("'", "''") + "'",
+    };
+}
