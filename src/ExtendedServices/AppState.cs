@@ -1,6 +1,8 @@
 using Blazored.LocalStorage;
 using Microsoft.AspNetCore.Components;
+using Silver.Core;
 using Silver.Models.Addons;
+using Silver.Services;
 using System.Collections.Generic;
 
 namespace Silver.Blazor.ExtendedServices;
@@ -48,10 +50,14 @@ public interface IAppState
 public class AppState : IAppState
 {
     private readonly ILocalStorageService localStorage;
+    private readonly IUserService userService;
+    private readonly ILanguageService languageService;
 
-    public AppState(ILocalStorageService localStorage)
+    public AppState(ILocalStorageService localStorage, IUserService userService, ILanguageService languageService)
     {
         this.localStorage = localStorage;
+        this.userService = userService;
+        this.languageService = languageService;
     }
 
     public bool DebugLanguage { get; set; }
@@ -105,5 +111,20 @@ public class AppState : IAppState
         await SaveAsync();
     }
 
-    public string Translate(string englishTerm) => englishTerm;
+    /// <summary>The signed-in user's language: the Language property of the user record, "en" when it is empty.</summary>
+    private string Language =>
+        userService.GetLoggedInUser()?.CurrentUserControllerData?.FirstOrDefault(p => p.Name == "Language")?.ValueToString is { Length: > 0 } code ? code : "en";
+
+    /// <summary>
+    /// The custom label of the term in the user's language, else the term itself. With DebugLanguage on, a term that has a
+    /// translation row (in the user's language, else in any) is prefixed with its term id, e.g. "[3] Hinzufügen".
+    /// </summary>
+    public string Translate(string englishTerm)
+    {
+        string language = Language;
+        SilverTranslation row = languageService.Translation.Find(englishTerm, language, DebugLanguage);
+        string text = string.Equals(row?.LanguageCode, language, StringComparison.OrdinalIgnoreCase)
+            && !string.IsNullOrEmpty(row.TranslatedTerm) ? row.TranslatedTerm : englishTerm;
+        return DebugLanguage && row != null ? $"[{row.TermID}] {text}" : text;
+    }
 }

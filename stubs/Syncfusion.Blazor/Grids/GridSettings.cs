@@ -19,7 +19,7 @@ public class GridEvents<TValue> : ComponentBase
     }
 }
 
-/// <summary>Filter bar settings; the stand-in grid has no filter bar.</summary>
+/// <summary>Filter bar settings; the stand-in grid filters as the user types.</summary>
 public class GridFilterSettings : ComponentBase
 {
     [Parameter] public FilterBarMode Mode { get; set; }
