@@ -14,9 +14,12 @@ var app = builder.Build();
 app.MapStaticAssets();
 app.UseSilverblazor(app.Environment);
 app.UseAntiforgery();
+// Sign-in lives in the circuit (SilverToken cookie read through JS), not in HTTP requests: pages marked [Authorize]
+// (LanguageManager) are checked by AuthorizeRouteView, so the HTTP endpoint lets the request through.
 app.MapRazorComponents<App>()
     .AddInteractiveServerRenderMode()
-    .AddAdditionalAssemblies(Routes.Assemblies);
+    .AddAdditionalAssemblies(Routes.Assemblies)
+    .AllowAnonymous();
 app.Run();
 
 public partial class Program { }
