@@ -12,6 +12,7 @@ using Silver.Blazor.Models;
 namespace Silver.Blazor.Components.Pages
 {
     [Layout(typeof(SilverMainLayout))]
+    [Route("/home")]
     public class Home : SilverSolutionComponentBase
     {
         private Application.SilverSolution solution;

@@ -19,6 +19,8 @@ public class SolutionUserManagement
 {
     /// <summary>Name of the controller whose records are the solution's users.</summary>
     public string UserController { get; set; }
+    /// <summary>Name of the controller whose records (with a Code) are the roles a user's Roles name.</summary>
+    public string RoleController { get; set; }
     /// <summary>Outside sign-in providers; null when there are none.</summary>
     public List<OAuth2Authentication> ExternalAuthentications { get; set; }
 }

@@ -20,7 +20,7 @@ public interface IMethodEvaluator
 }
 
 /// <summary>No permission rules or methods exist yet: everything is allowed and a method gives default(T).</summary>
-public class MethodEvaluator : IMethodEvaluator
+public class MethodEvaluator(IValueEvaluatorService valueEvaluator) : IMethodEvaluator
 {
     public Task<bool> EvaluateCreate(SilverBusinessController sbc, IBusinessEntity data) => Task.FromResult(true);
     public Task<bool> EvaluateRetrieve(SilverBusinessController sbc, IBusinessEntity data) => Task.FromResult(true);
@@ -29,7 +29,8 @@ public class MethodEvaluator : IMethodEvaluator
     public Task<T> RunMethodCaller<T>(MethodAction method, string label) => Task.FromResult(default(T));
     public Task<T> RunMethodCaller<T>(IMethodEvaluatorContext context, MethodAction method, string label) => Task.FromResult(default(T));
     public Task ValidateHideFromUi(IBusinessEntity entity, BusinessEntityProperty property) => Task.CompletedTask;
-    public Task<bool> ValidateVisible(SilverMenuItem item) => Task.FromResult(true);
+    /// <summary>The item's Visibility expression (IValueEvaluatorService.EvaluateBoolean); a menu has none and is visible.</summary>
+    public Task<bool> ValidateVisible(SilverMenuItem item) => Task.FromResult(valueEvaluator.EvaluateBoolean(item.Visibility));
     public Task<bool> ValidateVisible(SilverDynamicMenu menu) => Task.FromResult(true);
 }
 

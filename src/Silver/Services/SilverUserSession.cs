@@ -26,8 +26,11 @@ public class PartnerSession
     public string CurrentPartner { get; set; }
 }
 
+/// <summary>The kind of user; its name is a role claim (Home shows Internal and External users their own start page).</summary>
 public enum UserType
 {
     Anonymous,
-    silver
+    silver,
+    Internal,
+    External
 }

@@ -1,4 +1,8 @@
 using System.Collections.Concurrent;
+using Microsoft.AspNetCore.Identity;
+using Microsoft.Extensions.DependencyInjection;
+using Silver.Application;
+using Silver.BusinessControllers;
 using Silver.BusinessEntities;
 using Silver.Core;
 using Silver.Models.ViewModels;
@@ -30,11 +34,15 @@ public interface IUserService
     void SetNotification(Notification notification);
 }
 
-/// <summary>Sessions are kept behind tokens in memory; user records (login, roles, reset) are not available yet.</summary>
-public class UserService : IUserService
+/// <summary>
+/// Users are records of the solution's user controller (properties UserName, Password hashed with PasswordHasher,
+/// UserType, Roles: role Codes separated by commas); sessions are kept behind tokens in memory.
+/// </summary>
+public class UserService(IServiceProvider services) : IUserService
 {
     private static readonly ConcurrentDictionary<string, SilverUserSession> Sessions = new();
     private static readonly ConcurrentDictionary<string, PartnerSession> PartnerSessions = new();
+    private static readonly PasswordHasher<SilverUserSession> Hasher = new();
 
     public Errors Errors { get; } = new();
     public SilverUserSession _loggedInUser { get; private set; }
@@ -56,7 +64,28 @@ public class UserService : IUserService
         return _partnerSession;
     }
 
-    public Task Login(LoginViewModel model, string scheme, string remoteIp) => Fail("Users cannot log in yet.");
+    /// <summary>Signs in the first user of any solution with that user name (case-insensitive) whose password hash matches.</summary>
+    public async Task Login(LoginViewModel model, string scheme, string remoteIp)
+    {
+        Errors.Clear();
+        foreach (var solution in SilverApplication.Instance?.Solutions ?? [])
+        {
+            var controller = UserController(solution);
+            if (controller == null) continue;
+            var record = RecordStore.Read(solution, controller.MainBusinessEntity.Data.Configuration.Name)
+                .FirstOrDefault(r => string.Equals(Convert.ToString(r.GetValueOrDefault("UserName")), model.UserName?.Trim(), StringComparison.OrdinalIgnoreCase));
+            if (record == null) continue;
+            string hash = Convert.ToString(record.GetValueOrDefault("Password"));
+            if (string.IsNullOrEmpty(hash) || Hasher.VerifyHashedPassword(null, hash, model.Password ?? "") == PasswordVerificationResult.Failed) break;
+            string key = Convert.ToString(record.GetValueOrDefault(controller.MainBusinessEntity.Data.KeyProperty?.Name ?? ""), System.Globalization.CultureInfo.InvariantCulture);
+            _loggedInUser = new SilverUserSession { CurrentUser = key, LoggedInUserID = key, CurrentUserName = Convert.ToString(record["UserName"]), CurrentSolution = solution.Configuration.Name };
+            _loggedInUser.CurrentUserControllerData = (await GetUserControllerEntity())?.Data.Properties;
+            RefreshRequested?.Invoke();
+            return;
+        }
+        Errors.Add(new Error("Wrong user name or password."));
+    }
+
     public Task LoginAsPartner(LoginViewModel model, string remoteIp) => Fail("Partners cannot log in yet.");
 
     /// <summary>A new token for the logged-in user's session.</summary>
@@ -83,9 +112,22 @@ public class UserService : IUserService
         return true;
     }
 
-    public UserType GetCurretUserType() => _loggedInUser == null ? UserType.Anonymous : UserType.silver;
-    public List<SilverBusinessEntity> GetUserRoles() => [];
-    public Task<SilverBusinessEntity> GetUserControllerEntity() => Task.FromResult<SilverBusinessEntity>(null);
+    /// <summary>The user record's UserType (Internal or External); Internal when it has none.</summary>
+    public UserType GetCurretUserType() =>
+        _loggedInUser == null ? UserType.Anonymous
+        : Enum.TryParse(UserValue("UserType"), true, out UserType type) ? type : UserType.Internal;
+
+    /// <summary>The records of the solution's role controller whose Code is one of the user's Roles.</summary>
+    public List<SilverBusinessEntity> GetUserRoles()
+    {
+        string roleController = services.GetRequiredService<ISolutionService>().GetCurrentSolution()?.Configuration.SolutionUserManagement.RoleController;
+        var codes = UserValue("Roles")?.Split(',', StringSplitOptions.TrimEntries | StringSplitOptions.RemoveEmptyEntries) ?? [];
+        if (roleController == null || codes.Length == 0) return [];
+        var roles = services.GetRequiredService<IControllerService>().GetSbelAsync(roleController, take: int.MaxValue).GetAwaiter().GetResult();
+        return roles.Where(role => codes.Contains(role.Data.Property("Code")?.ValueToString, StringComparer.OrdinalIgnoreCase)).ToList();
+    }
+
+    public Task<SilverBusinessEntity> GetUserControllerEntity() => services.GetRequiredService<IControllerService>().GetUserSbeAsync();
     public Task<SilverUserSession> AuthenticateUserBySilverUserId(string userId) => Task.FromResult(_loggedInUser);
 
     public Task<SilverActionResult> RequestResetPassword(string userName, string remoteIp) => Task.FromResult(Failed("Passwords cannot be reset yet."));
@@ -94,6 +136,20 @@ public class UserService : IUserService
 
     /// <summary>Shows the notification to the logged-in user (through SilverUserSession.OnNotification).</summary>
     public void SetNotification(Notification notification) => _loggedInUser?.Notify(notification);
+
+    /// <summary>Ends the user or partner session behind the token (sign-out).</summary>
+    public static void EndSession(string token)
+    {
+        if (token == null) return;
+        Sessions.TryRemove(token, out _);
+        PartnerSessions.TryRemove(token, out _);
+    }
+
+    private static SilverBusinessController UserController(SilverSolution solution) =>
+        solution.Controllers.FirstOrDefault(c => string.Equals(c.Configuration?.Name, solution.Configuration.SolutionUserManagement.UserController, StringComparison.OrdinalIgnoreCase));
+
+    private string UserValue(string property) =>
+        _loggedInUser?.CurrentUserControllerData?.FirstOrDefault(p => p.Name == property)?.ValueToString;
 
     private static string NewToken() => Convert.ToHexString(System.Security.Cryptography.RandomNumberGenerator.GetBytes(32));
 

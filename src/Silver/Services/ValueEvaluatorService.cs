@@ -15,8 +15,8 @@ public interface IValueEvaluatorService
     bool EvaluateBoolean(string expression);
 }
 
-/// <summary>Texts are returned as written; booleans are empty (true), "true" or "false".</summary>
-public class ValueEvaluatorService : IValueEvaluatorService
+/// <summary>Texts are returned as written; booleans are expressions (Expressions), filled from the signed-in user's record.</summary>
+public class ValueEvaluatorService(IUserService userService) : IValueEvaluatorService
 {
     public Errors Errors { get; } = new();
 
@@ -26,11 +26,14 @@ public class ValueEvaluatorService : IValueEvaluatorService
 
     public bool EvaluateBoolean(string expression)
     {
-        if (string.IsNullOrWhiteSpace(expression))
-            return true;
-        if (bool.TryParse(expression.Trim(), out bool value))
-            return value;
-        Errors.Add(new Error($"Cannot evaluate \"{expression}\"."));
-        return false;
+        try
+        {
+            return Expressions.IsTrue(expression, new BusinessEntity { Properties = userService.GetLoggedInUser()?.CurrentUserControllerData ?? [] });
+        }
+        catch (Exception e)
+        {
+            Errors.Add(new Error($"Cannot evaluate \"{expression}\": {e.Message}"));
+            return false;
+        }
     }
 }

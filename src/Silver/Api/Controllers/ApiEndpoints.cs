@@ -19,8 +19,10 @@ public static class ApiEndpoints
             files.Get(token) is { } file ? (IResult)TypedResults.File(file.Data, file.ContentType, file.FileName) : TypedResults.NotFound());
     }
 
+    /// <summary>Ends the server session behind the token cookie, removes the cookies and sends the browser to the sign-in page.</summary>
     private static IResult Logout(HttpContext context, bool partner)
     {
+        Silver.Services.UserService.EndSession(context.Request.Cookies[partner ? SessionCookies.PartnerToken : SessionCookies.UserToken]);
         SessionCookies.Clear(context, partner);
         return TypedResults.LocalRedirect("~/login");
     }
