@@ -24,7 +24,7 @@ public partial class CsvImport
     private List<string> columns;
     private SilverBusinessController SelectedController;
     /// <summary>
-    /// Keys are entity property names and values are CSV column names. Each property maps to at
+    /// Keys are CSV column names and values are entity property names. Each property maps to at
     /// most one column.
     /// </summary>
     private Dictionary<string, string> MappedColumns;
@@ -138,6 +138,7 @@ public partial class CsvImport
                 // try to match headers with buiness entity modelColumn and add them in MappedColumns
                 MapColumn(item.Key);
             }
+            UpdateAvailableColumns();
         }
     }
 
@@ -149,12 +150,12 @@ public partial class CsvImport
         // mappings.
         if (SelectedController != null && !MappedColumns.ContainsKey(columnName))
         {
-            // Matching ignores case. The key stored is the entity's own spelling, so a header
+            // Matching ignores case. The value stored is the entity's own spelling, so a header
             // "name" maps to property "Name".
             var item = SelectedController.MainBusinessEntity.Data.Properties.Where(x => x.BaseMappingBaseEntityPropertyName.ToLower() == columnName.ToLower()).FirstOrDefault();
             if (item != null)
             {
-                MappedColumns.Add(item.BaseMappingBaseEntityPropertyName, columnName);
+                MappedColumns.Add(columnName, item.BaseMappingBaseEntityPropertyName);
             }
         }
     }

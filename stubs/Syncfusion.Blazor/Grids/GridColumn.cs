@@ -16,6 +16,7 @@ public class GridColumns : ComponentBase
 public class GridColumn : ComponentBase, IDisposable
 {
     [CascadingParameter] private IColumnHost Grid { get; set; }
+    private string drawnField;
 
     [Parameter] public string Field { get; set; }
     [Parameter] public string HeaderText { get; set; }
@@ -34,6 +35,14 @@ public class GridColumn : ComponentBase, IDisposable
     internal string Style => $"width:{Width};text-align:{TextAlign.ToString().ToLowerInvariant()};";
 
     protected override void OnInitialized() => Grid?.Add(this);
+
+    /// <summary>The grid draws before its columns get new parameters, so a column given another Field redraws it.</summary>
+    protected override void OnParametersSet()
+    {
+        if (drawnField != null && drawnField != Field)
+            Grid?.Changed(this);
+        drawnField = Field;
+    }
 
     public void Dispose() => Grid?.Remove(this);
 }

@@ -10,6 +10,7 @@ internal interface IColumnHost
 {
     void Add(GridColumn column);
     void Remove(GridColumn column);
+    void Changed(GridColumn column);
 }
 
 /// <summary>
@@ -47,6 +48,8 @@ public class SfGrid<TValue> : ComponentBase, IColumnHost
         columns.Remove(column);
         StateHasChanged();
     }
+
+    void IColumnHost.Changed(GridColumn column) => StateHasChanged();
 
     private Task DoubleClick(TValue row) =>
         Events?.OnRecordDoubleClick.InvokeAsync(new RecordDoubleClickEventArgs<TValue> { RowData = row }) ?? Task.CompletedTask;
