@@ -10,6 +10,7 @@ internal interface IColumnHost
 {
     void Add(GridColumn column);
     void Remove(GridColumn column);
+    void Changed(GridColumn column);
 }
 
 /// <summary>
@@ -48,6 +49,8 @@ public class SfGrid<TValue> : ComponentBase, IColumnHost
         columns.Remove(column);
         StateHasChanged();
     }
+
+    void IColumnHost.Changed(GridColumn column) => StateHasChanged();
 
     /// <summary>Rows per page when AllowPaging is set (the package's default page size).</summary>
     internal const int PageSize = 12;
