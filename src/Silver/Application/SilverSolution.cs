@@ -2,10 +2,11 @@ using Newtonsoft.Json;
 using Silver.BusinessControllers;
 using Silver.Core;
 using Silver.Models;
+using Silver.Models.Actions;
 
 namespace Silver.Application;
 
-/// <summary>A loaded solution: solution.json, the optional building.json and configurations.json of its folder.</summary>
+/// <summary>A loaded solution: solution.json, the optional building.json, configurations.json and actions.json of its folder.</summary>
 public class SilverSolution
 {
     public SolutionConfiguration Configuration { get; set; } = new();
@@ -14,6 +15,8 @@ public class SilverSolution
     public SolutionConfigurationManager ConfigurationManager { get; set; } = new();
     /// <summary>The controllers of the solution as configured (controllers/*.json); the controller service hands out copies.</summary>
     public List<SilverBusinessController> Controllers { get; set; } = new();
+    /// <summary>The user actions of the solution (the optional actions.json).</summary>
+    public List<UserAction> UserActions { get; set; } = new();
     public Errors Errors { get; } = new();
 
     public string GetLogo() =>
@@ -35,6 +38,7 @@ public class SilverSolution
             SolutionConfigurations = ReadOptional<SolutionConfigurations>(folder, "configurations.json", errors),
             ConfigurationManager = new SolutionConfigurationManager { Path = folder },
             Controllers = LoadControllers(Path.Combine(folder, "controllers"), errors),
+            UserActions = ReadOptional<List<UserAction>>(folder, "actions.json", errors),
         };
     }
 

@@ -19,4 +19,7 @@ public class BusinessControllerExtendedMethodConfiguration
     public string UiName { get; set; }
 
     public bool Inline { get; set; }
+
+    /// <summary>What the method does: each property named is set to its expression's value (Silver.Services.Expressions), then the record is saved.</summary>
+    public Dictionary<string, string> Set { get; set; } = new();
 }

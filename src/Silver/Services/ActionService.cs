@@ -1,3 +1,6 @@
+using System.Globalization;
+using System.Text;
+using Newtonsoft.Json;
 using Silver.Application;
 using Silver.BusinessEntities;
 using Silver.Configuration.Models;
@@ -25,8 +28,11 @@ public interface IActionService
     Task SaveAction(SilverSolution solution, BackgroundAction action);
 }
 
-/// <summary>No actions are configured yet: the lists are empty and running one does nothing.</summary>
-public class ActionService : IActionService
+/// <summary>
+/// User actions are configured in the solution's actions.json (SilverSolution.UserActions), each for the controller it
+/// names as TargetController; running one runs its steps in order and asks the UI through the events.
+/// </summary>
+public class ActionService(IControllerService controllerService, IUserService userService, IActionQueueService actionQueue) : IActionService
 {
     public event Action<AlertAction, TaskCompletionSource<bool>, CancellationTokenSource> OnConfirmActionRequest;
     public event Action<string, InputAction, TaskCompletionSource<bool>, CancellationTokenSource> OnInputActionRequest;
@@ -35,10 +41,92 @@ public class ActionService : IActionService
     public event Action<bool, string, Guid, CancellationTokenSource> OnLoading;
     public event Action OnRefreshRequest;
 
-    public List<UserAction> GetUserActions(SilverSolution solution, string businessEntityName) => [];
-    public Task<bool> EvaluateUserActionVisibility(SilverSolution solution, UserAction action, IBusinessEntity data) => Task.FromResult(true);
-    public Task<bool> EvaluateUserActionEnable(SilverSolution solution, UserAction action, IBusinessEntity data) => Task.FromResult(true);
-    public Task RunUserAction(SilverSolution solution, UserAction action, IBusinessEntity data, Guid stateId) => Task.CompletedTask;
+    /// <summary>The actions whose TargetController's main business entity is businessEntityName.</summary>
+    public List<UserAction> GetUserActions(SilverSolution solution, string businessEntityName) =>
+        solution.UserActions.Where(a => solution.Controllers.Any(c => c.Configuration.Name == a.TargetController
+            && c.MainBusinessEntity?.Configuration?.Name == businessEntityName)).ToList();
+
+    public Task<bool> EvaluateUserActionVisibility(SilverSolution solution, UserAction action, IBusinessEntity data) =>
+        Task.FromResult(Expressions.IsTrue(action.Visible, data));
+
+    public Task<bool> EvaluateUserActionEnable(SilverSolution solution, UserAction action, IBusinessEntity data) =>
+        Task.FromResult(Expressions.IsTrue(action.Enable, data));
+
+    /// <summary>
+    /// Runs the steps in the action queue under the signed-in user; a refused confirm or input, a cancelled form or a
+    /// cancel of the queued action ends it. The page is asked to refresh afterwards.
+    /// </summary>
+    public async Task RunUserAction(SilverSolution solution, UserAction action, IBusinessEntity data, Guid stateId)
+    {
+        var handler = new ActionHandler { UserAction = action, User = userService.GetLoggedInUser(), BusinessEntity = data,
+            DisplayLabel = $"{data?.Configuration?.Name} {data?.EntityIdentifier}" };
+        try
+        {
+            await actionQueue.Run(handler, () => RunSteps(action, data, stateId, handler.Cancellation));
+        }
+        catch (OperationCanceledException) { }
+        OnRefreshRequest?.Invoke();
+    }
+
+    private async Task RunSteps(UserAction action, IBusinessEntity data, Guid stateId, CancellationTokenSource cancel)
+    {
+        // A copy per run: the inputs write their answers into the steps.
+        var steps = JsonConvert.DeserializeObject<List<object>>(JsonConvert.SerializeObject(action.Steps, SilverApplication.JsonSettings), SilverApplication.JsonSettings);
+        var context = new BaseAction();
+        foreach (object step in steps)
+        {
+            cancel.Token.ThrowIfCancellationRequested();
+            switch (step)
+            {
+                case AlertAction alert:
+                    // Every entity form of the page listens and would open its own dialog for the one answer: the newest asks.
+                    var ask = OnConfirmActionRequest?.GetInvocationList().Last() as Action<AlertAction, TaskCompletionSource<bool>, CancellationTokenSource>;
+                    if (!await Ask<bool>(answer => ask?.Invoke(alert, answer, cancel), cancel))
+                        return;
+                    break;
+                case InputAction input:
+                    input.IncomingVariable.AddRange(context.LocalVariables);
+                    if (!await Ask<bool>(answer => OnInputActionRequest?.Invoke(action.ActionId, input, answer, cancel), cancel))
+                        return;
+                    context.LocalVariables.AddRange(input.InputParameters.Select(p => new ActionVariable(context, p.Id, p.InputValue, ActionVariableTypes.String)));
+                    break;
+                case IEntityFormAction form:
+                    var sbc = controllerService.GetController(data);
+                    var sbe = await controllerService.GetSbeAsync(sbc, data.EntityIdentifier);
+                    sbe.Data = data;
+                    var request = new SilverActionRequest { Parameters = { ["SilverBusinessController"] = sbc, ["SilverBusinessEntity"] = sbe, ["IEntityFormAction"] = form } };
+                    var result = await Ask<SilverActionResult>(answer => OnSbeFormSubmit?.Invoke(action.ActionId, request, answer, cancel), cancel);
+                    if (result.Result == SilverActionResult.SilverActionsResults.error)
+                        return;
+                    break;
+                case ReturnAction returned:
+                    foreach (var value in returned.ReturnResults)
+                        data.Property(value.Name).Value = context.LocalVariables.FirstOrDefault(v => v.ID == value.ID)?.Variable ?? value.Variable;
+                    OnLoading?.Invoke(true, $"Saving {data.Configuration.Name}", stateId, cancel);
+                    await controllerService.UpdateSbeAsync(data);
+                    OnLoading?.Invoke(false, null, stateId, cancel);
+                    if (controllerService.Errors.Count > 0)
+                        return;
+                    break;
+                case DownloadFileAction download:
+                    byte[] file = Encoding.UTF8.GetBytes(Convert.ToString(Expressions.Compute(download.Content, data), CultureInfo.InvariantCulture));
+                    await Ask<bool>(answer => OnDownloadFile?.Invoke(stateId, download.FileName, file, answer, cancel), cancel);
+                    break;
+                case WaitAction wait:
+                    await Task.Delay(TimeSpan.FromSeconds(wait.Seconds), cancel.Token);
+                    break;
+            }
+        }
+    }
+
+    /// <summary>Raises a request to the UI and waits for its answer, or for the action to be cancelled.</summary>
+    private static async Task<T> Ask<T>(Action<TaskCompletionSource<T>> raise, CancellationTokenSource cancel)
+    {
+        var answer = new TaskCompletionSource<T>(TaskCreationOptions.RunContinuationsAsynchronously);
+        raise(answer);
+        return await answer.Task.WaitAsync(cancel.Token);
+    }
+
     public Task RunEventAction(SilverSolution solution, SilverBusinessEntity sbe, EventActionType type) => Task.CompletedTask;
     public List<BackgroundAction> GetBackgroundActions(SilverSolution solution) => [];
     public Task RunBackgroundAction(SilverSolution solution, BackgroundAction action) => throw new NotSupportedException("Background actions cannot run yet.");

@@ -197,8 +197,16 @@ public class ControllerService(ISolutionService solutionService, IUserService us
 
     public void ExecuteExtendedMethod(string methodName, SilverBusinessEntity sbe, bool commit, bool reloadSbe)
     {
+        var method = GetController(sbe.Data)?.ExtendedMethods.FirstOrDefault(m => m.Name == methodName);
         Errors.Clear();
-        Errors.Add(new Error($"The method {methodName} is not available."));
+        if (method == null)
+        {
+            Errors.Add(new Error($"The method {methodName} is not available."));
+            return;
+        }
+        foreach (var set in method.Configuration.Set)
+            sbe.Data.Property(set.Key).Value = Expressions.Compute(set.Value, sbe.Data);
+        UpdateSbeAsync(sbe.Data, commit, reloadSbe).GetAwaiter().GetResult();
     }
 
     public Task<SilverActionResult> DeleteSbeAsync(IBusinessEntity data, SilverBusinessController sbc = null, bool commit = true, bool reloadSbe = true) =>

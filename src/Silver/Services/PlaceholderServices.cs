@@ -22,5 +22,3 @@ public class SilverPdfGenerator : ISilverPdfGenerator { }
 
 public interface IIndexButtonService { }
 public class IndexButtonService : IIndexButtonService { }
-
-public class ActionHandlerRegistry { }

@@ -68,6 +68,8 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents
             SbeEditState.OnCancelClick += async () => { await CancelEdit(); };
             SbeEditState.OnSbeChange += (sbeChanged) => { InvokeAsync(StateHasChanged); };
             SbeEditState.OnActionButtonClick += HandleActionButton;
+            SbeEditState.OnExtendedMethodClick -= RunExtendedMethod;
+            SbeEditState.OnExtendedMethodClick += RunExtendedMethod;
 
         }
 
@@ -82,6 +84,16 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents
             confirmationType = ConfirmationType.Save;
             showConfirmation = true;
             InvokeAsync(StateHasChanged);
+        }
+        /// <summary>Runs the method on the record and saves it; the page then reloads the record, or shows the errors.</summary>
+        private void RunExtendedMethod(string methodName)
+        {
+            controllerService.ExecuteExtendedMethod(methodName, SbeEditState.Sbe, false, false);
+            errors = [.. controllerService.Errors];
+            if (errors.Count == 0)
+                SbeEditState.RequestRefresh();
+            else
+                InvokeAsync(StateHasChanged);
         }
         private async Task CancelEdit()
         {

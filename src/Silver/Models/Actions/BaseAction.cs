@@ -6,7 +6,10 @@ public class BaseAction
     public List<ActionVariable> LocalVariables { get; set; } = new();
 }
 
-/// <summary>The result of a method: its returned variables.</summary>
+/// <summary>
+/// The result of a method: its returned variables. As a user-action step it returns them into the record and saves it:
+/// each result's Name is a property, set to the action variable whose ID it has (an answered input), else to its Variable.
+/// </summary>
 public class ReturnAction : BaseAction
 {
     public List<ActionVariable> ReturnResults { get; set; } = new();

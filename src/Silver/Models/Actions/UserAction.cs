@@ -14,6 +14,12 @@ public class UserAction
     public bool AllowCancel { get; set; }
     public bool SingleRun { get; set; }
     public SilverButtonStyle ButtonStyle { get; set; } = new();
+    /// <summary>Where the button shows: an expression over the record (Silver.Services.Expressions); empty is everywhere.</summary>
+    public string Visible { get; set; }
+    /// <summary>Where the button can be clicked; read as Visible.</summary>
+    public string Enable { get; set; }
+    /// <summary>What the action does, step by step: AlertAction, ConfirmAction, InputAction, UpdateEntityFormAction, ReturnAction, DownloadFileAction, WaitAction.</summary>
+    public List<object> Steps { get; set; } = new();
 }
 
 public enum ActionRunType { UserClicked, Auto, OnNavigate, SingleRun }
