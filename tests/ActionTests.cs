@@ -1,3 +1,4 @@
+using Silver.Models.ViewModels;
 using Bunit;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Components;
@@ -37,8 +38,7 @@ public class ActionTests
             context.Services.Add(service);
         context.JSInterop.Mode = JSRuntimeMode.Loose;
         context.AddAuthorization();
-        // Signing in is not this area's: the session is set as a sign-in would set it.
-        typeof(UserService).GetProperty(nameof(UserService._loggedInUser)).SetValue(context.Services.GetRequiredService<IUserService>(), new SilverUserSession { CurrentUserName = "ann", CurrentSolution = "Sample" });
+        context.Services.GetRequiredService<IUserService>().Login(new LoginViewModel { UserName = "admin", Password = "silver" }, "", "").GetAwaiter().GetResult();
         return context;
     }
 
