@@ -135,7 +135,8 @@ public class DataPreviewComponent : SilverSolutionComponentBase
 
     private string MakeAbsoluteIfNeeded(string urlOrPath)
     {
-        if (Uri.TryCreate(urlOrPath, UriKind.Absolute, out var abs))
+        // On Linux "/path" also parses as an absolute (file) URI, so a rooted path is left to the code below.
+        if (!urlOrPath.StartsWith("/") && Uri.TryCreate(urlOrPath, UriKind.Absolute, out var abs))
             return abs.ToString();
 
         // Make it absolute relative to current base URI

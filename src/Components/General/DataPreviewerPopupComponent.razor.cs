@@ -20,6 +20,10 @@ public class DataPreviewerPopupComponent : SilverSolutionComponentBase
     [Parameter]
     public string? FileName { get; set; }
 
+    /// <summary>Given by FileInput for file-server files; not passed on to the preview.</summary>
+    [Parameter]
+    public string? Id { get; set; }
+
     [Parameter]
     public string? CssStyle { get; set; }
 

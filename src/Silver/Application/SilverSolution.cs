@@ -28,6 +28,9 @@ public class SilverSolution
         SolutionConfiguration configuration = SilverApplication.ReadJson<SolutionConfiguration>(file, errors);
         if (configuration == null)
             return null;
+        // A relative directory path is taken from the solution's folder.
+        foreach (var directory in configuration.DirectoryManagement.Directories)
+            directory.Path = Path.GetFullPath(Path.Combine(folder, directory.Path ?? ""));
         return new SilverSolution
         {
             Configuration = configuration,

@@ -227,7 +227,11 @@ public class ControllerService(ISolutionService solutionService, IUserService us
         var sbe = Copy(sbc.MainBusinessEntity);
         sbe.Data.EditMode = EditModes.View;
         foreach (var property in sbe.Data.Properties)
-            property.Value = record.GetValueOrDefault(property.Name ?? "");
+        {
+            object value = record.GetValueOrDefault(property.Name ?? "");
+            // Bytes (data type oledbimage, e.g. a Database-stored file) are kept in the JSON record as base64 text.
+            property.Value = value is string text && property.Base?.Mapping?.DataType == "oledbimage" ? Convert.FromBase64String(text) : value;
+        }
         return sbe;
     }
 

@@ -7,9 +7,11 @@ using Microsoft.AspNetCore.Components.Rendering;
 namespace Syncfusion.Blazor.Inputs;
 
 /// <summary>
-/// Chosen files are read into memory at once (skipping those over MaxFileSize or with another extension), then BeforeUpload runs.
-/// Without a SaveUrl, ValueChange gets the files; with one, each file is posted there as a form field named ID and
-/// Success or OnChunkFailure reports the server's answer. Each listed file can be removed (OnRemove).
+/// Chosen files are read into memory at once (those over MaxFileSize or with another extension are listed with the reason
+/// and not uploaded), then BeforeUpload runs. Without a SaveUrl, ValueChange gets the files; with one, each file is posted
+/// there as a form field named ID, or, when larger than ChunkSize, in chunks as "chunkFile" with "chunk-index" and
+/// "total-chunk"; Success (after the last chunk) or OnChunkFailure reports the server's answer. Each listed file can be
+/// removed (OnRemove).
 /// </summary>
 public class SfUploader : ComponentBase
 {
@@ -50,7 +52,7 @@ public class SfUploader : ComponentBase
         {
             builder.OpenElement(7, "div");
             builder.SetKey(file);
-            builder.AddContent(8, file.Name);
+            builder.AddContent(8, file.Status == null ? file.Name : $"{file.Name}: {file.Status}");
             builder.OpenElement(9, "button");
             builder.AddAttribute(10, "type", "button");
             builder.AddAttribute(11, "onclick", EventCallback.Factory.Create(this, () => Remove(file)));
@@ -77,18 +79,23 @@ public class SfUploader : ComponentBase
     {
         var extensions = AllowedExtensions?.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
         var chosen = new List<UploadFiles>();
+        if (!AllowMultiple || !Multiple)
+            files.Clear();
         foreach (var file in AllowMultiple && Multiple ? e.GetMultipleFiles(int.MaxValue) : [e.File])
         {
-            if (file.Size > MaxFileSize || extensions?.Length > 0 && !extensions.Contains(Path.GetExtension(file.Name), StringComparer.OrdinalIgnoreCase))
+            string refused = file.Size > MaxFileSize ? "File size is too large"
+                : extensions?.Length > 0 && !extensions.Contains(Path.GetExtension(file.Name), StringComparer.OrdinalIgnoreCase) ? "File type is not allowed" : null;
+            if (refused != null)
+            {
+                files.Add(new FileInfo { Id = Guid.NewGuid().ToString("N"), Name = file.Name, Size = file.Size, Status = refused });
                 continue;
+            }
             var bytes = new byte[file.Size];
             await using (var read = file.OpenReadStream(file.Size))
                 await read.ReadExactlyAsync(bytes);
             var info = new FileInfo { Id = Guid.NewGuid().ToString("N"), Name = file.Name, Size = file.Size };
             chosen.Add(new UploadFiles { FileInfo = info, Stream = new MemoryStream(bytes), File = new ReadFile(file, bytes) });
         }
-        if (!AllowMultiple || !Multiple)
-            files.Clear();
         files.AddRange(chosen.Select(f => f.FileInfo));
         if (chosen.Count == 0)
             return;
@@ -108,21 +115,32 @@ public class SfUploader : ComponentBase
     private async Task PostAsync(UploadFiles file, List<object> formData)
     {
         cancel = new CancellationTokenSource();
-        using var form = new MultipartFormDataContent { { new ByteArrayContent(file.Stream.ToArray()), ID ?? "UploadFiles", file.FileInfo.Name } };
-        foreach (var item in formData ?? [])
-            foreach (var property in item.GetType().GetProperties())
-                form.Add(new StringContent(property.GetValue(item)?.ToString() ?? ""), property.Name);
+        byte[] bytes = file.Stream.ToArray();
+        long size = AsyncSettings.ChunkSize > 0 && bytes.Length > AsyncSettings.ChunkSize ? AsyncSettings.ChunkSize : Math.Max(1, bytes.Length);
+        int total = Math.Max(1, (int)((bytes.Length + size - 1) / size));
         ResponseEventArgs response = null;
         try
         {
             using var http = new HttpClient();
-            using var answer = await http.PostAsync(Navigation.ToAbsoluteUri(AsyncSettings.SaveUrl), form, cancel.Token);
-            response = new ResponseEventArgs { StatusCode = (int)answer.StatusCode, ResponseText = await answer.Content.ReadAsStringAsync() };
-            if (answer.IsSuccessStatusCode)
+            for (int index = 0; index < total; index++)
             {
-                if (Events != null)
-                    await Events.Success.InvokeAsync(new SuccessEventArgs { Response = response });
-                return;
+                var chunk = new ByteArrayContent(bytes, (int)(index * size), (int)Math.Min(size, bytes.Length - index * size));
+                using var form = total > 1
+                    ? new MultipartFormDataContent { { chunk, "chunkFile", file.FileInfo.Name }, { new StringContent(index.ToString()), "chunk-index" }, { new StringContent(total.ToString()), "total-chunk" } }
+                    : new MultipartFormDataContent { { chunk, ID ?? "UploadFiles", file.FileInfo.Name } };
+                foreach (var item in formData ?? [])
+                    foreach (var property in item.GetType().GetProperties())
+                        form.Add(new StringContent(property.GetValue(item)?.ToString() ?? ""), property.Name);
+                using var answer = await http.PostAsync(Navigation.ToAbsoluteUri(AsyncSettings.SaveUrl), form, cancel.Token);
+                response = new ResponseEventArgs { StatusCode = (int)answer.StatusCode, ResponseText = await answer.Content.ReadAsStringAsync() };
+                if (!answer.IsSuccessStatusCode)
+                    break;
+                if (index >= total - 1)
+                {
+                    if (Events != null)
+                        await Events.Success.InvokeAsync(new SuccessEventArgs { Response = response });
+                    return;
+                }
             }
         }
         catch (Exception ex) when (ex is HttpRequestException or OperationCanceledException)
@@ -149,7 +167,7 @@ public class UploaderEvents : ComponentBase
     }
 }
 
-/// <summary>Where the uploader posts files; chunking and retries are not imitated (each file goes in one request).</summary>
+/// <summary>Where the uploader posts files (in chunks of ChunkSize bytes when set); retries are not imitated.</summary>
 public class UploaderAsyncSettings : ComponentBase
 {
     [CascadingParameter] public SfUploader Uploader { get; set; }

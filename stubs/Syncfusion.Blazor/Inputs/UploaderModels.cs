@@ -8,6 +8,8 @@ public class FileInfo
     public string Id { get; set; }
     public string Name { get; set; }
     public double Size { get; set; }
+    /// <summary>Why the file was refused (size or type); null for a file taken.</summary>
+    public string Status { get; set; }
 }
 
 public class UploadFiles

@@ -17,6 +17,7 @@ public static class ApiEndpoints
         endpoints.MapGet("/api/OAuth/ExternalLogin", ExternalLogin);
         endpoints.MapGet("/api/files/{token}", (string token, ITempFileService files) =>
             files.Get(token) is { } file ? (IResult)TypedResults.File(file.Data, file.ContentType, file.FileName) : TypedResults.NotFound());
+        FileServerEndpoints.Map(endpoints);
     }
 
     private static IResult Logout(HttpContext context, bool partner)
