@@ -121,6 +121,7 @@ namespace Silver.Blazor
                 builder.Services.AddScoped<ISilverJsHandler, SilverJsHandler>();
                 builder.Services.AddScoped<IValueEvaluatorService, ValueEvaluatorService>();
                 builder.Services.AddScoped<ISearchService, SearchService>();
+                builder.Services.AddScoped<INavigationService, NavigationService>();
                 builder.Services.AddScoped<AuthenticationStateProvider, SilverBlazorAuthenticationStateProvider>();
                 builder.Services.AddTransient<IRazorPartialToStringRenderer, RazorPartialToStringRenderer>();
                 builder.Services.AddScoped<IPdfGeneratorWebService, PdfGeneratorWebService>();

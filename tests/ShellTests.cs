@@ -94,7 +94,7 @@ public class ShellTests
         layout.WaitForAssertion(() =>
         {
             Assert.Contains("Ada Admin", layout.Markup);
-            Assert.Contains("Welcome to the Sample solution", layout.Markup);
+            Assert.Contains("Clean Up", layout.Markup);
             Assert.Contains("system-menu-container", layout.Markup);
             Assert.Contains("href=\"/Orders\"", layout.Find("aside").OuterHtml);
             Assert.Contains("Orders", layout.Find(".header-bar").TextContent);
