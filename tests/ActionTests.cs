@@ -23,22 +23,9 @@ public class ActionTests
     /// <summary>A bunit context with the program's services over a temp copy of the sample solutions.</summary>
     private static BunitContext Context()
     {
-        string copy = Path.Combine(Path.GetTempPath(), "silver-actions-" + Guid.NewGuid().ToString("N"));
-        foreach (string file in Directory.GetFiles(TestApp.SolutionsPath, "*", SearchOption.AllDirectories))
-        {
-            string target = Path.Combine(copy, Path.GetRelativePath(TestApp.SolutionsPath, file));
-            Directory.CreateDirectory(Path.GetDirectoryName(target));
-            File.Copy(file, target);
-        }
-        Startup.RestartSilverApplication(copy);
-        var context = new BunitContext();
-        var builder = WebApplication.CreateBuilder();
-        builder.AddSilverBlazor(copy);
-        foreach (var service in builder.Services.Where(s => !context.Services.Any(c => c.ServiceType == s.ServiceType)).ToList())
-            context.Services.Add(service);
-        context.JSInterop.Mode = JSRuntimeMode.Loose;
+        var context = TestApp.Context(TestApp.LoadCopy());
         context.AddAuthorization();
-        context.Services.GetRequiredService<IUserService>().Login(new LoginViewModel { UserName = "admin", Password = "silver" }, "", "").GetAwaiter().GetResult();
+        TestApp.SignIn(context).GetAwaiter().GetResult();
         return context;
     }
 

@@ -13,19 +13,8 @@ namespace Silver.Tests;
 [Collection(TestApp.Name)]
 public class CsvImportTests : IDisposable
 {
-    private readonly string solutions = Path.Combine(Path.GetTempPath(), "csv-" + Guid.NewGuid().ToString("N"));
+    private readonly string solutions = TestApp.LoadCopy();
     private string SampleCsv => Path.Combine(solutions, "Sample", "orders-import.csv");
-
-    public CsvImportTests()
-    {
-        foreach (string file in Directory.GetFiles(TestApp.SolutionsPath, "*", SearchOption.AllDirectories))
-        {
-            string target = Path.Combine(solutions, Path.GetRelativePath(TestApp.SolutionsPath, file));
-            Directory.CreateDirectory(Path.GetDirectoryName(target));
-            File.Copy(file, target);
-        }
-        Silver.Blazor.Startup.RestartSilverApplication(solutions);
-    }
 
     public void Dispose() => Directory.Delete(solutions, true);
 
@@ -35,15 +24,7 @@ public class CsvImportTests : IDisposable
     [Fact]
     public void PageUploadsTheCsvMapsItsHeadersAndImports()
     {
-        using var context = new BunitContext();
-        context.JSInterop.Mode = JSRuntimeMode.Loose;
-        context.Services.AddBlazoredLocalStorage();
-        context.Services.AddScoped<IUserService, UserService>();
-        context.Services.AddScoped<ISolutionService, SolutionService>();
-        context.Services.AddScoped<IControllerService, ControllerService>();
-        context.Services.AddScoped<ISilverCsvManager, SilverCsvManager>();
-        context.Services.AddScoped<ILanguageService, LanguageService>();
-        context.Services.AddScoped<IAppState, AppState>();
+        using var context = TestApp.Context(solutions);
         var page = context.Render<CsvImport>();
 
         page.Find("select").Change(page.FindAll("select option").First(o => o.TextContent == "Orders").GetAttribute("value"));
@@ -72,9 +53,8 @@ public class CsvImportTests : IDisposable
     [InlineData(true, true, true, 25, "Shipped")]
     public async Task ImportDataFollowsTheSwitches(bool update, bool add, bool generateIds, int count, string status3)
     {
-        var services = new ServiceCollection().AddScoped<IUserService, UserService>().AddScoped<ISolutionService, SolutionService>()
-            .AddScoped<IControllerService, ControllerService>().BuildServiceProvider();
-        var controllers = services.GetRequiredService<IControllerService>();
+        using var context = TestApp.Context(solutions);
+        var controllers = context.Services.GetRequiredService<IControllerService>();
         var manager = new SilverCsvManager(controllers);
         var rows = manager.ParseCsv(File.ReadAllText(SampleCsv), ",", true);
         var mapped = new Dictionary<string, string> { ["OrderId"] = "OrderId", ["customer"] = "Customer", ["Quantity"] = "Quantity", ["State"] = "Status" };

@@ -30,22 +30,9 @@ public class FileTests : IDisposable
     /// <summary>A copy of the sample solutions, loaded, and a bunit context with the services AddSilverBlazor registers.</summary>
     private BunitContext NewContext(out string solutions)
     {
-        solutions = Path.Combine(Path.GetTempPath(), "silver-files-" + Guid.NewGuid().ToString("N"));
+        solutions = TestApp.LoadCopy();
         copies.Add(solutions);
-        foreach (string file in Directory.GetFiles(TestApp.SolutionsPath, "*", SearchOption.AllDirectories))
-        {
-            string target = Path.Combine(solutions, Path.GetRelativePath(TestApp.SolutionsPath, file));
-            Directory.CreateDirectory(Path.GetDirectoryName(target));
-            File.Copy(file, target);
-        }
-        Startup.RestartSilverApplication(solutions);
-        var builder = WebApplication.CreateBuilder();
-        builder.AddSilverBlazor(solutions);
-        var context = new BunitContext();
-        context.JSInterop.Mode = JSRuntimeMode.Loose;
-        foreach (var service in builder.Services)
-            context.Services.Add(service);
-        return context;
+        return TestApp.Context(solutions);
     }
 
     /// <summary>Renders a property component of a Documents entity inside the values the entity form cascades.</summary>

@@ -25,22 +25,9 @@ namespace Silver.Tests;
 [Collection(TestApp.Name)]
 public class ShellTests
 {
-    /// <summary>A bunit context holding the services AddSilverBlazor registers (and the host's market stand-in).</summary>
-    private static BunitContext NewContext()
-    {
-        Startup.RestartSilverApplication(TestApp.SolutionsPath);
-        var builder = WebApplication.CreateBuilder();
-        builder.AddSilverBlazor(TestApp.SolutionsPath);
-        builder.Services.AddScoped<IMarketService, MarketService>();
-        var context = new BunitContext();
-        foreach (var service in builder.Services)
-            context.Services.Add(service);
-        context.JSInterop.Mode = JSRuntimeMode.Loose;
-        return context;
-    }
+    private static BunitContext NewContext() => TestApp.Context();
 
-    private static async Task SignIn(BunitContext context) =>
-        await context.Services.GetRequiredService<IUserService>().Login(new LoginViewModel { UserName = "admin", Password = "silver" }, "", "");
+    private static Task SignIn(BunitContext context) => TestApp.SignIn(context);
 
     [Theory]
     [InlineData("admin", "silver", true)]
