@@ -379,7 +379,7 @@ namespace Silver.Blazor.Components.User
         private async Task SubmitForm(EditContext context)
         {
             if (isLoading) { return; }
-            if (context.Validate())
+            if (showForgotPassword || context.Validate())
             {
                 isLoading = true;
                 StateHasChanged();

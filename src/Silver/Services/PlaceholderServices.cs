@@ -14,9 +14,6 @@ public class LayoutService : ILayoutService { }
 public interface IPdfGeneratorWebService { }
 public class PdfGeneratorWebService : IPdfGeneratorWebService { }
 
-public interface IEmailService { }
-public class EmailService : IEmailService { }
-
 public interface ISilverPdfGenerator { }
 public class SilverPdfGenerator : ISilverPdfGenerator { }
 

@@ -1,4 +1,5 @@
 using System.Collections.Concurrent;
+using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Identity;
 using Microsoft.Extensions.DependencyInjection;
 using Silver.Application;
@@ -36,13 +37,16 @@ public interface IUserService
 
 /// <summary>
 /// Users are records of the solution's user controller (properties UserName, Password hashed with PasswordHasher,
-/// UserType, Roles: role Codes separated by commas); sessions are kept behind tokens in memory.
+/// UserType, Roles: role Codes separated by commas, Email); sessions and password reset links are kept in memory.
 /// </summary>
 public class UserService(IServiceProvider services) : IUserService
 {
     private static readonly ConcurrentDictionary<string, SilverUserSession> Sessions = new();
     private static readonly ConcurrentDictionary<string, PartnerSession> PartnerSessions = new();
     private static readonly PasswordHasher<SilverUserSession> Hasher = new();
+    private static readonly ConcurrentDictionary<string, ResetLink> ResetLinks = new();
+    private const string InvalidResetLink = "The link you used is invalid.";
+    private string _resetLink;
 
     public Errors Errors { get; } = new();
     public SilverUserSession _loggedInUser { get; private set; }
@@ -68,16 +72,11 @@ public class UserService(IServiceProvider services) : IUserService
     public async Task Login(LoginViewModel model, string scheme, string remoteIp)
     {
         Errors.Clear();
-        foreach (var solution in SilverApplication.Instance?.Solutions ?? [])
+        var (solution, controller, record) = FindUser(model.UserName);
+        string hash = Convert.ToString(record?.GetValueOrDefault("Password"));
+        if (!string.IsNullOrEmpty(hash) && Hasher.VerifyHashedPassword(null, hash, model.Password ?? "") != PasswordVerificationResult.Failed)
         {
-            var controller = UserController(solution);
-            if (controller == null) continue;
-            var record = RecordStore.Read(solution, controller.MainBusinessEntity.Data.Configuration.Name)
-                .FirstOrDefault(r => string.Equals(Convert.ToString(r.GetValueOrDefault("UserName")), model.UserName?.Trim(), StringComparison.OrdinalIgnoreCase));
-            if (record == null) continue;
-            string hash = Convert.ToString(record.GetValueOrDefault("Password"));
-            if (string.IsNullOrEmpty(hash) || Hasher.VerifyHashedPassword(null, hash, model.Password ?? "") == PasswordVerificationResult.Failed) break;
-            string key = Convert.ToString(record.GetValueOrDefault(controller.MainBusinessEntity.Data.KeyProperty?.Name ?? ""), System.Globalization.CultureInfo.InvariantCulture);
+            string key = Key(controller, record);
             _loggedInUser = new SilverUserSession { CurrentUser = key, LoggedInUserID = key, CurrentUserName = Convert.ToString(record["UserName"]), CurrentSolution = solution.Configuration.Name };
             _loggedInUser.CurrentUserControllerData = (await GetUserControllerEntity())?.Data.Properties;
             RefreshRequested?.Invoke();
@@ -86,7 +85,20 @@ public class UserService(IServiceProvider services) : IUserService
         Errors.Add(new Error("Wrong user name or password."));
     }
 
-    public Task LoginAsPartner(LoginViewModel model, string remoteIp) => Fail("Partners cannot log in yet.");
+    /// <summary>The outside market service (IMarketService) decides who is a partner; its refusal is the error shown.</summary>
+    public async Task LoginAsPartner(LoginViewModel model, string remoteIp)
+    {
+        Errors.Clear();
+        try
+        {
+            await services.GetRequiredService<IMarketService>().AuthorizeAsync(model);
+            _partnerSession = new PartnerSession { CurrentPartner = model.UserName?.Trim() };
+        }
+        catch (Exception e)
+        {
+            Errors.Add(new Error(e.Message));
+        }
+    }
 
     /// <summary>A new token for the logged-in user's session.</summary>
     public string GenerateToken()
@@ -103,9 +115,14 @@ public class UserService(IServiceProvider services) : IUserService
         return token;
     }
 
-    /// <summary>True when the token belongs to a session, which then becomes this circuit's.</summary>
+    /// <summary>True when the token belongs to a user's or a partner's session, which then becomes this circuit's.</summary>
     public bool ValidateCurrentToken(string token)
     {
+        if (token != null && PartnerSessions.TryGetValue(token, out PartnerSession partner))
+        {
+            _partnerSession = partner;
+            return true;
+        }
         if (token == null || !Sessions.TryGetValue(token, out SilverUserSession session))
             return false;
         _loggedInUser = session;
@@ -130,9 +147,47 @@ public class UserService(IServiceProvider services) : IUserService
     public Task<SilverBusinessEntity> GetUserControllerEntity() => services.GetRequiredService<IControllerService>().GetUserSbeAsync();
     public Task<SilverUserSession> AuthenticateUserBySilverUserId(string userId) => Task.FromResult(_loggedInUser);
 
-    public Task<SilverActionResult> RequestResetPassword(string userName, string remoteIp) => Task.FromResult(Failed("Passwords cannot be reset yet."));
-    public bool ValidateResetPasswordLink(string userId, string token, string arg3, string arg4) => false;
-    public Task<SilverActionResult> ResetPassword(string userId, string newPassword) => Task.FromResult(Failed("Passwords cannot be reset yet."));
+    /// <summary>Mails the user (found by user name as Login finds him) a link to /resetpassword that works once within 24 hours.</summary>
+    public async Task<SilverActionResult> RequestResetPassword(string userName, string remoteIp)
+    {
+        var (solution, controller, record) = FindUser(userName);
+        string email = Convert.ToString(record?.GetValueOrDefault("Email"));
+        if (string.IsNullOrEmpty(email))
+            return Failed("There is no user with an e-mail address by this name.");
+        string guid = Guid.NewGuid().ToString("N");
+        ResetLinks[guid] = new ResetLink(solution.Configuration.Name, Key(controller, record), DateTime.UtcNow);
+        string link = services.GetRequiredService<NavigationManager>().ToAbsoluteUri($"resetpassword?UserId={Uri.EscapeDataString(ResetLinks[guid].UserId)}&Guid={guid}").AbsoluteUri;
+        await services.GetRequiredService<IEmailService>().SendAsync(email, "Reset your password",
+            $"To choose a new password, open this link within 24 hours (it works once):\r\n{link}\r\n");
+        Errors.Clear();
+        return new SilverActionResult { Result = SilverActionResult.SilverActionsResults.Success, MainMessage = "A link to reset your password has been sent to your e-mail address." };
+    }
+
+    /// <summary>True when the link was given to this user, is unused and under 24 hours old; this circuit may then reset the password.</summary>
+    public bool ValidateResetPasswordLink(string userId, string token, string arg3, string arg4)
+    {
+        bool valid = token != null && ResetLinks.TryGetValue(token, out ResetLink link) && link.UserId == userId && link.Created > DateTime.UtcNow.AddHours(-24);
+        _resetLink = valid ? token : null;
+        return valid;
+    }
+
+    /// <summary>Stores the new password's hash in the user record of the link this circuit validated, which is then used up.</summary>
+    public Task<SilverActionResult> ResetPassword(string userId, string newPassword)
+    {
+        if (!ValidateResetPasswordLink(userId, _resetLink, "", "") || !ResetLinks.TryRemove(_resetLink, out ResetLink link))
+            return Task.FromResult(Failed(InvalidResetLink));
+        var solution = SilverApplication.Instance.GetCurrentSolution(link.Solution);
+        var controller = UserController(solution);
+        bool changed = RecordStore.Change(solution, controller.MainBusinessEntity.Data.Configuration.Name, records =>
+        {
+            var record = records.FirstOrDefault(r => Key(controller, r) == userId);
+            if (record != null) record["Password"] = Hasher.HashPassword(null, newPassword);
+            return record != null;
+        });
+        if (!changed) return Task.FromResult(Failed(InvalidResetLink));
+        Errors.Clear();
+        return Task.FromResult(new SilverActionResult { Result = SilverActionResult.SilverActionsResults.Success });
+    }
 
     /// <summary>Shows the notification to the logged-in user (through SilverUserSession.OnNotification).</summary>
     public void SetNotification(Notification notification) => _loggedInUser?.Notify(notification);
@@ -145,6 +200,24 @@ public class UserService(IServiceProvider services) : IUserService
         PartnerSessions.TryRemove(token, out _);
     }
 
+    private record ResetLink(string Solution, string UserId, DateTime Created);
+
+    /// <summary>The first user record, in the solutions' order, with that user name (case-insensitive, trimmed).</summary>
+    private static (SilverSolution, SilverBusinessController, Dictionary<string, object>) FindUser(string userName)
+    {
+        foreach (var solution in SilverApplication.Instance?.Solutions ?? [])
+        {
+            var controller = UserController(solution);
+            var record = controller == null ? null : RecordStore.Read(solution, controller.MainBusinessEntity.Data.Configuration.Name)
+                .FirstOrDefault(r => string.Equals(Convert.ToString(r.GetValueOrDefault("UserName")), userName?.Trim(), StringComparison.OrdinalIgnoreCase));
+            if (record != null) return (solution, controller, record);
+        }
+        return default;
+    }
+
+    private static string Key(SilverBusinessController controller, Dictionary<string, object> record) =>
+        Convert.ToString(record.GetValueOrDefault(controller.MainBusinessEntity.Data.KeyProperty?.Name ?? ""), System.Globalization.CultureInfo.InvariantCulture);
+
     private static SilverBusinessController UserController(SilverSolution solution) =>
         solution.Controllers.FirstOrDefault(c => string.Equals(c.Configuration?.Name, solution.Configuration.SolutionUserManagement.UserController, StringComparison.OrdinalIgnoreCase));
 
@@ -153,16 +226,10 @@ public class UserService(IServiceProvider services) : IUserService
 
     private static string NewToken() => Convert.ToHexString(System.Security.Cryptography.RandomNumberGenerator.GetBytes(32));
 
-    private Task Fail(string message)
+    private SilverActionResult Failed(string message)
     {
         Errors.Clear();
         Errors.Add(new Error(message));
-        return Task.CompletedTask;
-    }
-
-    private SilverActionResult Failed(string message)
-    {
-        Fail(message);
         return new SilverActionResult { Result = SilverActionResult.SilverActionsResults.error, Errors = [.. Errors] };
     }
 }
