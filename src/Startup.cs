@@ -120,6 +120,7 @@ namespace Silver.Blazor
                 builder.Services.AddScoped<IIndexButtonService, IndexButtonService>();
                 builder.Services.AddScoped<ISilverJsHandler, SilverJsHandler>();
                 builder.Services.AddScoped<IValueEvaluatorService, ValueEvaluatorService>();
+                builder.Services.AddScoped<INavigationService, NavigationService>();
                 builder.Services.AddScoped<ISearchService, SearchService>();
                 builder.Services.AddScoped<AuthenticationStateProvider, SilverBlazorAuthenticationStateProvider>();
                 builder.Services.AddTransient<IRazorPartialToStringRenderer, RazorPartialToStringRenderer>();

@@ -97,7 +97,17 @@ namespace Silver.Blazor.ExtendedServices
 
         public bool ShowAsActionForm { get; set; } = false;
         public SilverBusinessController SilverBc { get; set; }
-        public SilverBusinessEntity Sbe { get; set; }
+        /// <summary>Setting the entity wires the controller's event triggers to its properties.</summary>
+        public SilverBusinessEntity Sbe
+        {
+            get => sbe;
+            set
+            {
+                sbe = value;
+                if (sbe != null) SubscribeEventTriggers(SilverBc, sbe);
+            }
+        }
+        private SilverBusinessEntity sbe;
 
         public bool UpdateOnConfirm { get; set; } = true;
 
@@ -275,8 +285,6 @@ namespace Silver.Blazor.ExtendedServices
                 }
             }
 
-            SubscribeEventTriggers(SilverBc, sbe);
-
         }
         /// <summary>
         /// For each property named as a trigger subscriber, wires a value-change handler that
@@ -310,13 +318,12 @@ namespace Silver.Blazor.ExtendedServices
                                     {
 
                                         // The evaluated expression text for the target value; how
-                                        // it is handled depends on the subscriber property's data
-                                        // type, not the target's.
+                                        // it is handled depends on the target property's data type.
                                         string value = valueEvaluatorService.GetParameterValue(et.DynamicValue, action);
 
                                         // Ints treated as booleans are excluded from the math path
                                         // and fall through to the plain string assignment below.
-                                        if (property.Mapping.DataType == "float" || (property.Mapping.DataType == "int" && !property.Mapping.Base.TreatAsBoolean))
+                                        if (target.Mapping.DataType == "float" || (target.Mapping.DataType == "int" && !target.Mapping.Base.TreatAsBoolean))
                                         {
 
 
@@ -327,7 +334,7 @@ namespace Silver.Blazor.ExtendedServices
                                                 // from firing again without need.
                                                 if (target.ValueToString != expressionResult.ResultObject.ToString())
                                                 {
-                                                    if (property.Mapping.DataType == "int")
+                                                    if (target.Mapping.DataType == "int")
                                                     {
 
                                                         // The result is clamped to the target's MinValue and
@@ -364,7 +371,7 @@ namespace Silver.Blazor.ExtendedServices
                                                 }
                                             }
                                         }
-                                        else if (property.Mapping.DataType == "datetime" || property.Mapping.DataType == "date")
+                                        else if (target.Mapping.DataType == "datetime" || target.Mapping.DataType == "date")
                                         {
                                             DateTime convertedDatetime;
                                             // If the text does not parse as a date, the target
@@ -559,11 +566,24 @@ namespace Silver.Blazor.ExtendedServices
                     isValid = false;
                 }
             }
+            // A value its data type can't read (e.g. ?Quantity=abc) blocks the save; its input shows why.
+            if (!Sbe.Data.Properties.All(HasTypedValue))
+            {
+                isValid = false;
+            }
             // Raised whether or not the form is valid.
             OnFormValidated?.Invoke();
             return isValid;
 
         }
+
+        /// <summary>Empty values, booleans and values readable as the property's int, float or date type.</summary>
+        private static bool HasTypedValue(BusinessEntityProperty p) => p.Value is null or bool or DateTime || p.ValueToString == "" || p.MappingDataType switch
+        {
+            "int" or "float" => double.TryParse(p.ValueToString, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out _),
+            "date" or "datetime" => DateTime.TryParse(p.ValueToString, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out _),
+            _ => true
+        };
 
         /// <summary>
         /// Hidden when the property is hidden from the UI or the mapping excludes it for the

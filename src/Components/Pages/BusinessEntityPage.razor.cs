@@ -205,7 +205,7 @@ public class BusinessEntityPage : SilverSolutionComponentBase, IDisposable
         IsLoading = false;
         SbeEditState.SbeChanged = false;
 
-        if (SbeEditState.Sbe.Data.EditMode == EditModes.Edit)
+        if (SbeEditState.Sbe.Data.EditMode == EditModes.New)
         {
             SbeEditState.EditMode = true;
 
@@ -216,7 +216,7 @@ public class BusinessEntityPage : SilverSolutionComponentBase, IDisposable
                 var prop = SbeEditState.Sbe.Data.Property(parameter.Key);
                 if (prop != null)
                 {
-                    prop.Value = parameter.Value;
+                    prop.Value = parameter.Value.ToString();
                 }
             }
         }

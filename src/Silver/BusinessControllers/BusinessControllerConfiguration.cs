@@ -25,6 +25,17 @@ public class BusinessControllerConfiguration
     public KanbanModel Kanban { get; set; }
 
     public EventTriggers EventTriggers { get; set; }
+
+    public PermissionRules Permissions { get; set; }
+}
+
+/// <summary>Who may do what with a record: expressions over it (Silver.Services.Expressions); an empty rule allows.</summary>
+public class PermissionRules
+{
+    public string Create { get; set; }
+    public string Retrieve { get; set; }
+    public string Update { get; set; }
+    public string Delete { get; set; }
 }
 
 public class EventTriggers

@@ -45,7 +45,8 @@ public class BusinessEntityPropertyMapping
 
 public class BusinessEntityPropertyInput
 {
-    public string ControlType { get; set; }
+    /// <summary>The input to show; empty for the data type's plain input.</summary>
+    public string ControlType { get; set; } = "";
 
     public bool Required { get; set; }
 

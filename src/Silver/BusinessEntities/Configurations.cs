@@ -1,5 +1,6 @@
 using Silver.Models.EditModel.BusinessEntity;
 using Silver.Configuration;
+using Silver.Models.Actions;
 
 namespace Silver.BusinessEntities;
 
@@ -15,6 +16,8 @@ public class SilverBusinessEntityConfiguration
     public string BusinessEntityName { get; set; }
 
     public List<SilverCopyAction> CopyActions { get; set; } = new();
+
+    public List<EventAction> EventActions { get; set; } = new();
 
     public SilverBusinessEntityConfigurationBase Base { get; set; } = new();
 }

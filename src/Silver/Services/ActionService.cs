@@ -25,8 +25,8 @@ public interface IActionService
     Task SaveAction(SilverSolution solution, BackgroundAction action);
 }
 
-/// <summary>No actions are configured yet: the lists are empty and running one does nothing.</summary>
-public class ActionService : IActionService
+/// <summary>Runs the entities' event actions; no user or background actions are configured yet.</summary>
+public class ActionService(IControllerService controllerService) : IActionService
 {
     public event Action<AlertAction, TaskCompletionSource<bool>, CancellationTokenSource> OnConfirmActionRequest;
     public event Action<string, InputAction, TaskCompletionSource<bool>, CancellationTokenSource> OnInputActionRequest;
@@ -39,7 +39,33 @@ public class ActionService : IActionService
     public Task<bool> EvaluateUserActionVisibility(SilverSolution solution, UserAction action, IBusinessEntity data) => Task.FromResult(true);
     public Task<bool> EvaluateUserActionEnable(SilverSolution solution, UserAction action, IBusinessEntity data) => Task.FromResult(true);
     public Task RunUserAction(SilverSolution solution, UserAction action, IBusinessEntity data, Guid stateId) => Task.CompletedTask;
-    public Task RunEventAction(SilverSolution solution, SilverBusinessEntity sbe, EventActionType type) => Task.CompletedTask;
+
+    /// <summary>
+    /// Runs the entity's event actions of this type in order. Changes to the entity itself are saved once, then
+    /// OnRefreshRequest asks the page to reload it, except after OnCreate: a new entity's page (/new) has no id to reload.
+    /// </summary>
+    public async Task RunEventAction(SilverSolution solution, SilverBusinessEntity sbe, EventActionType type)
+    {
+        bool changed = false;
+        foreach (var action in sbe?.Configuration?.EventActions.Where(a => a.Type == type) ?? [])
+        {
+            object value = Expressions.Compute(action.Expression, sbe.Data);
+            value = value is DBNull ? null : value;
+            if (string.IsNullOrEmpty(action.Controller))
+            {
+                sbe.Data.Property(action.PropertyName).Value = value;
+                changed = true;
+                continue;
+            }
+            var record = await controllerService.GetNewSbe(action.Controller);
+            record.Data.Property(action.PropertyName).Value = value;
+            await controllerService.InsertSbeAsync(record.Data);
+        }
+        if (!changed) return;
+        await controllerService.UpdateSbeAsync(sbe.Data);
+        if (type != EventActionType.OnCreate) OnRefreshRequest?.Invoke();
+    }
+
     public List<BackgroundAction> GetBackgroundActions(SilverSolution solution) => [];
     public Task RunBackgroundAction(SilverSolution solution, BackgroundAction action) => throw new NotSupportedException("Background actions cannot run yet.");
     public Task SaveAction(SilverSolution solution, BackgroundAction action) => Task.CompletedTask;

@@ -85,8 +85,7 @@ public class ControllerService(ISolutionService solutionService, IUserService us
 
     public Task<SilverBusinessEntity> GetNewSbe(SilverBusinessController sbc, IBusinessEntity values = null)
     {
-        var sbe = Copy(sbc.MainBusinessEntity);
-        sbe.Data.EditMode = EditModes.New;
+        var sbe = Fresh(sbc, EditModes.New);
         foreach (var property in sbe.Data.Properties)
             property.Value = values?.Property(property.Name)?.Value;
         return Task.FromResult(sbe);
@@ -111,7 +110,7 @@ public class ControllerService(ISolutionService solutionService, IUserService us
         var record = RecordStore.Read(GetCurrentSolution(), EntityName(sbc)).FirstOrDefault(r => KeyOf(r, keyName) == id);
         if (record != null)
             return Task.FromResult(ToSbe(sbc, record));
-        var missing = Copy(sbc.MainBusinessEntity);
+        var missing = Fresh(sbc, EditModes.View);
         missing.NotFound = true;
         missing.Errors.Add(new Error($"{sbc.Configuration.Name} with id {id} not found!"));
         return Task.FromResult(missing);
@@ -211,6 +210,7 @@ public class ControllerService(ISolutionService solutionService, IUserService us
         string keyName = data.KeyProperty?.Name;
         int removed = sbc == null ? 0 : RecordStore.Change(GetCurrentSolution(), EntityName(sbc), records => records.RemoveAll(r => KeyOf(r, keyName) == data.EntityIdentifier));
         if (sbc != null && removed == 0) Errors.Add(new Error($"{sbc.Configuration.Name} with id {data.EntityIdentifier} not found!"));
+        if (Errors.Count == 0) data.EditMode = EditModes.View;
         return new SilverActionResult { Result = Errors.Count == 0 ? SilverActionResult.SilverActionsResults.Success : SilverActionResult.SilverActionsResults.error, Errors = [.. Errors] };
     }
 
@@ -222,12 +222,26 @@ public class ControllerService(ISolutionService solutionService, IUserService us
     private static Dictionary<string, object> ToRecord(IBusinessEntity data) =>
         data.Properties.Where(p => p.Name != null).ToDictionary(p => p.Name, p => p.Value);
 
+    /// <summary>A stored record, in EditModes.Edit: it exists and may be edited.</summary>
     private static SilverBusinessEntity ToSbe(SilverBusinessController sbc, Dictionary<string, object> record)
     {
-        var sbe = Copy(sbc.MainBusinessEntity);
-        sbe.Data.EditMode = EditModes.View;
+        var sbe = Fresh(sbc, EditModes.Edit);
         foreach (var property in sbe.Data.Properties)
             property.Value = record.GetValueOrDefault(property.Name ?? "");
+        return sbe;
+    }
+
+    /// <summary>A copy of the main entity in the given mode, its properties flagged required, read-only or hidden as their mappings say.</summary>
+    private static SilverBusinessEntity Fresh(SilverBusinessController sbc, EditModes mode)
+    {
+        var sbe = Copy(sbc.MainBusinessEntity);
+        sbe.Data.EditMode = mode;
+        foreach (var property in sbe.Data.Properties)
+        {
+            property.Required |= property.Mapping?.Input?.Required == true;
+            property.ReadOnly |= property.Mapping?.Input?.ReadOnly == true;
+            property.HideFromUI |= property.Mapping?.HideFromUI == true;
+        }
         return sbe;
     }
 

@@ -19,13 +19,20 @@ public interface IMethodEvaluator
     Task<bool> ValidateVisible(SilverDynamicMenu menu);
 }
 
-/// <summary>No permission rules or methods exist yet: everything is allowed and a method gives default(T).</summary>
+/// <summary>The controller's permission rules decide over a record; methods give default(T) yet.</summary>
 public class MethodEvaluator : IMethodEvaluator
 {
-    public Task<bool> EvaluateCreate(SilverBusinessController sbc, IBusinessEntity data) => Task.FromResult(true);
-    public Task<bool> EvaluateRetrieve(SilverBusinessController sbc, IBusinessEntity data) => Task.FromResult(true);
-    public Task<bool> EvaluateUpdate(SilverBusinessController sbc, IBusinessEntity data) => Task.FromResult(true);
-    public Task<bool> EvaluateDelete(SilverBusinessController sbc, IBusinessEntity data) => Task.FromResult(true);
+    public Task<bool> EvaluateCreate(SilverBusinessController sbc, IBusinessEntity data) => Allowed(sbc?.Configuration?.Permissions?.Create, data);
+    public Task<bool> EvaluateRetrieve(SilverBusinessController sbc, IBusinessEntity data) => Allowed(sbc?.Configuration?.Permissions?.Retrieve, data);
+    public Task<bool> EvaluateUpdate(SilverBusinessController sbc, IBusinessEntity data) => Allowed(sbc?.Configuration?.Permissions?.Update, data);
+    public Task<bool> EvaluateDelete(SilverBusinessController sbc, IBusinessEntity data) => Allowed(sbc?.Configuration?.Permissions?.Delete, data);
+
+    /// <summary>No rule allows; a rule that can't be read as true or false denies.</summary>
+    private static Task<bool> Allowed(string rule, IBusinessEntity data)
+    {
+        try { return Task.FromResult(Expressions.IsTrue(rule, data)); }
+        catch (Exception) { return Task.FromResult(false); }
+    }
     public Task<T> RunMethodCaller<T>(MethodAction method, string label) => Task.FromResult(default(T));
     public Task<T> RunMethodCaller<T>(IMethodEvaluatorContext context, MethodAction method, string label) => Task.FromResult(default(T));
     public Task ValidateHideFromUi(IBusinessEntity entity, BusinessEntityProperty property) => Task.CompletedTask;

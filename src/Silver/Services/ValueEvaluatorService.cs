@@ -1,3 +1,5 @@
+using System.Data;
+using System.Globalization;
 using Silver.BusinessEntities;
 using Silver.Core;
 using Silver.Models.Actions;
@@ -15,12 +17,19 @@ public interface IValueEvaluatorService
     bool EvaluateBoolean(string expression);
 }
 
-/// <summary>Texts are returned as written; booleans are empty (true), "true" or "false".</summary>
+/// <summary>Texts are returned as written, expressions of an action as their value; booleans are empty (true), "true" or "false".</summary>
 public class ValueEvaluatorService : IValueEvaluatorService
 {
     public Errors Errors { get; } = new();
 
-    public string GetParameterValue(string expression, BaseAction context) => expression;
+    /// <summary>The value (as invariant text) of the expression over the action's business entity; the filled text when it can't be computed.</summary>
+    public string GetParameterValue(string expression, BaseAction context)
+    {
+        var data = context?.LocalVariables.FirstOrDefault(v => v.Type == ActionVariableTypes.BusinessEntity)?.Variable as IBusinessEntity;
+        try { return Convert.ToString(Expressions.Compute(expression, data), CultureInfo.InvariantCulture); }
+        catch (DataException) { return Expressions.Fill(expression, data); }
+    }
+
     public string GetParameterValue(SilverParameter parameter, BaseAction context) => parameter?.Value;
     public string GetParameterValue(SilverParameter parameter, IBusinessEntity data) => parameter?.Value;
 

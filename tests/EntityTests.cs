@@ -1,0 +1,215 @@
+using AngleSharp.Dom;
+using Blazored.LocalStorage;
+using Bunit;
+using Microsoft.AspNetCore.Components;
+using Microsoft.Extensions.DependencyInjection;
+using Newtonsoft.Json.Linq;
+using Silver.Application;
+using Silver.Blazor.Components.Pages;
+using Silver.Blazor.ExtendedServices;
+using Silver.Services;
+using Syncfusion.Blazor.Popups;
+
+namespace Silver.Tests;
+
+/// <summary>Open, edit, save, create and delete an Order of a temp copy of the sample, through BusinessEntityPage.</summary>
+[Collection(TestApp.Name)]
+public class EntityTests : IDisposable
+{
+    private readonly string solutions = Path.Combine(Path.GetTempPath(), "silver-entity-" + Guid.NewGuid().ToString("N"));
+    private readonly BunitContext context = new();
+
+    public EntityTests()
+    {
+        foreach (string file in Directory.GetFiles(TestApp.SolutionsPath, "*", SearchOption.AllDirectories))
+        {
+            string copy = Path.Combine(solutions, Path.GetRelativePath(TestApp.SolutionsPath, file));
+            Directory.CreateDirectory(Path.GetDirectoryName(copy));
+            File.Copy(file, copy);
+        }
+        Silver.Blazor.Startup.RestartSilverApplication(solutions);
+        context.JSInterop.Mode = JSRuntimeMode.Loose;
+        context.AddAuthorization();
+        var services = context.Services;
+        services.AddBlazoredLocalStorage();
+        services.AddScoped<IUserService, UserService>().AddScoped<ISolutionService, SolutionService>().AddScoped<IControllerService, ControllerService>();
+        services.AddScoped<IActionService, ActionService>().AddScoped<IMethodEvaluator, MethodEvaluator>().AddScoped<IValueEvaluatorService, ValueEvaluatorService>();
+        services.AddScoped<IMathService, MathService>().AddScoped<IAppState, AppState>().AddScoped<ILanguageService, LanguageService>();
+        services.AddScoped<InteractiveAuthorizationCoordinator>().AddScoped<InteractiveAuthorizationOperations>().AddScoped<SfDialogService>();
+        services.AddScoped<ISilverJsHandler, SilverJsHandler>().AddScoped<IComponentLoaderService, ComponentLoaderService>().AddScoped<INavigationService, NavigationService>();
+        services.AddSingleton<Microsoft.Extensions.Configuration.IConfiguration>(new Microsoft.Extensions.Configuration.ConfigurationBuilder().Build());
+    }
+
+    public void Dispose()
+    {
+        context.Dispose();
+        Directory.Delete(solutions, true);
+    }
+
+    private List<JObject> Records(string entity)
+    {
+        string file = Path.Combine(solutions, "Sample", "data", entity + ".json");
+        return File.Exists(file) ? JArray.Parse(File.ReadAllText(file)).Cast<JObject>().ToList() : [];
+    }
+
+    private IRenderedComponent<BusinessEntityPage> Open(string id, string query = "")
+    {
+        context.Services.GetRequiredService<NavigationManager>().NavigateTo($"/Orders/{id}{query}");
+        var page = context.Render<BusinessEntityPage>(p => p.Add(x => x.ControllerName, "Orders").Add(x => x.Id, id));
+        page.WaitForState(() => page.FindAll(".BeViewForm-container").Count > 0);
+        return page;
+    }
+
+    /// <summary>The input of the labelled field.</summary>
+    private static IElement Input<T>(IRenderedComponent<T> page, string label) where T : IComponent =>
+        page.FindAll(".sbep-container").First(d => d.QuerySelector(".label-inner .label").TextContent.Trim() == label).QuerySelector(".value input, .value textarea");
+
+    private static void Press<T>(IRenderedComponent<T> page, string text) where T : IComponent =>
+        page.WaitForAssertion(() => page.FindAll("button:not([disabled])").First(b => b.TextContent.Trim() == text).Click(), TimeSpan.FromSeconds(3));
+
+    [Fact]
+    public void OpeningEditingAndSavingWritesTheFieldsAndRunsOnUpdateOnce()
+    {
+        var page = Open("3");
+        Assert.Contains("Umbrella", page.Markup);
+
+        Press(page, "Edit");
+        Input(page, "Customer").Change("Umbrella Corp");
+        Input(page, "Quantity").Change("3");
+        page.WaitForAssertion(() => Assert.Contains("107.7", page.Markup), TimeSpan.FromSeconds(3));
+        Press(page, "Update");
+        page.WaitForAssertion(() => page.Find(".e-dialog button.e-primary").Click());
+
+        var order = Records("Order").Single(r => (int)r["OrderId"] == 3);
+        Assert.Equal("Umbrella Corp", (string)order["Customer"]);
+        Assert.Equal(107.7, (double)order["Total"], 3);
+        Assert.Equal(1, (int)order["Revision"]);
+        page.WaitForAssertion(() => Assert.Contains("Umbrella Corp", page.Find(".BeViewForm-container").TextContent));
+    }
+
+    [Fact]
+    public void AddNewWithPrefillCreatesARecordWithTheNextKeyAndRunsOnCreateOnce()
+    {
+        int count = Records("Order").Count;
+        var page = Open("new", "?Customer=Acme&Status=Open");
+        Assert.Equal("Acme", Input(page, "Customer").GetAttribute("value"));
+
+        Input(page, "Quantity").Change("2");
+        Input(page, "Price").Change("5.5");
+        Press(page, "Add");
+        page.WaitForAssertion(() => page.Find(".e-dialog button.e-primary").Click());
+
+        var order = Records("Order").Last();
+        Assert.Equal(count + 1, Records("Order").Count);
+        Assert.Equal(Records("Order").Max(r => (int)r["OrderId"]), (int)order["OrderId"]);
+        Assert.Equal(("Acme", 11.0), ((string)order["Customer"], (double)order["Total"]));
+        Assert.Equal([$"Order {order["OrderId"]} created for Acme"], Records("OrderEvent").Select(r => (string)r["Text"]));
+        Assert.EndsWith("/Orders", context.Services.GetRequiredService<NavigationManager>().Uri);
+    }
+
+    [Theory]
+    [InlineData("Save And New", "")]
+    [InlineData("Save And Copy", "Acme")]
+    public void SaveAndNewStartsBlankAndSaveAndCopyKeepsTheValuesForAnotherRecord(string button, string customerAfter)
+    {
+        int count = Records("Order").Count;
+        var page = Open("new");
+        Input(page, "Customer").Change("Acme");
+        Input(page, "Quantity").Change("1");
+        Press(page, button);
+
+        page.WaitForAssertion(() => Assert.Equal(count + 1, Records("Order").Count));
+        page.WaitForAssertion(() => Assert.Equal(customerAfter, Input(page, "Customer").GetAttribute("value") ?? ""));
+        Input(page, "Customer").Change("Acme 2");
+        Input(page, "Quantity").Change("4");
+        Press(page, "Add");
+        page.WaitForAssertion(() => page.Find(".e-dialog button.e-primary").Click());
+        Assert.Equal(count + 2, Records("Order").Count);
+        Assert.Equal(2, Records("OrderEvent").Count);
+    }
+
+    [Theory]
+    [InlineData("", "Quantity", "2", "Customer is required!")]
+    [InlineData("?Quantity=2&Price=abc", "Customer", "Acme", "Datatype is float and the given value is: abc")]
+    public void SavingWithARequiredFieldEmptyOrAValueOfTheWrongTypeShowsWhyAndSavesNothing(string query, string label, string value, string message)
+    {
+        string before = File.ReadAllText(Path.Combine(solutions, "Sample", "data", "Order.json"));
+        var page = Open("new", query);
+        Input(page, label).Change(value);
+        Press(page, "Add");
+
+        page.WaitForAssertion(() => Assert.Contains(message, page.Markup));
+        Assert.Empty(page.FindAll(".e-dialog"));
+        Assert.Equal(before, File.ReadAllText(Path.Combine(solutions, "Sample", "data", "Order.json")));
+    }
+
+    [Fact]
+    public void DeletingWithTheConfirmRemovesTheRecordRunsOnDeleteAndReturnsToTheList()
+    {
+        var page = Open("3");
+        Press(page, "Delete");
+        page.WaitForAssertion(() => page.Find(".e-dialog button.e-primary").Click());
+
+        Assert.DoesNotContain(Records("Order"), r => (int)r["OrderId"] == 3);
+        Assert.Equal(["Order 3 deleted"], Records("OrderEvent").Select(r => (string)r["Text"]));
+        Assert.EndsWith("/Orders", context.Services.GetRequiredService<NavigationManager>().Uri);
+    }
+
+    [Fact]
+    public void AnUnknownIdShowsNotFound()
+    {
+        context.Services.GetRequiredService<NavigationManager>().NavigateTo("/Orders/999");
+        var page = context.Render<BusinessEntityPage>(p => p.Add(x => x.ControllerName, "Orders").Add(x => x.Id, "999"));
+        page.WaitForAssertion(() => Assert.Contains("Orders with id 999 not found!", page.Markup));
+    }
+
+    [Theory]
+    [InlineData("Open", null, true)]
+    [InlineData("Open", "{Status} <> 'Closed'", true)]
+    [InlineData("Closed", "{Status} <> 'Closed'", false)]
+    [InlineData("Open", "{Status} +", false)]
+    public async Task PermissionRulesAreExpressionsOverTheRecord(string status, string rule, bool allowed)
+    {
+        var controllers = context.Services.GetRequiredService<IControllerService>();
+        var sbc = controllers.GetController("Orders");
+        sbc.Configuration.Permissions = new() { Update = rule };
+        var sbe = await controllers.GetNewSbe(sbc);
+        sbe.Data.Property("Status").Value = status;
+
+        Assert.Equal(allowed, await new MethodEvaluator().EvaluateUpdate(sbc, sbe.Data));
+    }
+
+    [Theory]
+    [InlineData("Quantity", 3, 107.7)]
+    [InlineData("Price", 10.0, 20.0)]
+    [InlineData("Quantity", 2000, 10000.0)]
+    [InlineData("Quantity", -1, 0.0)]
+    public async Task ATriggerRecomputesTotalFromQuantityAndPriceWithinItsLimits(string source, object value, double total)
+    {
+        var controllers = context.Services.GetRequiredService<IControllerService>();
+        var sbe = await controllers.GetSbeAsync("Orders", "3");
+        var state = new SbeEditState(SilverApplication.Instance.Solutions[0], controllers.GetController("Orders"), sbe, null, context.Services);
+
+        state.Sbe.Data.Property(source).Value = value;
+
+        Assert.Equal(total, (double)state.Sbe.Data.Property("Total").Value, 3);
+    }
+
+    [Fact]
+    public void MyProfileShowsTheSignedInUsersRecordAndSavesAnEdit()
+    {
+        File.WriteAllText(Path.Combine(solutions, "Sample", "data", "User.json"), """[{ "UserId": 1, "UserName": "ada", "FirstName": "Ada", "LastName": "Lovelace" }]""");
+        var users = context.Services.GetRequiredService<IUserService>();
+        // Until users can sign in (issue 3), the session is put on the real service directly.
+        typeof(UserService).GetProperty(nameof(UserService._loggedInUser)).SetValue(users, new SilverUserSession { CurrentUser = "1", CurrentSolution = "Sample" });
+        var page = context.Render<Account>();
+        page.WaitForAssertion(() => Assert.Contains("Lovelace", page.Markup));
+
+        Press(page, "Edit");
+        Input(page, "Last name").Change("Byron");
+        Press(page, "Update");
+        page.WaitForAssertion(() => page.Find(".e-dialog button.e-primary").Click());
+
+        Assert.Equal("Byron", (string)Records("User").Single()["LastName"]);
+    }
+}
