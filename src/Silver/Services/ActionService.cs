@@ -127,7 +127,31 @@ public class ActionService(IControllerService controllerService, IUserService us
         return await answer.Task.WaitAsync(cancel.Token);
     }
 
-    public Task RunEventAction(SilverSolution solution, SilverBusinessEntity sbe, EventActionType type) => Task.CompletedTask;
+    /// <summary>
+    /// Runs the entity's event actions of this type in order. Changes to the entity itself are saved once, then
+    /// OnRefreshRequest asks the page to reload it, except after OnCreate: a new entity's page (/new) has no id to reload.
+    /// </summary>
+    public async Task RunEventAction(SilverSolution solution, SilverBusinessEntity sbe, EventActionType type)
+    {
+        bool changed = false;
+        foreach (var action in sbe?.Configuration?.EventActions.Where(a => a.Type == type) ?? [])
+        {
+            object value = Expressions.Compute(action.Expression, sbe.Data);
+            value = value is DBNull ? null : value;
+            if (string.IsNullOrEmpty(action.Controller))
+            {
+                sbe.Data.Property(action.PropertyName).Value = value;
+                changed = true;
+                continue;
+            }
+            var record = await controllerService.GetNewSbe(action.Controller);
+            record.Data.Property(action.PropertyName).Value = value;
+            await controllerService.InsertSbeAsync(record.Data);
+        }
+        if (!changed) return;
+        await controllerService.UpdateSbeAsync(sbe.Data);
+        if (type != EventActionType.OnCreate) OnRefreshRequest?.Invoke();
+    }
     public List<BackgroundAction> GetBackgroundActions(SilverSolution solution) => [];
     public Task RunBackgroundAction(SilverSolution solution, BackgroundAction action) => throw new NotSupportedException("Background actions cannot run yet.");
     public Task SaveAction(SilverSolution solution, BackgroundAction action) => Task.CompletedTask;
