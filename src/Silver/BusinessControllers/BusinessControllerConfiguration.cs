@@ -1,5 +1,6 @@
 using Silver.BusinessEntities;
 using Silver.Configuration;
+using Silver.Models;
 using Silver.Models.Actions;
 using Silver.Models.EditModel.Controller;
 
@@ -19,6 +20,12 @@ public class BusinessControllerConfiguration
     public bool ShowSaveAndCopy { get; set; }
 
     public BusinessEntityListConfiguration MainListConfiguration { get; set; } = new();
+
+    /// <summary>Other lists of the controller, chosen by name (?listname=) instead of the main list.</summary>
+    public List<BusinessEntityListConfiguration> ListConfigurations { get; set; } = new();
+
+    /// <summary>Filters a list opens with when its address names no search field.</summary>
+    public List<SearchFieldModel> DefaultSearchFields { get; set; } = new();
 
     public List<BusinessSubController> SubControllers { get; set; } = new();
 

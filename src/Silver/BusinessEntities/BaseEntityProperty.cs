@@ -26,7 +26,10 @@ public class BaseEntityPropertyMapping
 {
     public string BaseEntityPropertyName { get; set; }
 
-    public string FullBasePropertyName { get; set; }
+    private string fullBasePropertyName;
+
+    /// <summary>The column's full name (the list's visible-column key); BaseEntityPropertyName unless configured.</summary>
+    public string FullBasePropertyName { get => fullBasePropertyName ?? BaseEntityPropertyName; set => fullBasePropertyName = value; }
 
     public string DataType { get; set; }
 

@@ -45,7 +45,8 @@ public class BusinessEntityPropertyMapping
 
 public class BusinessEntityPropertyInput
 {
-    public string ControlType { get; set; }
+    /// <summary>Empty for a plain input; the forms and the search view test it with Contains.</summary>
+    public string ControlType { get; set; } = "";
 
     public bool Required { get; set; }
 

@@ -56,6 +56,12 @@ public class ControllerService(ISolutionService solutionService, IUserService us
         }
         var sbc = Copy(definition);
         sbc.BusinessEntityListName = listName;
+        var list = sbc.Configuration.ListConfigurations.FirstOrDefault(l => string.Equals(l.Name, listName, StringComparison.OrdinalIgnoreCase));
+        if (list != null)
+            sbc.Configuration.MainListConfiguration = list;
+        // A property's mapping refers to its base column (Mapping.Base), unless it names one of its own.
+        foreach (var property in sbc.MainBusinessEntity.Data.Properties.Where(p => p.Base?.Mapping != null && p.Mapping.Base?.BaseEntityPropertyName == null))
+            property.Mapping.Base = property.Base.Mapping;
         sbc.MainList = sbc.InstantiateSilverBusinessEntityList(sbc.Configuration.MainListConfiguration);
         return sbc;
     }
@@ -117,12 +123,16 @@ public class ControllerService(ISolutionService solutionService, IUserService us
         return Task.FromResult(missing);
     }
 
-    /// <summary>One page (skip, take) of the records matching every search field, in the sort order; Base.SelectCount is the number matching.</summary>
+    /// <summary>One page (skip, take) of the records matching every search field (those naming no property are ignored), in the sort order; Base.SelectCount is the number matching.</summary>
     public Task<SilverBusinessEntityList> GetSbelAsync(SilverBusinessController sbc, List<SearchFieldModel> searchFields = null, SortFieldsModel sortField = null, string groupBy = null, int skip = 0, int take = 20, object options = null)
     {
         IEnumerable<Dictionary<string, object>> records = RecordStore.Read(GetCurrentSolution(), EntityName(sbc));
         foreach (var field in searchFields ?? [])
-            records = records.Where(r => SearchRules.Matches(field, r.GetValueOrDefault(field.PropertyName ?? "")));
+        {
+            string name = sbc.MainBusinessEntity.Data.Property(field.PropertyName ?? "")?.Name;
+            if (name != null)
+                records = records.Where(r => SearchRules.Matches(field, r.GetValueOrDefault(name)));
+        }
         if (!string.IsNullOrEmpty(groupBy))
             records = records.OrderBy(r => r.GetValueOrDefault(groupBy), SearchRules.ValueComparer);
         if (!string.IsNullOrEmpty(sortField?.Name))

@@ -27,7 +27,14 @@ public class MethodEvaluator : IMethodEvaluator
     public Task<bool> EvaluateUpdate(SilverBusinessController sbc, IBusinessEntity data) => Task.FromResult(true);
     public Task<bool> EvaluateDelete(SilverBusinessController sbc, IBusinessEntity data) => Task.FromResult(true);
     public Task<T> RunMethodCaller<T>(MethodAction method, string label) => Task.FromResult(default(T));
-    public Task<T> RunMethodCaller<T>(IMethodEvaluatorContext context, MethodAction method, string label) => Task.FromResult(default(T));
+    /// <summary>A bool method is its Expression filled from the context's record (a list's first one), e.g. a list column's ListColumnFieldMethod.</summary>
+    public Task<T> RunMethodCaller<T>(IMethodEvaluatorContext context, MethodAction method, string label) =>
+        typeof(T) != typeof(bool) ? Task.FromResult(default(T)) : Task.FromResult((T)(object)Expressions.IsTrue(method?.Expression, context switch
+        {
+            BusinessEntityMethodEvaluatorContext one => one.Data,
+            BusinessEntityListContext list => list.List.FirstOrDefault()?.Data,
+            _ => null,
+        }));
     public Task ValidateHideFromUi(IBusinessEntity entity, BusinessEntityProperty property) => Task.CompletedTask;
     public Task<bool> ValidateVisible(SilverMenuItem item) => Task.FromResult(true);
     public Task<bool> ValidateVisible(SilverDynamicMenu menu) => Task.FromResult(true);

@@ -8,8 +8,8 @@ public interface ISearchService
     List<SearchFieldModel> GetControllerDefaultSearchFields(SilverBusinessController sbc);
 }
 
-/// <summary>Controllers have no default search fields yet.</summary>
+/// <summary>A controller's default search fields are those of its configuration (DefaultSearchFields).</summary>
 public class SearchService : ISearchService
 {
-    public List<SearchFieldModel> GetControllerDefaultSearchFields(SilverBusinessController sbc) => [];
+    public List<SearchFieldModel> GetControllerDefaultSearchFields(SilverBusinessController sbc) => [.. sbc?.Configuration?.DefaultSearchFields ?? []];
 }

@@ -92,6 +92,8 @@ public class SfContextMenu<TValue> : ComponentBase, IMenuHost<TValue>, IDisposab
         builder.SetKey(version);
         builder.AddAttribute(5, "class", "e-contextmenu-wrapper");
         builder.AddAttribute(6, "data-target", Target);
+        // A click in the menu is the menu's own: it does not reach the target's handlers.
+        builder.AddEventStopPropagationAttribute(20, "onclick", true);
         builder.OpenElement(7, "summary");
         builder.AddAttribute(8, "title", "Menu");
         builder.AddContent(9, "⋮");

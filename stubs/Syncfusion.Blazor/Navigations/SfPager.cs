@@ -5,7 +5,7 @@ using Microsoft.AspNetCore.Components.Web;
 
 namespace Syncfusion.Blazor.Navigations;
 
-/// <summary>Previous/next and page-number buttons (1-based) plus an optional page-size list.</summary>
+/// <summary>Previous/next and page-number buttons (1-based), an optional page-size list and the page and item counts.</summary>
 public class SfPager : ComponentBase
 {
     [Parameter] public int PageSize { get; set; } = 12;
@@ -60,6 +60,10 @@ public class SfPager : ComponentBase
             }
             builder.CloseElement();
         }
+        builder.OpenElement(17, "span");
+        builder.AddAttribute(18, "class", "e-parentmsgbar ml-2");
+        builder.AddContent(19, $"{CurrentPage} of {PageCount} pages ({TotalItemsCount} items)");
+        builder.CloseElement();
         builder.CloseElement();
     }
 

@@ -123,13 +123,9 @@ namespace Silver.Blazor.Components.BusinessController.Tables
         private void Sort(BusinessEntityProperty sbep)
         {
 
-            // Only the name is copied from the current sort; Direction starts at the model's
-            // default, not the current direction.
-            SortFieldsModel newSortField = new() { Name = SortField?.Name };
+            SortFieldsModel newSortField = new() { Name = SortField?.Name, Direction = SortField?.Direction };
             if (newSortField.Name == sbep.MappingPropertyName)
             {
-                // Because Direction was not copied, this compares the model default, not the
-                // direction the table currently shows.
                 if (newSortField.Direction == "ascending")
                 {
                     newSortField.Direction = "descending";

@@ -65,7 +65,10 @@ namespace Silver.Blazor.Components.BusinessController.Tables
         [Parameter]
         public bool SbelIsGiven { get; set; } = false;
 
-        private SortFieldsModel SortField { get; set; } = null;
+        // The header menu changes the cascaded SortField in place and calls its PropertyChange(): the list reloads then.
+        private SortFieldsModel sortField;
+        private SortFieldsModel SortField { get => sortField; set { if (sortField != null) sortField.OnChange -= SortFieldChanged; sortField = value; if (value != null) value.OnChange += SortFieldChanged; } }
+        private void SortFieldChanged() => InvokeAsync(LoadSource);
 
         private List<SortFieldsModel> SortFields { get; set; }
 
