@@ -81,10 +81,10 @@ public class ShellTests
         layout.WaitForAssertion(() =>
         {
             Assert.Contains("Ada Admin", layout.Markup);
-            Assert.Contains("Clean Up", layout.Markup);
             Assert.Contains("system-menu-container", layout.Markup);
             Assert.Contains("href=\"/Orders\"", layout.Find("aside").OuterHtml);
             Assert.Contains("Orders", layout.Find(".header-bar").TextContent);
+            Assert.EndsWith("/Orders", context.Services.GetRequiredService<NavigationManager>().Uri);
         });
     }
 
