@@ -130,6 +130,7 @@ namespace Silver.Blazor
                 builder.Services.AddScoped<IMathService, MathService>();
                 builder.Services.AddScoped<IComponentLoaderService, ComponentLoaderService>();
                 builder.Services.AddScoped<IMethodEvaluator, MethodEvaluator>();
+                builder.Services.AddScoped<INavigationService, NavigationService>();
                 builder.Services.AddScoped<Syncfusion.Blazor.Popups.SfDialogService>();
                 builder.Services.AddScoped<Silver.Blazor.Models.UserPreferences>();
                 builder.Services.AddScoped<IFileService, FileService>();

@@ -1,3 +1,5 @@
+using System.Globalization;
+using System.Text.RegularExpressions;
 using Silver.BusinessEntities;
 using Silver.Core;
 using Silver.Models.Actions;
@@ -15,13 +17,13 @@ public interface IValueEvaluatorService
     bool EvaluateBoolean(string expression);
 }
 
-/// <summary>Texts are returned as written; booleans are expressions (Expressions), filled from the signed-in user's record.</summary>
+/// <summary>Texts are returned as written (with an action context, its variables filled in); booleans are expressions (Expressions), filled from the signed-in user's record.</summary>
 public class ValueEvaluatorService(IUserService userService) : IValueEvaluatorService
 {
     public Errors Errors { get; } = new();
 
-    public string GetParameterValue(string expression, BaseAction context) => expression;
-    public string GetParameterValue(SilverParameter parameter, BaseAction context) => parameter?.Value;
+    public string GetParameterValue(string expression, BaseAction context) => FillVariables(expression, context);
+    public string GetParameterValue(SilverParameter parameter, BaseAction context) => FillVariables(parameter?.Value, context);
     public string GetParameterValue(SilverParameter parameter, IBusinessEntity data) => parameter?.Value;
 
     public bool EvaluateBoolean(string expression)
@@ -36,4 +38,11 @@ public class ValueEvaluatorService(IUserService userService) : IValueEvaluatorSe
             return false;
         }
     }
+
+    /// <summary>The text with each {Name} of a variable of the context (its return results, then its local variables) replaced by the variable's value.</summary>
+    private static string FillVariables(string text, BaseAction context) =>
+        text == null || context == null ? text : Regex.Replace(text, @"\{(\w+)\}", match =>
+            ((context as ReturnAction)?.ReturnResults ?? []).Concat(context.LocalVariables)
+                .FirstOrDefault(v => string.Equals(v.Name, match.Groups[1].Value, StringComparison.OrdinalIgnoreCase)) is { } variable
+                ? Convert.ToString(variable.Variable, CultureInfo.InvariantCulture) : match.Value);
 }

@@ -57,6 +57,14 @@ public class DashboardView : SilverSolutionComponentBase
             // position inside the loop.
             builder.OpenComponent<ErrorBoundary>(3);
             builder.AddAttribute(4, "ChildContent", (RenderFragment)(panelBuilder => RenderPanel(panelBuilder, panel)));
+            // The error shows in the panel's own place on the grid.
+            builder.AddAttribute(21, "ErrorContent", (RenderFragment<Exception>)(exception => errorBuilder =>
+            {
+                errorBuilder.OpenComponent<GridItemWrapper>(0);
+                errorBuilder.AddComponentParameter(1, "BaseItem", panel);
+                errorBuilder.AddComponentParameter(2, "ChildContent", (RenderFragment)(b => b.AddMarkupContent(0, $"<div class=\"text-danger\">{System.Net.WebUtility.HtmlEncode(exception.Message)}</div>")));
+                errorBuilder.CloseComponent();
+            }));
             builder.CloseComponent();
         }
         builder.CloseElement();

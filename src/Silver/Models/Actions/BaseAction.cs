@@ -38,13 +38,24 @@ public class ActionVariableMeta
 {
     public string ID { get; set; }
     public string Name { get; set; }
+    /// <summary>BusinessEntity: the variable takes the first record of the method's records.</summary>
+    public ActionVariableTypes Type { get; set; }
 }
 
-/// <summary>A configured method call (visibility, data source); run by the method evaluator when active.</summary>
+/// <summary>
+/// A configured method call (visibility, data source); run by the method evaluator when active. Without Controller it
+/// computes Expression over the context's record; with one it reads the controller's stored records (those matching
+/// Filter) and computes Expression as an aggregate over them ("Sum(Total)", "Count(OrderId)"), per GroupBy value when
+/// set (a table of GroupBy and Value), or with no Expression gives the records themselves.
+/// </summary>
 public class MethodAction
 {
     public bool IsActive { get; set; }
     /// <summary>What the method computes: an expression as Silver.Services.Expressions reads it.</summary>
     public string Expression { get; set; }
+    public string Controller { get; set; }
+    /// <summary>A System.Data filter over the records; {Property} placeholders are filled from the context's record.</summary>
+    public string Filter { get; set; }
+    public string GroupBy { get; set; }
     public List<ActionVariableMeta> ReturnParameters { get; set; } = new();
 }
