@@ -120,7 +120,6 @@ namespace Silver.Blazor
                 builder.Services.AddScoped<IIndexButtonService, IndexButtonService>();
                 builder.Services.AddScoped<ISilverJsHandler, SilverJsHandler>();
                 builder.Services.AddScoped<IValueEvaluatorService, ValueEvaluatorService>();
-                builder.Services.AddScoped<INavigationService, NavigationService>();
                 builder.Services.AddScoped<ISearchService, SearchService>();
                 builder.Services.AddScoped<INavigationService, NavigationService>();
                 builder.Services.AddScoped<AuthenticationStateProvider, SilverBlazorAuthenticationStateProvider>();
@@ -132,7 +131,6 @@ namespace Silver.Blazor
                 builder.Services.AddScoped<IMathService, MathService>();
                 builder.Services.AddScoped<IComponentLoaderService, ComponentLoaderService>();
                 builder.Services.AddScoped<IMethodEvaluator, MethodEvaluator>();
-                builder.Services.AddScoped<INavigationService, NavigationService>();
                 builder.Services.AddScoped<Syncfusion.Blazor.Popups.SfDialogService>();
                 builder.Services.AddScoped<Silver.Blazor.Models.UserPreferences>();
                 builder.Services.AddScoped<IFileService, FileService>();

@@ -19,34 +19,12 @@ namespace Silver.Tests;
 [Collection(TestApp.Name)]
 public class AccountTests : IDisposable
 {
-    private readonly string folder = Path.Combine(Path.GetTempPath(), "silver-accounts-" + Guid.NewGuid().ToString("N"));
+    private readonly string folder = TestApp.LoadCopy();
     private string Mail => Path.Combine(folder, "mail");
-
-    public AccountTests()
-    {
-        foreach (var file in Directory.GetFiles(TestApp.SolutionsPath, "*", SearchOption.AllDirectories))
-        {
-            string copy = Path.Combine(folder, "Solutions", Path.GetRelativePath(TestApp.SolutionsPath, file));
-            Directory.CreateDirectory(Path.GetDirectoryName(copy));
-            File.Copy(file, copy);
-        }
-        Startup.RestartSilverApplication(Path.Combine(folder, "Solutions"));
-    }
 
     public void Dispose() => Directory.Delete(folder, true);
 
-    private BunitContext NewContext()
-    {
-        var builder = WebApplication.CreateBuilder();
-        builder.Configuration["Email:PickupDirectory"] = Mail;
-        builder.AddSilverBlazor(Path.Combine(folder, "Solutions"));
-        builder.Services.AddScoped<IMarketService, MarketService>();
-        var context = new BunitContext();
-        foreach (var service in builder.Services)
-            context.Services.Add(service);
-        context.JSInterop.Mode = JSRuntimeMode.Loose;
-        return context;
-    }
+    private BunitContext NewContext() => TestApp.Context(folder, builder => builder.Configuration["Email:PickupDirectory"] = Mail);
 
     private IRenderedComponent<ResetPassword> OpenLink(BunitContext context, string link)
     {
@@ -145,7 +123,7 @@ public class AccountTests : IDisposable
     [Fact]
     public async Task LogoutPartnerEndsThePartnerSession()
     {
-        using var factory = new WebApplicationFactory<Program>().WithWebHostBuilder(host => host.UseSetting("SolutionsPath", Path.Combine(folder, "Solutions")));
+        using var factory = new WebApplicationFactory<Program>().WithWebHostBuilder(host => host.UseSetting("SolutionsPath", folder));
         string token;
         using (var scope = factory.Services.CreateScope())
         {
@@ -172,7 +150,7 @@ public class AccountTests : IDisposable
             context.Render<ExternalLoginButtons>().Find("button:contains('Sign in with Google')").Click();
             address = new Uri(context.Services.GetRequiredService<NavigationManager>().Uri).PathAndQuery;
         }
-        using var factory = new WebApplicationFactory<Program>().WithWebHostBuilder(host => host.UseSetting("SolutionsPath", Path.Combine(folder, "Solutions")));
+        using var factory = new WebApplicationFactory<Program>().WithWebHostBuilder(host => host.UseSetting("SolutionsPath", folder));
         var client = factory.CreateClient(new WebApplicationFactoryClientOptions { AllowAutoRedirect = false });
 
         var response = await client.GetAsync(address);
@@ -189,7 +167,7 @@ public class AccountTests : IDisposable
     [InlineData("")]
     public async Task ExternalLoginRefusesSchemesThatAreNotConfiguredProviders(string provider)
     {
-        using var factory = new WebApplicationFactory<Program>().WithWebHostBuilder(host => host.UseSetting("SolutionsPath", Path.Combine(folder, "Solutions")));
+        using var factory = new WebApplicationFactory<Program>().WithWebHostBuilder(host => host.UseSetting("SolutionsPath", folder));
 
         var response = await factory.CreateClient().GetAsync("/api/OAuth/ExternalLogin?provider=" + provider);
 

@@ -15,28 +15,18 @@ namespace Silver.Tests;
 [Collection(TestApp.Name)]
 public class LanguageTests : IDisposable
 {
-    private readonly string folder = Path.Combine(Path.GetTempPath(), "silver-language-" + Guid.NewGuid().ToString("N"));
+    private readonly string folder = TestApp.LoadCopy();
     private readonly List<string> notices = new();
-    private readonly SilverUserSession session = new() { CurrentUser = "1", CurrentUserName = "admin", CurrentSolution = "Sample" };
-    private readonly BunitContext context = new();
+    private readonly SilverUserSession session;
+    private readonly BunitContext context;
 
     public LanguageTests()
     {
-        foreach (string file in Directory.GetFiles(TestApp.SolutionsPath, "*", SearchOption.AllDirectories))
-        {
-            string copy = Path.Combine(folder, Path.GetRelativePath(TestApp.SolutionsPath, file));
-            Directory.CreateDirectory(Path.GetDirectoryName(copy));
-            File.Copy(file, copy);
-        }
-        Silver.Blazor.Startup.RestartSilverApplication(folder);
-        session.OnNotification += (_, notification) => notices.Add(notification.Message);
-        context.JSInterop.Mode = JSRuntimeMode.Loose;
-        context.Services.AddBlazoredLocalStorage();
-        context.Services.AddSingleton(SignedIn.As(session));
-        context.Services.AddScoped<ISolutionService, SolutionService>();
-        context.Services.AddScoped<ILanguageService, LanguageService>();
-        context.Services.AddScoped<IAppState, AppState>();
+        context = TestApp.Context(folder);
         context.AddAuthorization().SetAuthorized("admin").SetRoles("Admin");
+        TestApp.SignIn(context).GetAwaiter().GetResult();
+        session = context.Services.GetRequiredService<IUserService>().GetLoggedInUser();
+        session.OnNotification += (_, notification) => notices.Add(notification.Message);
     }
 
     public void Dispose()
@@ -51,7 +41,7 @@ public class LanguageTests : IDisposable
     private List<SilverTranslation> Stored() => JsonConvert.DeserializeObject<List<SilverTranslation>>(File.ReadAllText(StoredFile));
 
     private void SpeaksLanguage(string code) =>
-        session.CurrentUserControllerData = [new BusinessEntityProperty { Mapping = new() { PropertyName = "Language" }, Value = code }];
+        session.CurrentUserControllerData.Single(p => p.Name == "Language").Value = code;
 
     [Fact]
     public void ManagerListsAddsEditsAndDeletesTranslationsInTheUsersLanguage()
@@ -127,24 +117,4 @@ public class LanguageTests : IDisposable
         Assert.Equal("Search", appState.Translate("Search"));
     }
 
-    /// <summary>A user service with one signed-in session (sign-in itself is not part of these tests).</summary>
-    public class SignedIn : DispatchProxy
-    {
-        private SilverUserSession session;
-
-        public static IUserService As(SilverUserSession session)
-        {
-            IUserService proxy = Create<IUserService, SignedIn>();
-            ((SignedIn)(object)proxy).session = session;
-            return proxy;
-        }
-
-        protected override object Invoke(MethodInfo method, object[] args)
-        {
-            if (method.Name == nameof(IUserService.SetNotification))
-                session.Notify((INotification)args[0]);
-            return method.ReturnType == typeof(SilverUserSession) ? session
-                : method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
-        }
-    }
 }

@@ -39,11 +39,12 @@ public class TestApp
     }
 
     /// <summary>A bunit context holding the services the program registers (AddSilverBlazor, the host's market stand-in) over the loaded folder.</summary>
-    public static BunitContext Context(string solutionsPath = null)
+    public static BunitContext Context(string solutionsPath = null, Action<WebApplicationBuilder> configure = null)
     {
         solutionsPath ??= SolutionsPath;
         if (solutionsPath == SolutionsPath) Startup.RestartSilverApplication(solutionsPath);
         var builder = WebApplication.CreateBuilder();
+        configure?.Invoke(builder);
         builder.AddSilverBlazor(solutionsPath);
         builder.Services.AddScoped<IMarketService, MarketService>();
         var context = new BunitContext();

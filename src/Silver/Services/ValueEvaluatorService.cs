@@ -1,5 +1,6 @@
 using System.Data;
 using System.Globalization;
+using System.Text.RegularExpressions;
 using Silver.BusinessEntities;
 using Silver.Core;
 using Silver.Models.Actions;
@@ -17,20 +18,24 @@ public interface IValueEvaluatorService
     bool EvaluateBoolean(string expression);
 }
 
-/// <summary>Texts are returned as written, expressions of an action as their value; booleans are expressions filled from the signed-in user's record.</summary>
+/// <summary>Texts are returned as written (with an action context, its variables filled in); booleans are expressions (Expressions), filled from the signed-in user's record.</summary>
 public class ValueEvaluatorService(IUserService userService) : IValueEvaluatorService
 {
     public Errors Errors { get; } = new();
 
-    /// <summary>The value (as invariant text) of the expression over the action's business entity; the filled text when it can't be computed.</summary>
+    /// <summary>
+    /// The value (as invariant text) of the expression, its action variables filled in, over the action's business entity;
+    /// the filled text when it can't be computed.
+    /// </summary>
     public string GetParameterValue(string expression, BaseAction context)
     {
+        expression = FillVariables(expression, context);
         var data = context?.LocalVariables.FirstOrDefault(v => v.Type == ActionVariableTypes.BusinessEntity)?.Variable as IBusinessEntity;
         try { return Convert.ToString(Expressions.Compute(expression, data), CultureInfo.InvariantCulture); }
         catch (DataException) { return Expressions.Fill(expression, data); }
     }
 
-    public string GetParameterValue(SilverParameter parameter, BaseAction context) => parameter?.Value;
+    public string GetParameterValue(SilverParameter parameter, BaseAction context) => FillVariables(parameter?.Value, context);
     public string GetParameterValue(SilverParameter parameter, IBusinessEntity data) => parameter?.Value;
 
     public bool EvaluateBoolean(string expression)
@@ -45,4 +50,11 @@ public class ValueEvaluatorService(IUserService userService) : IValueEvaluatorSe
             return false;
         }
     }
+
+    /// <summary>The text with each {Name} of a variable of the context (its return results, then its local variables) replaced by the variable's value.</summary>
+    private static string FillVariables(string text, BaseAction context) =>
+        text == null || context == null ? text : Regex.Replace(text, @"\{(\w+)\}", match =>
+            ((context as ReturnAction)?.ReturnResults ?? []).Concat(context.LocalVariables)
+                .FirstOrDefault(v => string.Equals(v.Name, match.Groups[1].Value, StringComparison.OrdinalIgnoreCase)) is { } variable
+                ? Convert.ToString(variable.Variable, CultureInfo.InvariantCulture) : match.Value);
 }
