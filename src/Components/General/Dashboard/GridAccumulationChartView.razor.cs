@@ -126,7 +126,7 @@ namespace Silver.Blazor.Components.General.Dashboard
                 && !string.IsNullOrEmpty(GridAccumulationChartItem.ValueColumn))
             {
                 wrapperBuilder.OpenComponent<SfAccumulationChart>(3);
-                wrapperBuilder.AddComponentParameter(4, "Title", "Mobile Browser Statistics");
+                wrapperBuilder.AddComponentParameter(4, "Title", title);
                 wrapperBuilder.AddComponentParameter(5, "EnableSmartLabels", true);
                 wrapperBuilder.AddComponentParameter(6, "Height", "90%");
                 wrapperBuilder.AddComponentParameter(7, "Width", "90%");
