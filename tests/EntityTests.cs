@@ -41,7 +41,7 @@ public class EntityTests : IDisposable
     {
         context.Services.GetRequiredService<NavigationManager>().NavigateTo($"/Orders/{id}{query}");
         var page = context.Render<BusinessEntityPage>(p => p.Add(x => x.ControllerName, "Orders").Add(x => x.Id, id));
-        page.WaitForState(() => page.FindAll(".BeViewForm-container").Count > 0);
+        page.WaitForState(() => page.FindAll(".BeViewForm-container, .order-card").Count > 0);
         return page;
     }
 
@@ -69,7 +69,7 @@ public class EntityTests : IDisposable
         Assert.Equal("Umbrella Corp", (string)order["Customer"]);
         Assert.Equal(107.7, (double)order["Total"], 3);
         Assert.Equal(1, (int)order["Revision"]);
-        page.WaitForAssertion(() => Assert.Contains("Umbrella Corp", page.Find(".BeViewForm-container").TextContent));
+        page.WaitForAssertion(() => Assert.Contains("Umbrella Corp", page.Find(".order-card").TextContent));
     }
 
     [Fact]

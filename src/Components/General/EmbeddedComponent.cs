@@ -72,7 +72,7 @@ namespace Silver.Blazor.Components.General
                     {
                         continue;
                     }
-                    Type conversionType = Type.GetType("System." + propType);
+                    Type conversionType = ComponentInfo.Properties.First(x => x.Name == prop.PropertyName).Type;
                     if (conversionType is null)
                     {
                         continue;

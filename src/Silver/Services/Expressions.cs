@@ -18,6 +18,11 @@ public static partial class Expressions
     public static string Fill(string expression, IBusinessEntity data) =>
         Placeholder().Replace(expression ?? "", match => Literal(data?.Property(match.Groups[1].Value)?.Value));
 
+    /// <summary>A text (not an expression) with each {Property} of the record replaced by its display value, HTML-encoded
+    /// when <paramref name="html"/>; a placeholder naming no property stays as written.</summary>
+    public static string FillText(string text, IBusinessEntity data, bool html = false) =>
+        Placeholder().Replace(text ?? "", match => data?.Property(match.Groups[1].Value) is { } p ? (html ? System.Net.WebUtility.HtmlEncode(p.UIValue) : p.UIValue) : match.Value);
+
     /// <summary>The value of the filled expression; throws when it can't be read.</summary>
     public static object Compute(string expression, IBusinessEntity data) =>
         new DataTable { Locale = CultureInfo.InvariantCulture }.Compute(Fill(expression, data), null);

@@ -17,7 +17,7 @@ public interface IValueEvaluatorService
     bool EvaluateBoolean(string expression);
 }
 
-/// <summary>Texts are returned as written, expressions of an action as their value; booleans are expressions filled from the signed-in user's record.</summary>
+/// <summary>Texts are filled from a record, expressions of an action give their value; booleans are expressions filled from the signed-in user's record.</summary>
 public class ValueEvaluatorService(IUserService userService) : IValueEvaluatorService
 {
     public Errors Errors { get; } = new();
@@ -30,8 +30,13 @@ public class ValueEvaluatorService(IUserService userService) : IValueEvaluatorSe
         catch (DataException) { return Expressions.Fill(expression, data); }
     }
 
-    public string GetParameterValue(SilverParameter parameter, BaseAction context) => parameter?.Value;
-    public string GetParameterValue(SilverParameter parameter, IBusinessEntity data) => parameter?.Value;
+    /// <summary>The parameter filled from the first business entity among the action's variables.</summary>
+    public string GetParameterValue(SilverParameter parameter, BaseAction context) =>
+        GetParameterValue(parameter, context?.LocalVariables.Select(v => v.Variable).OfType<IBusinessEntity>().FirstOrDefault());
+
+    /// <summary>The parameter's text with its {Property} placeholders filled from the record (HTML-encoded for HtmlMarkup).</summary>
+    public string GetParameterValue(SilverParameter parameter, IBusinessEntity data) =>
+        parameter == null ? null : Expressions.FillText(parameter.Value, data, parameter.ParameterType == SilverParameterType.HtmlMarkup);
 
     public bool EvaluateBoolean(string expression)
     {
