@@ -18,7 +18,7 @@ public interface IValueEvaluatorService
     bool EvaluateBoolean(string expression);
 }
 
-/// <summary>Texts are returned as written (with an action context, its variables filled in); booleans are expressions (Expressions), filled from the signed-in user's record.</summary>
+/// <summary>Texts are filled from an action's variables and a record, expressions of an action give their value; booleans are expressions filled from the signed-in user's record.</summary>
 public class ValueEvaluatorService(IUserService userService) : IValueEvaluatorService
 {
     public Errors Errors { get; } = new();
@@ -35,8 +35,14 @@ public class ValueEvaluatorService(IUserService userService) : IValueEvaluatorSe
         catch (DataException) { return Expressions.Fill(expression, data); }
     }
 
-    public string GetParameterValue(SilverParameter parameter, BaseAction context) => FillVariables(parameter?.Value, context);
-    public string GetParameterValue(SilverParameter parameter, IBusinessEntity data) => parameter?.Value;
+    /// <summary>The parameter with the action's variables filled in, then the first business entity among them.</summary>
+    public string GetParameterValue(SilverParameter parameter, BaseAction context) =>
+        parameter == null ? null : GetParameterValue(new SilverParameter { Value = FillVariables(parameter.Value, context), ParameterType = parameter.ParameterType },
+            context?.LocalVariables.Select(v => v.Variable).OfType<IBusinessEntity>().FirstOrDefault());
+
+    /// <summary>The parameter's text with its {Property} placeholders filled from the record (HTML-encoded for HtmlMarkup).</summary>
+    public string GetParameterValue(SilverParameter parameter, IBusinessEntity data) =>
+        parameter == null ? null : Expressions.FillText(parameter.Value, data, parameter.ParameterType == SilverParameterType.HtmlMarkup);
 
     public bool EvaluateBoolean(string expression)
     {
