@@ -259,7 +259,9 @@ namespace Silver.Blazor.Components.BusinessController
         {
             // Hides the search panel before the address and table are updated, so the table
             // refreshes with the new fields.
-            SearchFields = searchFields;
+            // Refilled in place: the table holds this list (cascaded) when it refreshes, as with RemoveSearchField.
+            SearchFields.Clear();
+            SearchFields.AddRange(searchFields);
             searchBtn.ShowSearchFields = false;
             await UpdateSearchFieldQueries();
             await sbelTable.CallRefresh();

@@ -115,7 +115,11 @@ public class ControllerService(ISolutionService solutionService, IUserService us
         var keyName = sbc.MainBusinessEntity.Data.KeyProperty?.Name;
         var record = RecordStore.Read(GetCurrentSolution(), EntityName(sbc)).FirstOrDefault(r => KeyOf(r, keyName) == id);
         if (record != null)
-            return Task.FromResult(ToSbe(sbc, record));
+        {
+            var sbe = ToSbe(sbc, record);
+            ShowLookUpTexts([sbe]);
+            return Task.FromResult(sbe);
+        }
         var missing = Fresh(sbc, EditModes.View);
         missing.NotFound = true;
         missing.Errors.Add(new Error($"{sbc.Configuration.Name} with id {id} not found!"));
@@ -147,6 +151,7 @@ public class ControllerService(ISolutionService solutionService, IUserService us
         var list = sbc.InstantiateSilverBusinessEntityList(sbc.MainList?.Configuration ?? sbc.Configuration.MainListConfiguration);
         list.Base.SelectCount = matching.Count;
         list.AddRange(matching.Skip(skip).Take(take).Select(r => ToSbe(sbc, r)));
+        ShowLookUpTexts(list);
         return Task.FromResult(list);
     }
 
@@ -159,8 +164,76 @@ public class ControllerService(ISolutionService solutionService, IUserService us
     public Task<SilverBusinessEntityList> GetSubController(SilverBusinessController subController, IBusinessEntity parentData, BusinessSubController subControllerConfig) =>
         Task.FromResult(new SilverBusinessEntityList());
 
-    public Task<DataTable> GetLookup(string lookupName, SilverLookUpFilters filters, string solutionName = null) => Task.FromResult(new DataTable());
-    public Task<List<SilverComboBoxModel>> GetLookupComboBox(SilverSolution solution, string lookupName) => Task.FromResult(new List<SilverComboBoxModel>());
+    /// <summary>
+    /// The rows of the lookup named lookupName: the key and display columns (and the calculated display column when used) of the
+    /// stored records of its Domains.OleDB.TableName. A filter whose FieldValueFunction is one of the lookup's Where.Appends keeps the
+    /// records whose append FieldName meets the filter's value (an empty value: those with an empty field). Unknown lookup: no rows, Errors.
+    /// </summary>
+    public Task<DataTable> GetLookup(string lookupName, SilverLookUpFilters filters, string solutionName = null)
+    {
+        var solution = solutionName == null ? GetCurrentSolution() : SilverApplication.Instance?.GetCurrentSolution(solutionName) ?? GetCurrentSolution();
+        var lookUp = FindLookUp(solution, lookupName);
+        if (lookUp == null)
+        {
+            Errors.Add(new Error($"Lookup {lookupName} not found!"));
+            return Task.FromResult(new DataTable(lookupName));
+        }
+        return Task.FromResult(Lookup(solution, lookUp, filters));
+    }
+
+    /// <summary>The lookup's rows as combo items: key and display (or calculated display) text.</summary>
+    public async Task<List<SilverComboBoxModel>> GetLookupComboBox(SilverSolution solution, string lookupName)
+    {
+        var lookUp = FindLookUp(solution, lookupName)?.LookUpDomainBase;
+        var table = await GetLookup(lookupName, null, solution?.Configuration.Name);
+        return lookUp == null ? [] : table.Rows.Cast<DataRow>().Select(r => new SilverComboBoxModel { StringValue = r[lookUp.DataKeyColumnName].ToString(), Text = r[DisplayColumn(lookUp)].ToString() }).ToList();
+    }
+
+    private static LookUpConfiguration FindLookUp(SilverSolution solution, string name) =>
+        solution?.Controllers.SelectMany(c => c.MainBusinessEntity?.Data?.Properties ?? []).Select(p => p.Mapping?.Input?.LookUp)
+            .FirstOrDefault(l => l?.Name != null && string.Equals(l.Name, name, StringComparison.OrdinalIgnoreCase));
+
+    private static string DisplayColumn(LookUpDomainBase domain) => domain.UseCalculatedDisplayData ? domain.CalculatedDisplayDataHeader : domain.DisplayDataColumnName;
+
+    private static DataTable Lookup(SilverSolution solution, LookUpConfiguration lookUp, SilverLookUpFilters filters)
+    {
+        var domain = lookUp.LookUpDomainBase;
+        IEnumerable<Dictionary<string, object>> records = RecordStore.Read(solution, lookUp.Domains.OleDB.TableName);
+        foreach (var filter in filters ?? [])
+        {
+            string field = lookUp.Domains.OleDB.QueryExtensions.Where.Appends.FirstOrDefault(a => a.FieldValueFunction == filter.FieldValueFunction)?.FieldName;
+            var wanted = new SearchFieldModel { Operator = filter.Operator == "=" ? "EQ" : filter.Operator, Value = filter.Value };
+            if (field != null)
+                records = records.Where(r => string.IsNullOrEmpty(filter.Value) ? string.IsNullOrEmpty(Convert.ToString(r.GetValueOrDefault(field))) : SearchRules.Matches(wanted, r.GetValueOrDefault(field)));
+        }
+        var table = new DataTable(lookUp.Name) { Locale = System.Globalization.CultureInfo.InvariantCulture };
+        foreach (string column in new[] { domain.DataKeyColumnName, domain.DisplayDataColumnName, domain.UseCalculatedDisplayData ? domain.CalculatedDisplayDataHeader : null }.Where(c => c != null).Distinct())
+            table.Columns.Add(column);
+        foreach (var record in records)
+        {
+            var row = table.NewRow();
+            row[domain.DataKeyColumnName] = KeyOf(record, domain.DataKeyColumnName);
+            if (domain.DisplayDataColumnName != domain.DataKeyColumnName)
+                row[domain.DisplayDataColumnName] = KeyOf(record, domain.DisplayDataColumnName);
+            if (domain.UseCalculatedDisplayData)
+                row[domain.CalculatedDisplayDataHeader] = table.Compute(Expressions.Fill(domain.CalculatedDisplayData, name => record.GetValueOrDefault(name)), null);
+            table.Rows.Add(row);
+        }
+        return table;
+    }
+
+    /// <summary>Sets each lookup property's LookUpValue to the display text of the record its value names (shown in views and lists).</summary>
+    private void ShowLookUpTexts(IEnumerable<SilverBusinessEntity> sbes)
+    {
+        var tables = new Dictionary<(string, string), DataTable>();
+        foreach (var property in sbes.SelectMany(s => s.Data.Properties).Where(p => p.Mapping?.Input?.LookUp?.Domains.OleDB.TableName != null && p.ValueToString != ""))
+        {
+            var lookUp = property.Mapping.Input.LookUp;
+            if (!tables.TryGetValue((lookUp.Name, lookUp.Domains.OleDB.TableName), out var table))
+                tables[(lookUp.Name, lookUp.Domains.OleDB.TableName)] = table = Lookup(GetCurrentSolution(), lookUp, null);
+            property.LookUpValue = table.Rows.Cast<DataRow>().FirstOrDefault(r => r[lookUp.LookUpDomainBase.DataKeyColumnName].ToString() == property.ValueToString)?[DisplayColumn(lookUp.LookUpDomainBase)];
+        }
+    }
 
     /// <summary>Stores a new record; an empty key gets the next number (numeric keys) or a new GUID.</summary>
     public Task InsertSbeAsync(IBusinessEntity data)

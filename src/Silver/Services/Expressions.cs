@@ -15,8 +15,11 @@ public static partial class Expressions
     [GeneratedRegex(@"\{([A-Za-z_][A-Za-z0-9_.]*)\}")]
     private static partial Regex Placeholder();
 
-    public static string Fill(string expression, IBusinessEntity data) =>
-        Placeholder().Replace(expression ?? "", match => Literal(data?.Property(match.Groups[1].Value)?.Value));
+    public static string Fill(string expression, IBusinessEntity data) => Fill(expression, name => data?.Property(name)?.Value);
+
+    /// <summary>Fills the placeholders with the values value gives for their names (e.g. the fields of a stored record).</summary>
+    public static string Fill(string expression, Func<string, object> value) =>
+        Placeholder().Replace(expression ?? "", match => Literal(value(match.Groups[1].Value)));
 
     /// <summary>The value of the filled expression; throws when it can't be read.</summary>
     public static object Compute(string expression, IBusinessEntity data) =>

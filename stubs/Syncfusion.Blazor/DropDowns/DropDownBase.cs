@@ -20,7 +20,8 @@ internal interface IDropDownEventsHost<TValue, TItem>
 /// <summary>
 /// A &lt;select&gt; of DataSource: option text from the Text field (or the item itself), value from
 /// the Value field (or the item itself when it is a TValue). Choosing raises OnValueSelect,
-/// ValueChanged and ValueChange; the empty first option shows the placeholder and clears.
+/// ValueChanged and ValueChange; the empty first option shows the placeholder and clears. When Filterable, a text box above
+/// narrows the options to those whose text holds the typed text (the chosen one stays) until one is chosen.
 /// </summary>
 public abstract class DropDownBase<TValue, TItem> : ComponentBase, IFieldsHost, IDropDownEventsHost<TValue, TItem>
 {
@@ -28,6 +29,7 @@ public abstract class DropDownBase<TValue, TItem> : ComponentBase, IFieldsHost, 
     private string valueField;
     private EventCallback<ChangeEventArgs<TValue, TItem>> valueChange;
     private EventCallback<SelectEventArgs<TItem>> onValueSelect;
+    private string filter;
 
     [Parameter] public IEnumerable<TItem> DataSource { get; set; }
     [Parameter] public TValue Value { get; set; }
@@ -41,6 +43,8 @@ public abstract class DropDownBase<TValue, TItem> : ComponentBase, IFieldsHost, 
     [Parameter] public bool AllowFiltering { get; set; }
     [Parameter] public bool EnableVirtualization { get; set; }
     [Parameter] public RenderFragment ChildContent { get; set; }
+
+    protected virtual bool Filterable => AllowFiltering;
 
     void IFieldsHost.SetFields(string text, string value)
     {
@@ -77,6 +81,7 @@ public abstract class DropDownBase<TValue, TItem> : ComponentBase, IFieldsHost, 
         var items = DataSource?.ToList() ?? new List<TItem>();
         var found = int.TryParse(e.Value?.ToString(), out var index) && index >= 0 && index < items.Count;
         var item = found ? items[index] : default;
+        filter = null;
         var value = found ? ValueOf(item) : default;
         if (found)
         {
@@ -94,6 +99,16 @@ public abstract class DropDownBase<TValue, TItem> : ComponentBase, IFieldsHost, 
         builder.OpenElement(0, "span");
         builder.AddAttribute(1, "class", "e-ddl e-input-group " + CssClass);
         builder.AddAttribute(2, "style", $"display:inline-block;width:{Width};");
+        if (Filterable)
+        {
+            builder.OpenElement(18, "input");
+            builder.AddAttribute(19, "class", "form-control e-filter");
+            builder.AddAttribute(20, "placeholder", "Type to filter");
+            builder.AddAttribute(21, "disabled", !Enabled);
+            builder.AddAttribute(22, "value", filter);
+            builder.AddAttribute(23, "oninput", EventCallback.Factory.Create<ChangeEventArgs>(this, e => filter = e.Value?.ToString()));
+            builder.CloseElement();
+        }
         builder.OpenElement(3, "select");
         builder.AddAttribute(4, "class", "form-control");
         builder.AddAttribute(5, "disabled", !Enabled);
@@ -105,6 +120,10 @@ public abstract class DropDownBase<TValue, TItem> : ComponentBase, IFieldsHost, 
         builder.CloseElement();
         for (var i = 0; i < items.Count; i++)
         {
+            if (!string.IsNullOrEmpty(filter) && i != selected && TextOf(items[i])?.Contains(filter, StringComparison.OrdinalIgnoreCase) != true)
+            {
+                continue;
+            }
             builder.OpenElement(11, "option");
             builder.AddAttribute(12, "value", i.ToString());
             builder.AddContent(13, TextOf(items[i]));

@@ -3,13 +3,15 @@ using Microsoft.AspNetCore.Components;
 
 namespace Syncfusion.Blazor.DropDowns;
 
-/// <summary>A combobox, drawn as the plain &lt;select&gt; of DropDownBase (typed entries are not offered).</summary>
+/// <summary>A combobox, drawn as the &lt;select&gt; of DropDownBase; typing filters it when AllowFiltering or Autofill is set (typed entries are not offered).</summary>
 [CascadingTypeParameter(nameof(TValue))]
 [CascadingTypeParameter(nameof(TItem))]
 public class SfComboBox<TValue, TItem> : DropDownBase<TValue, TItem>
 {
     [Parameter] public bool Autofill { get; set; }
     [Parameter] public bool AllowCustom { get; set; } = true;
+
+    protected override bool Filterable => AllowFiltering || Autofill;
 }
 
 /// <summary>Hands its callbacks to the enclosing combobox; renders nothing.</summary>

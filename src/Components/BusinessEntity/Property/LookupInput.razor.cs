@@ -420,7 +420,7 @@ public class LookupInput : SilverSolutionComponentBase
     /// </summary>
     private void OnUserFinish(Object source, ElapsedEventArgs e)
     {
-        InvokeAsync(() => { LookupTableSearchTerm = LookupTableSearchTermInput; });
+        InvokeAsync(() => { LookupTableSearchTerm = LookupTableSearchTermInput; StateHasChanged(); });
     }
 
     /// <summary>
@@ -524,6 +524,8 @@ public class LookupInput : SilverSolutionComponentBase
         // last lookup that actually loaded.
         LookupName = Sbep.Mapping.Input.LookUp.Name;
         IsLoading = false;
+        // A reload asked by the edit state (a dependent lookup) has no event of this component to re-render it.
+        StateHasChanged();
     }
 
     /// <summary>
