@@ -15,8 +15,11 @@ public static partial class Expressions
     [GeneratedRegex(@"\{([A-Za-z_][A-Za-z0-9_.]*)\}")]
     private static partial Regex Placeholder();
 
-    public static string Fill(string expression, IBusinessEntity data) =>
-        Placeholder().Replace(expression ?? "", match => Literal(data?.Property(match.Groups[1].Value)?.Value));
+    public static string Fill(string expression, IBusinessEntity data) => Fill(expression, name => data?.Property(name)?.Value);
+
+    /// <summary>Fills the placeholders with the values value gives for their names (e.g. the fields of a stored record).</summary>
+    public static string Fill(string expression, Func<string, object> value) =>
+        Placeholder().Replace(expression ?? "", match => Literal(value(match.Groups[1].Value)));
 
     /// <summary>A text (not an expression) with each {Property} of the record replaced by its display value, HTML-encoded
     /// when <paramref name="html"/>; a placeholder naming no property stays as written.</summary>
