@@ -20,6 +20,17 @@ namespace Silver.Tests;
 public class ListTests
 {
     [Fact]
+    public void AListInGridViewModeShowsEachRecordThroughItsCard()
+    {
+        using var context = NewContext(TestApp.SolutionsPath);
+        var page = RenderOrders(context, "?listname=OrderCards");
+
+        page.WaitForAssertion(() => Assert.Equal(5, page.FindAll(".order-card").Count));
+        Assert.Contains("Order 1 for Globex", page.FindAll(".order-card")[0].TextContent);
+        Assert.Empty(Rows(page));
+    }
+
+    [Fact]
     public void OrdersListPagesThroughTheStoredRecords()
     {
         using var context = NewContext(TestApp.SolutionsPath);
