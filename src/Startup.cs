@@ -141,6 +141,7 @@ namespace Silver.Blazor
                 builder.Services.Configure<TempFileOptions>(builder.Configuration.GetSection("TempFiles"));
                 builder.Services.AddSingleton<ITempFileService, TempFileService>();
                 builder.Services.AddHostedService<TempFileCleanupHostedService>();
+                builder.Services.AddHostedService<BackgroundActionService>();
                 builder.Services.AddSingleton<IHomePageProvider, DefaultHomePageProvider>();
                 builder.Services.AddSingleton<ActionHandlerRegistry>();
                 builder.Services.AddSingleton<IImageCompressor, ImageCompressor>();

@@ -167,7 +167,7 @@ __builder.AddAttribute(14, "ChildContent", (Microsoft.AspNetCore.Components.Rend
             __builder3.AddAttribute(38, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder4) => {
                 // Open component
                 __builder4.OpenComponent<Silver.Blazor.Components.BusinessController.Tables.BaseTable>(39);
-                __builder4.AddComponentParameter(40, "IsMultiSelect", "true");
+                __builder4.AddComponentParameter(40, "SelectionMode", Silver.Blazor.Models.TableSelectionMode.Multiple);
                 __builder4.AddComponentParameter(41, "Sbel", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Silver.BusinessEntities.SilverBusinessEntityList>(FilteredBulkSbel));
                 __builder4.CloseComponent();
             }

@@ -6,7 +6,7 @@ namespace Silver.BusinessEntities;
 /// <summary>A page of business entities read with one list configuration.</summary>
 public class SilverBusinessEntityList : List<SilverBusinessEntity>
 {
-    public BusinessEntityListConfiguration Configuration { get; set; }
+    public BusinessEntityListConfiguration Configuration { get; set; } = new();
 
     public SilverBusinessEntityListBase Base { get; set; } = new();
 

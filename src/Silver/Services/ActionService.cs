@@ -152,7 +152,40 @@ public class ActionService(IControllerService controllerService, IUserService us
         await controllerService.UpdateSbeAsync(sbe.Data);
         if (type != EventActionType.OnCreate) OnRefreshRequest?.Invoke();
     }
-    public List<BackgroundAction> GetBackgroundActions(SilverSolution solution) => [];
-    public Task RunBackgroundAction(SilverSolution solution, BackgroundAction action) => throw new NotSupportedException("Background actions cannot run yet.");
-    public Task SaveAction(SilverSolution solution, BackgroundAction action) => Task.CompletedTask;
+
+    private static readonly object BackgroundActionsLock = new();
+
+    private static string BackgroundActionsFile(SilverSolution solution) =>
+        Path.Combine(solution.ConfigurationManager.Path ?? "", "backgroundactions.json");
+
+    /// <summary>The solution's backgroundactions.json, read anew on every call; none when the file is missing.</summary>
+    public List<BackgroundAction> GetBackgroundActions(SilverSolution solution)
+    {
+        string file = BackgroundActionsFile(solution);
+        lock (BackgroundActionsLock)
+            return File.Exists(file) ? JsonConvert.DeserializeObject<List<BackgroundAction>>(File.ReadAllText(file), SilverApplication.JsonSettings) ?? [] : [];
+    }
+
+    /// <summary>Adds the action's record as the signed-in user (the owner); an unknown controller or property or a wrong expression throws, so the run is not recorded.</summary>
+    public async Task RunBackgroundAction(SilverSolution solution, BackgroundAction action)
+    {
+        var owner = await userService.GetUserControllerEntity();
+        var record = await controllerService.GetNewSbe(action.Controller);
+        object value = Expressions.Compute(action.Expression, owner?.Data);
+        record.Data.Property(action.PropertyName).Value = value is DBNull ? null : value;
+        await controllerService.InsertSbeAsync(record.Data);
+    }
+
+    /// <summary>Writes the action back into backgroundactions.json in place of the one with its Name.</summary>
+    public Task SaveAction(SilverSolution solution, BackgroundAction action)
+    {
+        lock (BackgroundActionsLock)
+        {
+            var actions = GetBackgroundActions(solution);
+            int index = actions.FindIndex(a => a.Name == action.Name);
+            if (index >= 0) actions[index] = action; else actions.Add(action);
+            File.WriteAllText(BackgroundActionsFile(solution), JsonConvert.SerializeObject(actions, SilverApplication.JsonSettings));
+        }
+        return Task.CompletedTask;
+    }
 }

@@ -76,9 +76,7 @@ public class UserService(IServiceProvider services) : IUserService
         string hash = Convert.ToString(record?.GetValueOrDefault("Password"));
         if (!string.IsNullOrEmpty(hash) && Hasher.VerifyHashedPassword(null, hash, model.Password ?? "") != PasswordVerificationResult.Failed)
         {
-            string key = Key(controller, record);
-            _loggedInUser = new SilverUserSession { CurrentUser = key, LoggedInUserID = key, CurrentUserName = Convert.ToString(record["UserName"]), CurrentSolution = solution.Configuration.Name };
-            _loggedInUser.CurrentUserControllerData = (await GetUserControllerEntity())?.Data.Properties;
+            await SignIn(solution, controller, record);
             RefreshRequested?.Invoke();
             return;
         }
@@ -145,7 +143,29 @@ public class UserService(IServiceProvider services) : IUserService
     }
 
     public Task<SilverBusinessEntity> GetUserControllerEntity() => services.GetRequiredService<IControllerService>().GetUserSbeAsync();
-    public Task<SilverUserSession> AuthenticateUserBySilverUserId(string userId) => Task.FromResult(_loggedInUser);
+
+    /// <summary>Signs in, without a password, the user whose record key is userId (in the first solution that has one): the background worker acts as an action's owner.</summary>
+    public async Task<SilverUserSession> AuthenticateUserBySilverUserId(string userId)
+    {
+        foreach (var solution in SilverApplication.Instance?.Solutions ?? [])
+        {
+            var controller = UserController(solution);
+            var record = controller == null ? null : RecordStore.Read(solution, controller.MainBusinessEntity.Data.Configuration.Name).FirstOrDefault(r => Key(controller, r) == userId);
+            if (record != null)
+            {
+                await SignIn(solution, controller, record);
+                break;
+            }
+        }
+        return _loggedInUser;
+    }
+
+    private async Task SignIn(SilverSolution solution, SilverBusinessController controller, Dictionary<string, object> record)
+    {
+        string key = Key(controller, record);
+        _loggedInUser = new SilverUserSession { CurrentUser = key, LoggedInUserID = key, CurrentUserName = Convert.ToString(record["UserName"]), CurrentSolution = solution.Configuration.Name };
+        _loggedInUser.CurrentUserControllerData = (await GetUserControllerEntity())?.Data.Properties;
+    }
 
     /// <summary>Mails the user (found by user name as Login finds him) a link to /resetpassword that works once within 24 hours.</summary>
     public async Task<SilverActionResult> RequestResetPassword(string userName, string remoteIp)

@@ -177,12 +177,11 @@ namespace Silver.Blazor.Components.BusinessController.Tables
                 TargetId = "#HeaderMenu" + Property.MappingPropertyName;
                 MenuItems = new List<Syncfusion.Blazor.Navigations.MenuItem>();
 
-                var hasGroup = SilverBC.MainBusinessEntity.Data.GroupByFields.Any(x => x.MappingPropertyName == Property.MappingPropertyName);
+                var hasGroup = GroupBy != null && SilverBC.MainBusinessEntity.Data.GroupByFields.Any(x => x.MappingPropertyName == Property.MappingPropertyName);
 
                 if (hasGroup)
                 {
-                    // Dereferences GroupBy, so a column that can be grouped needs the "GroupBy"
-                    // cascading value.
+                    // Only where a "GroupBy" value cascades (not in the bulk-action table).
                     if (GroupBy.Name == Property.MappingPropertyName)
                     {
                         MenuItems.Add(new() { Id = "ungroup", Text = "Remove Group", IconCss = "far fa-object-ungroup" });
