@@ -104,6 +104,12 @@ public class BulkAndBackgroundTests
             var service = context.Services.GetServices<IHostedService>().OfType<BackgroundActionService>().Single();
             var solution = SilverApplication.Instance.Solutions[0];
             var actions = context.Services.GetRequiredService<IActionService>();
+            var controllers = context.Services.GetRequiredService<IControllerService>();
+            int checks = (await controllers.GetSbelAsync("Checks", take: 1000)).Count;
+            // The tests' copy of the sample may hold runs of the program started by other tests.
+            var sample = actions.GetBackgroundActions(solution).Single();
+            sample.SuccessFullRuns.Clear();
+            await actions.SaveAction(solution, sample);
 
             await service.StartAsync(default);
             try
@@ -112,8 +118,9 @@ public class BulkAndBackgroundTests
             }
             finally { await service.StopAsync(default); service.Dispose(); }
 
-            var checks = await context.Services.GetRequiredService<IControllerService>().GetSbelAsync("Checks");
-            Assert.Equal(["Checked by Ada Admin"], checks.Select(c => c.Data.Property("Text").ValueToString));
+            var after = await controllers.GetSbelAsync("Checks", take: 1000);
+            Assert.Equal(checks + 1, after.Count);
+            Assert.Equal("Checked by Ada Admin", after.Last().Data.Property("Text").ValueToString);
         }
         finally { Directory.Delete(copy, true); }
     }
@@ -161,7 +168,7 @@ public class BulkAndBackgroundTests
                 WaitFor(() => Assert.Equal(runs0.Count + (runs ? 1 : 0), actions.GetBackgroundActions(solution).Single(a => a.Name == "Case").SuccessFullRuns.Count));
             }
             finally { await service.StopAsync(default); service.Dispose(); }
-            var checks = await context.Services.GetRequiredService<IControllerService>().GetSbelAsync("Checks");
+            var checks = await context.Services.GetRequiredService<IControllerService>().GetSbelAsync("Checks", take: 1000);
             Assert.Equal(runs ? 1 : 0, checks.Count(c => c.Data.Property("Text").ValueToString == "case"));
         }
         finally { Directory.Delete(copy, true); }

@@ -158,12 +158,12 @@ public class ActionService(IControllerService controllerService, IUserService us
     private static string BackgroundActionsFile(SilverSolution solution) =>
         Path.Combine(solution.ConfigurationManager.Path ?? "", "backgroundactions.json");
 
-    /// <summary>The solution's backgroundactions.json, read anew on every call; none when the file is missing.</summary>
+    /// <summary>The solution's backgroundactions.json, read anew on every call; none when the file is missing (a broken one is reported as the loader does).</summary>
     public List<BackgroundAction> GetBackgroundActions(SilverSolution solution)
     {
         string file = BackgroundActionsFile(solution);
         lock (BackgroundActionsLock)
-            return File.Exists(file) ? JsonConvert.DeserializeObject<List<BackgroundAction>>(File.ReadAllText(file), SilverApplication.JsonSettings) ?? [] : [];
+            return File.Exists(file) ? SilverApplication.ReadJson<List<BackgroundAction>>(file, solution.ConfigurationManager.Errors) ?? [] : [];
     }
 
     /// <summary>Adds the action's record as the signed-in user (the owner); an unknown controller or property or a wrong expression throws, so the run is not recorded.</summary>
