@@ -454,7 +454,7 @@ namespace Silver.Blazor.Components.BusinessController
             {
                 // The sub controller only appears while the parent record is being created or
                 // updated. In any other edit mode isVisible stays false and nothing is loaded.
-                if (SbeEditState.Sbe.Data.EditMode == EditModes.Update || SbeEditState.Sbe.Data.EditMode == EditModes.Create)
+                if (SbeEditState.Sbe.Data.EditMode == EditModes.Edit || SbeEditState.Sbe.Data.EditMode == EditModes.Create)
                 {
                     isVisible = true;
                     // A static Visibility of false takes priority and the visibility method never
@@ -537,6 +537,8 @@ namespace Silver.Blazor.Components.BusinessController
             private async Task LoadSbel()
             {
                 Sbel = await controllerService.GetSubController(SubSilverBc, SbeEditState.Sbe.Data, BusinessSubController);
+                // A given list is never reported by SbelTable (OnSbelLoaded), so its rows are the bulk-action rows here.
+                BulkActionSbel = Sbel;
                 // Setting isVisible here makes any successful load show the component, even one
                 // started by a parent refresh.
                 isVisible = true;
@@ -583,7 +585,7 @@ namespace Silver.Blazor.Components.BusinessController
             {
                 // BulkActionDialog is the captured component reference. It is null if the dialog
                 // was never rendered.
-                await Task.Run(() =>
+                await InvokeAsync(() =>
                 {
                     BulkActionDialog.CleanParameters();
                     this.showBulkActionDialog = false;

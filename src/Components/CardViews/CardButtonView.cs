@@ -117,9 +117,9 @@ namespace Silver.Blazor.Components.CardViews
                             }
                             else
                             {
-                                __builder.OpenElement(4, "BeViewActionButton");
-                                __builder.AddAttribute(5, "CopyAction", copyAction);
-                                __builder.CloseElement();
+                                __builder.OpenComponent<BeViewCopyActionButton>(4);
+                                __builder.AddComponentParameter(5, "CopyAction", copyAction);
+                                __builder.CloseComponent();
                             }
                         }
                     }

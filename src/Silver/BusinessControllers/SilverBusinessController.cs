@@ -34,7 +34,7 @@ public class SilverBusinessController
         return new BusinessEntity
         {
             Configuration = configuration,
-            EditMode = newEntity ? EditModes.AddNew : EditModes.Update,
+            EditMode = newEntity ? EditModes.New : EditModes.Edit,
             Properties = template.Select(p => new BusinessEntityProperty
             {
                 Mapping = p.Mapping,

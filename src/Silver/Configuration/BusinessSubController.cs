@@ -9,6 +9,8 @@ public class BusinessSubController
     public string UiName { get; set; }
     public string BusinessController { get; set; }
     public string BusinessEntityListName { get; set; }
+    /// <summary>The child property holding the parent's key; empty means the parent's key property name.</summary>
+    public string LinkProperty { get; set; }
     public bool Visibility { get; set; } = true;
     public MethodAction VisibilityMethodAction { get; set; }
 }

@@ -156,8 +156,14 @@ public class ControllerService(ISolutionService solutionService, IUserService us
         return sbc == null ? new SilverBusinessEntityList { Errors = [.. Errors] } : await GetSbelAsync(sbc, searchFields, sortField, groupBy, skip, take, options);
     }
 
-    public Task<SilverBusinessEntityList> GetSubController(SilverBusinessController subController, IBusinessEntity parentData, BusinessSubController subControllerConfig) =>
-        Task.FromResult(new SilverBusinessEntityList());
+    /// <summary>All records of the sub controller whose link property holds the parent's key; null without a sub controller.</summary>
+    public async Task<SilverBusinessEntityList> GetSubController(SilverBusinessController subController, IBusinessEntity parentData, BusinessSubController subControllerConfig) =>
+        subController == null ? null : await GetSbelAsync(subController, [new SearchFieldModel
+        {
+            PropertyName = string.IsNullOrEmpty(subControllerConfig.LinkProperty) ? parentData.KeyProperty?.Name : subControllerConfig.LinkProperty,
+            Operator = "EQ",
+            Value = parentData.EntityIdentifier ?? ""
+        }], take: int.MaxValue);
 
     public Task<DataTable> GetLookup(string lookupName, SilverLookUpFilters filters, string solutionName = null) => Task.FromResult(new DataTable());
     public Task<List<SilverComboBoxModel>> GetLookupComboBox(SilverSolution solution, string lookupName) => Task.FromResult(new List<SilverComboBoxModel>());

@@ -6,7 +6,7 @@ namespace Silver.Services;
 
 /// <summary>
 /// How a stored value meets a search field: the operators the search inputs offer, numbers and dates (in any of their forms) compared as such,
-/// text without regard to case. A field without a value (or with the unset date picker's 01/01/0001) matches every record.
+/// text without regard to case. A field without a value (or with the unset date picker's 01/01/0001) matches every record; ISNull matches the records without a value.
 /// </summary>
 public static class SearchRules
 {
@@ -14,7 +14,8 @@ public static class SearchRules
 
     public static bool Matches(SearchFieldModel field, object value)
     {
-        var wanted = field.Value is string or null ? new List<string> { field.Value as string } : ((IEnumerable)field.Value).Cast<object>().Select(v => Convert.ToString(v, CultureInfo.InvariantCulture)).ToList();
+        if (string.Equals(field.Operator, "isnull", StringComparison.OrdinalIgnoreCase)) return string.IsNullOrEmpty(Convert.ToString(value, CultureInfo.InvariantCulture));
+        var wanted = field.Value is not IEnumerable or string ? new List<string> { Convert.ToString(field.Value, CultureInfo.InvariantCulture) } : ((IEnumerable)field.Value).Cast<object>().Select(v => Convert.ToString(v, CultureInfo.InvariantCulture)).ToList();
         wanted.RemoveAll(IsEmpty);
         if (wanted.Count == 0) return true;
         string text = Convert.ToString(value, CultureInfo.InvariantCulture) ?? "";

@@ -270,6 +270,9 @@ namespace Silver.Blazor.Components.BusinessController.Tables
 
         [CascadingParameter(Name = "SelectInPage")]
         public bool SelectInPage { get; set; }
+        /// <summary>A row of a child list opens in the page (SubControllerPage's dialog).</summary>
+        [CascadingParameter(Name = "IsSubController")]
+        public bool IsSubController { get; set; }
         [Parameter] public EventCallback<SilverBusinessEntity> OnSelection { get; set; }
 
         private async Task SelectItem(SilverBusinessEntity sbe)
@@ -280,7 +283,7 @@ namespace Silver.Blazor.Components.BusinessController.Tables
             }
             else
             {
-                if (SelectInPage || TableSelectionMode != TableSelectionMode.Inline)
+                if (SelectInPage || IsSubController || TableSelectionMode != TableSelectionMode.Inline)
                 {
                     await OnSelection.InvokeAsync(sbe);
                 }

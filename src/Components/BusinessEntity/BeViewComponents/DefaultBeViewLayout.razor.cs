@@ -41,7 +41,7 @@ public class DefaultBeViewLayout : SilverSolutionComponentBase
         // Tabs appear only for a viewed record shown outside a card whose controller has
         // sub-controllers; editing, card display or no sub-lists all fall back to the single form.
         if (SbeEditState.Card is null
-            && SbeEditState.Sbe.Data.EditMode == EditModes.View
+            && !SbeEditState.EditMode
             && SbeEditState.SilverBc.Configuration.SubControllers.Count > 0)
         {
             builder.OpenComponent<SfTab>(14);
@@ -118,6 +118,9 @@ public class DefaultBeViewLayout : SilverSolutionComponentBase
             {
                 content.OpenComponent<SubControllerPage>(12);
                 content.AddComponentParameter(13, "BusinessSubController", subController);
+                // With its title, as in a layout's List view, the child list shows its toolbar (Bulk Actions).
+                content.AddComponentParameter(14, "ShowTitle", true);
+                content.AddComponentParameter(15, "Title", subController.UiName);
                 content.CloseComponent();
             }));
             builder.CloseComponent();

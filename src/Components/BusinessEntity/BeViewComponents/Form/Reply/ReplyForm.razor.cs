@@ -158,7 +158,7 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents.Form.Reply
 
             // The parent is told of the delete only when the delete returned OK, so it does not
             // drop a reply that still exists.
-            if (res.Result == SilverActionResult.SilverActionsResults.OK)
+            if (res.Result == SilverActionResult.SilverActionsResults.Success)
             {
                 await this.OnDelete.InvokeAsync();
             }
