@@ -264,7 +264,7 @@ namespace Silver.Blazor.Components.BusinessController
             SearchFields.AddRange(searchFields);
             searchBtn.ShowSearchFields = false;
             await UpdateSearchFieldQueries();
-            await sbelTable.CallRefresh();
+            await CallRefresh();
             StateHasChanged();
         }
 
@@ -287,7 +287,7 @@ namespace Silver.Blazor.Components.BusinessController
                     SearchFields.Remove(deletedSearchField);
                     await UpdateSearchFieldQueries();
                 }
-                sbelTable.CallRefresh();
+                CallRefresh();
                 StateHasChanged();
             }
         }
@@ -349,7 +349,7 @@ namespace Silver.Blazor.Components.BusinessController
 
         private void OnRefreshHotKey()
         {
-            sbelTable.CallRefresh();
+            CallRefresh();
         }
 
         [CascadingParameter(Name = "SilverBc")]
@@ -369,6 +369,9 @@ namespace Silver.Blazor.Components.BusinessController
         private string? selectedMethod;
         private SbeEditState SbeEditState { get; set; } = null!;
         private SbelTable sbelTable { get; set; } = null!;
+        private SilverKanbanComponent kanban { get; set; } = null!;
+        /// <summary>Reloads the table, or the Kanban board shown in its place.</summary>
+        private Task CallRefresh() => sbelTable != null ? sbelTable.CallRefresh() : kanban.LoadData();
         private string? listName;
     }
 }

@@ -89,11 +89,11 @@ public class MethodEvaluator(IValueEvaluatorService valueEvaluator, IControllerS
         }
         if (string.IsNullOrEmpty(method.GroupBy))
             return Compute(table, rows, expression);
-        // Per group: a row of the GroupBy value and Value, in the order of the group values.
+        // Per group: a row of the GroupBy value (a lookup's shown text) and Value, in the order of the group values.
         var result = new DataTable { Locale = CultureInfo.InvariantCulture };
         result.Columns.Add(method.GroupBy, typeof(object));
         result.Columns.Add("Value", typeof(object));
-        foreach (var group in rows.GroupBy(r => r[method.GroupBy]).OrderBy(g => Convert.ToString(g.Key, CultureInfo.InvariantCulture)))
+        foreach (var group in rows.GroupBy(r => list[table.Rows.IndexOf(r)].Data.Property(method.GroupBy)?.LookUpValue ?? r[method.GroupBy]).OrderBy(g => Convert.ToString(g.Key, CultureInfo.InvariantCulture)))
             result.Rows.Add(group.Key, Compute(table, group, expression));
         return result;
     }

@@ -29,9 +29,15 @@ public class SfKanban<TValue> : ComponentBase, IKanbanBoard
     IEnumerable<object> IKanbanBoard.Cards(List<string> keys) =>
         (DataSource ?? []).Where(c => keys != null && keys.Contains(DataField.Get(c, KeyField)?.ToString())).Cast<object>();
 
-    /// <summary>A card moved to another column: its key field takes the column's key, then ActionBegin reports the update.</summary>
+    /// <summary>
+    /// A card moved to another column: its key field takes the column's key, then ActionBegin reports the update.
+    /// A move to a column its own column's TransitionColumns (when set) leave out is refused.
+    /// </summary>
     async Task IKanbanBoard.MoveAsync(object card, string key)
     {
+        var from = ((IKanbanBoard)this).Columns.FirstOrDefault(c => c.KeyField?.Contains(DataField.Get(card, KeyField)?.ToString()) == true);
+        if (from?.TransitionColumns?.Count > 0 && !from.TransitionColumns.Contains(key))
+            return;
         var property = typeof(TValue).GetProperty(KeyField);
         property.SetValue(card, Convert.ChangeType(key, property.PropertyType));
         if (Events != null)
@@ -114,6 +120,7 @@ public class KanbanColumn : ComponentBase, IDisposable
                 b.CloseElement();
             }
             b.OpenElement(16, "select");
+            b.SetKey(new object()); // a new select each render, so after a refused move it shows the card's column again
             b.AddAttribute(17, "class", "form-select form-select-sm");
             b.AddAttribute(18, "value", Key);
             b.AddAttribute(19, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, e => Board.MoveAsync(card, e.Value as string)));

@@ -114,7 +114,7 @@ public class SilverKanbanComponent : SilverSolutionComponentBase
 		await LoadData();
     }
 
-    private async Task LoadData()
+    public async Task LoadData()
     {
 		// The column property's lookup supplies the id-to-text pairs that map card status text
 		// back to stored values.
