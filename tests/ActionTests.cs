@@ -74,6 +74,8 @@ public class ActionTests
         bool refreshed = false;
         state.OnRefreshRequest += () => refreshed = true;
         var view = RenderView(context, state);
+        // The order's layout loads its lines too; the button is clicked once they are shown.
+        view.WaitForAssertion(() => Assert.Contains("Canopy", view.Markup), Wait);
 
         view.WaitForElement("button:contains('Ship')", Wait).Click();
 

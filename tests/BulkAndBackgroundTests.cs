@@ -32,7 +32,7 @@ public class BulkAndBackgroundTests
         context.Services.GetRequiredService<NavigationManager>().NavigateTo("/Orders" + query);
         var page = context.Render<SilverControllerPage>(p => p.Add(x => x.ControllerName, "Orders"));
         page.WaitForElement("button[title='Bulk Actions']", Wait).Click();
-        var select = page.Find(".e-dialog select");
+        var select = page.WaitForElement(".e-dialog select", Wait);
         select.Change(select.QuerySelectorAll("option").First(o => o.TextContent == action).GetAttribute("value"));
         return page;
     }

@@ -40,7 +40,8 @@ public class CardTests : IDisposable
         Assert.Contains("Order 3 for Umbrella", card.TextContent);
         Assert.Contains("2 x 35.9 = 71.8", card.TextContent);
         Assert.Equal("71.8", card.QuerySelector(".kpi-component .kpi-value").TextContent);
-        Assert.Empty(page.FindAll(".BeViewForm-container"));
+        // The only form on the page is the comment box of the layout's replies.
+        Assert.All(page.FindAll(".BeViewForm-container"), f => Assert.NotNull(f.Closest(".reply-form")));
     }
 
     [Theory]

@@ -80,8 +80,8 @@ public class ChildrenTests : IDisposable
     public async Task ALineOpensInADialogItsEditRefreshesTheListAndTheBulkDialogDeletesLines()
     {
         var view = Render(await State("Orders", "3"));
-        Click(view, "[role=tab]:contains('Lines')");
-        view.WaitForAssertion(() => Assert.Contains("Canopy", view.Markup), Wait);
+        // The Orders layout shows the lines as a list titled with the sub-controller's name.
+        view.WaitForAssertion(() => Assert.Contains("Canopy", view.Find(".business-controller:has(h5:contains('Lines'))").TextContent), Wait);
         Assert.DoesNotContain("Bolts", view.Markup);
 
         Click(view, "td:contains('Canopy')");

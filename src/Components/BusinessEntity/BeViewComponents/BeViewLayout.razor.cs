@@ -510,6 +510,8 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents {
                                 __builder2.AddComponentParameter(180, "ShowUserActionButtons", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(true));
                                 __builder2.AddComponentParameter(181, "SelectedUserActions", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Collections.Generic.List<string>>(gridUserActionsItem.SelectedUserActions));
                                 __builder2.AddComponentParameter(182, "Orientation", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Silver.Models.Enums.Orientation>(gridUserActionsItem.Orientation));
+                                // The controller's method buttons (BeViewMethodButton) have no item of their own: they show with the actions.
+                                __builder2.AddComponentParameter(185, "ShowMethodButtons", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(true));
                                 __builder2.CloseComponent();
                                 __builder2.CloseElement();
                             }));
