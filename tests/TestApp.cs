@@ -47,6 +47,8 @@ public class TestApp
         configure?.Invoke(builder);
         builder.AddSilverBlazor(solutionsPath);
         builder.Services.AddScoped<IMarketService, MarketService>();
+        // A slower machine (CI) gets more time before a wait for a render fails.
+        BunitContext.DefaultWaitTimeout = TimeSpan.FromSeconds(10);
         var context = new BunitContext();
         foreach (var service in builder.Services)
             context.Services.Add(service);
