@@ -96,7 +96,7 @@ public class CardTests : IDisposable
     {
         var page = Open("Documents", "1", ".grid-layout-container .BeViewForm-container");
         Assert.Equal(8, page.FindAll(".grid-layout-container > .grid-layout-item").Count);
-        Assert.Contains("About Welcome", page.Markup);
+        page.WaitForAssertion(() => Assert.Contains("About Welcome", page.Markup));
 
         var buttons = () => page.FindAll(".grid-layout-item .view-modes-container button");
         buttons()[1].Click();
