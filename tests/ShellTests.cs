@@ -83,6 +83,7 @@ public class ShellTests
             Assert.Contains("Ada Admin", layout.Markup);
             Assert.Contains("system-menu-container", layout.Markup);
             Assert.Contains("href=\"/Orders\"", layout.Find("aside").OuterHtml);
+            Assert.Contains("href=\"/\"", layout.Find("aside").OuterHtml);
             Assert.Contains("Orders", layout.Find(".header-bar").TextContent);
             Assert.EndsWith("/Orders", context.Services.GetRequiredService<NavigationManager>().Uri);
         });

@@ -1,8 +1,10 @@
 using Bunit;
+using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Silver.Application;
 using Silver.Blazor.Components.Pages;
+using Microsoft.Extensions.DependencyInjection;
 using Silver.Services;
 
 namespace Silver.Tests;
@@ -25,6 +27,28 @@ public class StartTests
         using var context = new BunitContext();
         var page = context.Render<AppErrors>();
         Assert.Contains("SilverApplication Not found!", page.Markup);
+    }
+
+    [Fact]
+    public void WithABrokenSolutionEveryAddressShowsTheErrorsPage()
+    {
+        string copy = TestApp.LoadCopy();
+        try
+        {
+            File.WriteAllText(Path.Combine(copy, "Sample", "solution.json"), "{ \"Configuration\": {");
+            Silver.Blazor.Startup.RestartSilverApplication(copy);
+            using var context = new BunitContext();
+
+            foreach (string address in new[] { "/", "/portal", "/login", "/Orders" })
+            {
+                context.Services.GetRequiredService<NavigationManager>().NavigateTo(address);
+                Assert.Contains("solution.json", context.Render<Silver.Host.Routes>().Find(".error-container").TextContent);
+            }
+        }
+        finally
+        {
+            Directory.Delete(copy, true);
+        }
     }
 
     [Fact]

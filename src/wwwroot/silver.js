@@ -3,6 +3,8 @@ function setCookie(name, value, sharedDomain) {
     let cookie = encodeURIComponent(name) + "=" + encodeURIComponent(value) + "; path=/; SameSite=Lax";
     const domain = sharedDomain ? sharedCookieDomain(location.hostname) : null;
     if (domain) cookie += "; domain=" + domain;
+    // Sign-in tokens end with the browser; the rest ("Stay logged in", its login, the theme) is kept for a year.
+    if (!name.endsWith("Token")) cookie += "; max-age=31536000";
     document.cookie = cookie;
 }
 

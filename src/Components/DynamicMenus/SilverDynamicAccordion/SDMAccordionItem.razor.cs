@@ -101,7 +101,7 @@ namespace Silver.Blazor.Components.DynamicMenus.SilverDynamicAccordion
                     builder.OpenElement(27, "a");
                     builder.AddAttribute(28, "class", "text-decoration-none text-dark d-flex " + CheckActiveUrl());
                     builder.AddAttribute(29, "target", SilverMenuItem.TargetType);
-                    builder.AddAttribute(30, "href", ControllerQueryString(SilverMenuItem));
+                    builder.AddAttribute(30, "href", GetLink(SilverMenuItem));
                     builder.OpenElement(31, "div");
                     builder.AddAttribute(32, "class", "icon-container");
                     builder.OpenElement(33, "i");
