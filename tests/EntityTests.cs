@@ -70,6 +70,10 @@ public class EntityTests : IDisposable
         Assert.Equal(107.7, (double)order["Total"], 3);
         Assert.Equal(1, (int)order["Revision"]);
         page.WaitForAssertion(() => Assert.Contains("Umbrella Corp", page.Find(".order-card").TextContent));
+
+        // The saved record's new edit state still turns the card into the form.
+        Press(page, "Edit");
+        page.WaitForAssertion(() => Assert.Equal("Umbrella Corp", Input(page, "Customer").GetAttribute("value")));
     }
 
     [Fact]
@@ -150,8 +154,9 @@ public class EntityTests : IDisposable
 
     [Theory]
     [InlineData("Open", null, true)]
-    [InlineData("Open", "{Status} <> 'Closed'", true)]
-    [InlineData("Closed", "{Status} <> 'Closed'", false)]
+    [InlineData("Open", "ISNULL({Status}, '') <> 'Closed'", true)]
+    [InlineData(null, "ISNULL({Status}, '') <> 'Closed'", true)]
+    [InlineData("Closed", "ISNULL({Status}, '') <> 'Closed'", false)]
     [InlineData("Open", "{Status} +", false)]
     public async Task PermissionRulesAreExpressionsOverTheRecord(string status, string rule, bool allowed)
     {
@@ -192,6 +197,7 @@ public class EntityTests : IDisposable
         Press(page, "Update");
         page.WaitForAssertion(() => page.Find(".e-dialog button.e-primary").Click());
 
-        Assert.Equal("Byron", (string)Records("User").Single(u => (string)u["UserName"] == "admin")["LastName"]);
+        var admin = Records("User").Single(u => (string)u["UserName"] == "admin");
+        Assert.Equal(("Byron", "admin@sample.example"), ((string)admin["LastName"], (string)admin["Email"]));
     }
 }

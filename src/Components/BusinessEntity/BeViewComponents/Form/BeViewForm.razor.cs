@@ -162,9 +162,21 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents.Form
         /// </summary>
         protected override void OnInitialized()
         {
+            appState.OnChange += () => InvokeAsync(StateHasChanged);
+        }
+
+        private ExtendedServices.SbeEditState subscribedState;
+
+        /// <summary>
+        /// The page hands on a new edit state after a save reloads the record, so the form listens
+        /// to each state it is given.
+        /// </summary>
+        protected override void OnParametersSet()
+        {
+            if (subscribedState == SbeEditState) return;
+            subscribedState = SbeEditState;
             // Listen for changes in the IPeriorityHandler's Periority property
             SbeEditState.PeriorityState.PeriorityChanged += () => InvokeAsync(StateHasChanged);
-            appState.OnChange += () => InvokeAsync(StateHasChanged);
             SbeEditState.OnEditModeChange += () => InvokeAsync(StateHasChanged);
         }
 
