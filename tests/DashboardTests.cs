@@ -74,6 +74,20 @@ public class DashboardTests : IDisposable
         page.WaitForAssertion(() => Assert.Contains("Orders per status", page.Find(".dashboardContainer").TextContent));
     }
 
+    [Fact]
+    public async Task APanelsErrorStaysWithItsPanelWhenAnotherDashboardIsShown()
+    {
+        RecordStore.Change(Solution, "Order", records => records[0]["Total"] = "n/a");
+        await SignIn();
+        var page = context.Render<DashboardPage>();
+        page.WaitForAssertion(() => Assert.Contains("Sum()", page.Find(".dashboardContainer .text-danger").TextContent));
+
+        await page.InvokeAsync(() => page.FindAll(".dashboards-header button")[1].Click());
+
+        page.WaitForAssertion(() => Assert.Contains("Open orders:", page.Find(".dashboardContainer").TextContent));
+        Assert.Empty(page.FindAll(".dashboardContainer .text-danger"));
+    }
+
     [Theory]
     [InlineData("true", null, true)]
     [InlineData("false", "{UserType} = 'Internal'", false)]

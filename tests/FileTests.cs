@@ -3,6 +3,7 @@ using System.Text;
 using System.Text.Json;
 using Bunit;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
@@ -173,6 +174,19 @@ public class FileTests : IDisposable
         Assert.Contains(Path.GetFileName(hashFolder), listed);
         Assert.False(File.Exists(orphan) || Directory.Exists(hashFolder));
         Assert.True(File.Exists(referenced) && File.Exists(Path.Combine(files, "readme.txt")));
+    }
+
+    [Fact]
+    public async Task ADocumentPreviewsTheTextOfItsFileServerFile()
+    {
+        using var context = NewContext(out _);
+        context.AddAuthorization();
+        await TestApp.SignIn(context);
+        context.Services.GetRequiredService<NavigationManager>().NavigateTo("/Documents/1");
+
+        var page = context.Render<BusinessEntityPage>(p => p.Add(x => x.ControllerName, "Documents").Add(x => x.Id, "1"));
+
+        page.WaitForAssertion(() => Assert.Contains(page.FindAll("textarea.sbep-text-preview"), t => t.TextContent.Trim() == "The manual, kept on the file server."));
     }
 
     [Theory]

@@ -76,22 +76,25 @@ public class DataPreviewComponent : SilverSolutionComponentBase
     }
     protected override async Task OnParametersSetAsync()
     {
-        // Only code formats may need their text fetched; every other format is fully handled
-        // synchronously.
+        // Only text formats (code, Text, Markdown, Log) may need their text fetched; every other
+        // format is fully handled synchronously.
         switch (previewType)
         {
             case FileFormat.HTML:
             case FileFormat.Json:
             case FileFormat.CS:
             case FileFormat.SCSS:
+            case FileFormat.Text:
+            case FileFormat.Markdown:
+            case FileFormat.Log:
                 // handle in code below
                 break;
             default:
                 return; 
         }
 
-        // Without Data but with an Id, the code text is loaded from the file service and shown
-        // once it arrives.
+        // Without Data but with an Id, the text is loaded from the file service and shown once it
+        // arrives.
         if (Data is null && Id is not null)
         {
             // async flow here for FileService usage

@@ -53,9 +53,11 @@ public class DashboardView : SilverSolutionComponentBase
         // panel and the rest of the grid still renders.
         foreach (var panel in Dashboard.LayoutItems.Cast<GridBaseItem>())
         {
-            // Sequence numbers 3 and 4 repeat for every panel. Blazor matches these frames by
-            // position inside the loop.
+            // Sequence numbers 3 and 4 repeat for every panel. The key matches each boundary to
+            // its panel, so a caught error does not pass to the panel in the same place on
+            // another dashboard.
             builder.OpenComponent<ErrorBoundary>(3);
+            builder.SetKey(panel);
             builder.AddAttribute(4, "ChildContent", (RenderFragment)(panelBuilder => RenderPanel(panelBuilder, panel)));
             // The error shows in the panel's own place on the grid.
             builder.AddAttribute(21, "ErrorContent", (RenderFragment<Exception>)(exception => errorBuilder =>
