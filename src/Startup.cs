@@ -118,6 +118,7 @@ namespace Silver.Blazor
                 builder.Services.AddScoped<ILayoutService, LayoutService>();
                 builder.Services.AddScoped<ILanguageService, LanguageService>();
                 builder.Services.AddScoped<IIndexButtonService, IndexButtonService>();
+                builder.Services.AddScoped<IBuildingMenuService, BuildingMenuService>();
                 builder.Services.AddScoped<ISilverJsHandler, SilverJsHandler>();
                 builder.Services.AddScoped<IValueEvaluatorService, ValueEvaluatorService>();
                 builder.Services.AddScoped<ISearchService, SearchService>();

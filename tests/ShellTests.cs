@@ -89,6 +89,34 @@ public class ShellTests
     }
 
     [Fact]
+    public async Task StartPageNamingTheBuildingMenuShowsItsFloorsRoomsLinksAndOmniSearch()
+    {
+        string copy = TestApp.LoadCopy();
+        try
+        {
+            string building = Path.Combine(copy, "Sample", "building.json");
+            File.WriteAllText(building, File.ReadAllText(building).Replace("\"/Orders\"", "\"Silver.Blazor.Components.BuildingMenus.BuildingMenu\""));
+            Startup.RestartSilverApplication(copy);
+            using var context = TestApp.Context(copy);
+            await SignIn(context);
+            var nav = context.Services.GetRequiredService<NavigationManager>();
+            var home = context.Render<Home>();
+
+            home.WaitForElement(".e-acrdn-header:contains('Sales')").Click();
+            home.WaitForElement(".e-acrdn-header:contains('Customers')").Click();
+            nav.NavigateTo(home.WaitForElement("a[href='Customers']").GetAttribute("href"));
+            Assert.Equal("http://localhost/Customers", nav.Uri);
+
+            home.Find("#OmniSearchBox button").Click();
+            home.WaitForElement(".combobox select").Change("1");
+            home.Find("input.textbox").Input("Acme");
+            home.Find(".omni-search-button").Click();
+            Assert.Equal("http://localhost/Customers?Name=Acme", nav.Uri);
+        }
+        finally { Directory.Delete(copy, true); }
+    }
+
+    [Fact]
     public void LayoutRedirectsToMaintenanceWhenTheApplicationIsInMaintenance()
     {
         using var context = NewContext();

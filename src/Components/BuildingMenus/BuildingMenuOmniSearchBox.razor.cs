@@ -150,11 +150,12 @@ namespace Silver.Blazor.Components.BuildingMenus {
             // The dialog is hidden before navigating so it does not stay open over the results
             // page.
             showSearchDialog = false;
-            // Builds "search/{BusinessController}?{Property}={value}". Only the value is escaped,
-            // so a property name with reserved URL characters passes through unchanged. For
-            // example, Property "City" and value "New York" give "?City=New%20York".
+            // Builds "{BusinessController}?{Property}={value}", the controller's list filtered by
+            // that field. Only the value is escaped, so a property name with reserved URL
+            // characters passes through unchanged. For example, Property "City" and value
+            // "New York" give "?City=New%20York".
             navManager.NavigateTo(
-                $"search/{SelectedOmniBox.BusinessController}?{SelectedOmniBox.Property}={Uri.EscapeDataString(SearchValue ?? "")}"
+                $"{SelectedOmniBox.BusinessController}?{SelectedOmniBox.Property}={Uri.EscapeDataString(SearchValue ?? "")}"
             );
         }
         private void OnInput(ChangeEventArgs arg) {
