@@ -40,8 +40,38 @@ public class ListTests
         Assert.Equal(10, Rows(page).Count);
         page.FindAll(".e-pager button").First(b => b.TextContent == "2").Click();
         page.WaitForAssertion(() => Assert.Equal("11", Rows(page)[0][0]));
-        page.Find(".e-pagesizes").Change("5");
-        page.WaitForAssertion(() => Assert.Equal(5, Rows(page).Count));
+        page.FindAll(".e-pager button").First(b => b.TextContent == "3").Click();
+        page.WaitForAssertion(() => Assert.Contains("3 of 3 pages (23 items)", page.Find(".e-parentmsgbar").TextContent));
+        Assert.Equal(["21", "22", "23"], Rows(page).Select(r => r[0]));
+        // Page 3 at size 25 would start beyond the 23 records: page 1 is shown.
+        page.Find(".e-pagesizes").Change("25");
+        page.WaitForAssertion(() => Assert.Equal(23, Rows(page).Count));
+    }
+
+    [Fact]
+    public void EditFromTheRowMenuOpensTheOrder()
+    {
+        using var context = NewContext(TestApp.SolutionsPath);
+        var page = RenderOrders(context);
+
+        page.WaitForAssertion(() => page.FindAll("details[data-target='#3'] button").First(b => b.TextContent == "Edit").Click());
+
+        Assert.EndsWith("/Orders/3?returnurl=/Orders", context.Services.GetRequiredService<NavigationManager>().Uri);
+    }
+
+    [Fact]
+    public void TheSearchDialogsBetweenWithAnEmptyEndSearchesFromTheStart()
+    {
+        using var context = NewContext(TestApp.SolutionsPath);
+        var page = RenderOrders(context);
+        IElement Quantity() => page.FindAll(".e-dialog label").First(l => l.TextContent == "Quantity").ParentElement;
+        page.WaitForAssertion(() => page.Find(".search-btn").Click());
+
+        page.WaitForAssertion(() => Quantity().QuerySelector("select").Change(Quantity().QuerySelectorAll("option").First(o => o.TextContent == "between").GetAttribute("value")));
+        Quantity().QuerySelector("input").Change("5");
+        page.FindAll(".e-dialog button").First(b => b.TextContent == "Search").Click();
+
+        page.WaitForAssertion(() => Assert.Equal(8, Rows(page).Count));
     }
 
     [Fact]
@@ -112,6 +142,7 @@ public class ListTests
             var records = JArray.Parse(File.ReadAllText(Path.Combine(copy, "Sample", "data", "Order.json")));
             Assert.Equal(22, records.Count);
             Assert.DoesNotContain(records, r => (int)r["OrderId"] == 1);
+            page.WaitForAssertion(() => Assert.Equal("2", Rows(page)[0][0]));
         }
         finally
         {

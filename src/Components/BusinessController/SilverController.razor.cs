@@ -172,6 +172,8 @@ namespace Silver.Blazor.Components.BusinessController
                 }
             }
             SbeEditState = new SbeEditState(Solution, SilverBc!, SilverBc!.MainBusinessEntity, null, serviceProvider);
+            // The row menu's Delete asks the list's state (cascaded as ParentSbeEditState) for a refresh.
+            SbeEditState.OnRefreshRequest += () => InvokeAsync(CallRefresh);
             // Add User Actions in Bulk Action
             var userActions = SbeEditState.UserActions;
             if (userActions.Count > 0)

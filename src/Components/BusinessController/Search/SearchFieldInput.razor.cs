@@ -266,13 +266,13 @@ namespace Silver.Blazor.Components.BusinessController.Search
                         }
                         else
                         {
-                            // A start value of zero is treated as no filter. ValueEnd is also
-                            // skipped then, so "between 0 and 10" produces neither Value nor
-                            // ValueEnd.
+                            // A value of zero is treated as no filter: an end of zero leaves the
+                            // range open-ended, and a start of zero skips ValueEnd too, so "between
+                            // 0 and 10" produces neither Value nor ValueEnd.
                             if (intValue != 0)
                             {
                                 SearchFieldModel.Value = intValue.ToString();
-                                if ((Operator.ToLower() == "between" || Operator.ToLower() == "notbetween"))
+                                if ((Operator.ToLower() == "between" || Operator.ToLower() == "notbetween") && intValueEnd != 0)
                                 {
                                     SearchFieldModel.ValueEnd = intValueEnd.ToString();
                                 };
@@ -286,7 +286,7 @@ namespace Silver.Blazor.Components.BusinessController.Search
                         if (doubleValue != 0)
                         {
                             SearchFieldModel.Value = doubleValue.ToString();
-                            if ((Operator.ToLower() == "between" || Operator.ToLower() == "notbetween"))
+                            if ((Operator.ToLower() == "between" || Operator.ToLower() == "notbetween") && doubleValueEnd != 0)
                             {
                                 SearchFieldModel.ValueEnd = doubleValueEnd.ToString();
                             };

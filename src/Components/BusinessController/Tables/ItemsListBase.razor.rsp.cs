@@ -209,6 +209,8 @@ namespace Silver.Blazor.Components.BusinessController.Tables
             // stays with its record.
             __builder.OpenComponent<global::Silver.Blazor.Components.BusinessController.Tables.SilverContextMenu>(15);
             __builder.AddComponentParameter(16, "Sbe", (SilverBusinessEntity));
+            // The menu's Edit opens the record as a click on the row does.
+            __builder.AddComponentParameter(17, "OnItemSelection", (Action<string>)(key => SelectItem(SilverBusinessEntity)));
             __builder.SetKey(SilverBusinessEntity);
             __builder.CloseComponent();
         }

@@ -196,11 +196,12 @@ namespace Silver.Blazor.Components.BusinessController.Tables
                 // field, so the service applies no explicit sort.
                 this.Sbel = await this.controllerService.GetSbelAsync(SilverBC, SearchFields, this.SortField.Name?.Length > 0 ? SortField : null, GroupBy.Name, PageNumber * PageSize - PageSize, PageSize);               
                 // A page that now starts beyond the total count falls back to page 1, for example
-                // after a page-size increase. The rows already fetched for the old page are still
-                // shown until the next load.
-                if (PageNumber * PageSize > Sbel.Base.SelectCount)
+                // after a page-size increase or a search, and page 1 is loaded instead.
+                if (PageNumber > 1 && PageNumber * PageSize - PageSize >= Sbel.Base.SelectCount)
                 {
                     PageNumber = 1;
+                    await LoadSource();
+                    return;
                 }
                 OnSbelLoaded?.Invoke(Sbel);
             }

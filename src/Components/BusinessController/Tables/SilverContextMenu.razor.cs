@@ -76,8 +76,8 @@ namespace Silver.Blazor.Components.BusinessController.Tables
                 // The parent view refreshes only when the delete left no errors in the service.
                 if (this.controllerService.Errors.Count == 0)
                 {
-                    // Without a cascaded edit state, the deleted row stays on screen until
-                    // something else refreshes it.
+                    // The lists (SilverController, SubControllerPage) cascade a state that reloads
+                    // the rows; without one, the deleted row stays on screen until a refresh.
                     if (this.ParentSbeEditState != null)
                     {
                         this.ParentSbeEditState.RequestRefresh();
