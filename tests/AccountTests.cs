@@ -48,6 +48,7 @@ public class AccountTests : IDisposable
         login.Find("#UserName").Change("admin");
         login.Find("form").Submit();
 
+        login.WaitForAssertion(() => Assert.Contains("Guid=", File.ReadAllText(Directory.GetFiles(Mail, "*.eml").Single())));
         string mail = File.ReadAllText(Directory.GetFiles(Mail, "*.eml").Single());
         Assert.Contains("To: admin@sample.example", mail);
         string link = System.Text.RegularExpressions.Regex.Match(mail, @"http://localhost/resetpassword\?UserId=1&Guid=\w+").Value;
@@ -65,7 +66,7 @@ public class AccountTests : IDisposable
 
         page.Find("#ConfirmPassword").Change("new-secret");
         page.Find("form").Submit();
-        Assert.Contains("Your Password has been changed successfully!", page.Markup);
+        page.WaitForAssertion(() => Assert.Contains("Your Password has been changed successfully!", page.Markup));
         Assert.False(await SignsIn(context, "silver"));
         Assert.True(await SignsIn(context, "new-secret"));
 
@@ -112,12 +113,15 @@ public class AccountTests : IDisposable
 
         bool granted = grantedToken != null;
         var users = context.Services.GetRequiredService<IUserService>();
-        Assert.Equal(!granted, login.Markup.Contains("The market service did not authorize this partner."));
-        Assert.Equal(granted, users.PartnerSessionExists);
-        Assert.Equal(grantedToken, context.Services.GetRequiredService<IAppState>().MarketToken);
-        var cookies = context.JSInterop.Invocations["setCookie"].Where(call => (string)call.Arguments[0] == "SilverPartnerToken").ToList();
-        Assert.Equal(granted, cookies.Count == 1);
-        if (granted) Assert.True(users.ValidateCurrentToken((string)cookies[0].Arguments[1]));
+        login.WaitForAssertion(() =>
+        {
+            Assert.Equal(!granted, login.Markup.Contains("The market service did not authorize this partner."));
+            Assert.Equal(granted, users.PartnerSessionExists);
+            Assert.Equal(grantedToken, context.Services.GetRequiredService<IAppState>().MarketToken);
+            var cookies = context.JSInterop.Invocations["setCookie"].Where(call => (string)call.Arguments[0] == "SilverPartnerToken").ToList();
+            Assert.Equal(granted, cookies.Count == 1);
+            if (granted) Assert.True(users.ValidateCurrentToken((string)cookies[0].Arguments[1]));
+        });
     }
 
     [Fact]

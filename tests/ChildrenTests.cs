@@ -96,7 +96,7 @@ public class ChildrenTests : IDisposable
         view.Find(".e-dialog select").Change("0");
         Click(view, ".e-dialog td:contains('Canopy') div");
         Click(view, ".e-dialog button:contains('Run')");
-        Assert.Equal([1, 2, 3, 5], Records("OrderLine").Select(r => (int)r["LineId"]));
+        view.WaitForAssertion(() => Assert.Equal([1, 2, 3, 5], Records("OrderLine").Select(r => (int)r["LineId"])), Wait);
         Click(view, ".e-dlg-closeicon-btn");
         view.WaitForAssertion(() => Assert.DoesNotContain("Canopy", view.Markup), Wait);
     }

@@ -39,10 +39,13 @@ public class CsvImportTests : IDisposable
         page.FindAll("input[role=switch]")[2].Change(true);
         page.Find("button.btn-primary").Click();
 
-        var orders = Orders();
-        Assert.Equal(24, orders.Count);
-        Assert.Equal(("Shipped", 5L), ((string)orders[3]["Status"], (long)orders[3]["Quantity"]));
-        Assert.Equal(("Wayne, Inc.", 12.25), ((string)orders[24]["Customer"], (double)orders[24]["Price"]));
+        page.WaitForAssertion(() =>
+        {
+            var orders = Orders();
+            Assert.Equal(24, orders.Count);
+            Assert.Equal(("Shipped", 5L), ((string)orders[3]["Status"], (long)orders[3]["Quantity"]));
+            Assert.Equal(("Wayne, Inc.", 12.25), ((string)orders[24]["Customer"], (double)orders[24]["Price"]));
+        });
     }
 
     [Theory]

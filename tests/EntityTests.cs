@@ -65,10 +65,13 @@ public class EntityTests : IDisposable
         Press(page, "Update");
         page.WaitForAssertion(() => page.Find(".e-dialog button.e-primary").Click());
 
-        var order = Records("Order").Single(r => (int)r["OrderId"] == 3);
-        Assert.Equal("Umbrella Corp", (string)order["Customer"]);
-        Assert.Equal(107.7, (double)order["Total"], 3);
-        Assert.Equal(1, (int)order["Revision"]);
+        page.WaitForAssertion(() =>
+        {
+            var order = Records("Order").Single(r => (int)r["OrderId"] == 3);
+            Assert.Equal("Umbrella Corp", (string)order["Customer"]);
+            Assert.Equal(107.7, (double)order["Total"], 3);
+            Assert.Equal(1, (int)order["Revision"]);
+        });
         page.WaitForAssertion(() => Assert.Contains("Umbrella Corp", page.Find(".order-card").TextContent));
 
         // The saved record's new edit state still turns the card into the form.
@@ -88,12 +91,15 @@ public class EntityTests : IDisposable
         Press(page, "Add");
         page.WaitForAssertion(() => page.Find(".e-dialog button.e-primary").Click());
 
-        var order = Records("Order").Last();
-        Assert.Equal(count + 1, Records("Order").Count);
-        Assert.Equal(Records("Order").Max(r => (int)r["OrderId"]), (int)order["OrderId"]);
-        Assert.Equal(("Acme", 11.0), ((string)order["Customer"], (double)order["Total"]));
-        Assert.Equal([$"Order {order["OrderId"]} created for Acme"], Records("OrderEvent").Select(r => (string)r["Text"]));
-        Assert.EndsWith("/Orders", context.Services.GetRequiredService<NavigationManager>().Uri);
+        page.WaitForAssertion(() =>
+        {
+            var order = Records("Order").Last();
+            Assert.Equal(count + 1, Records("Order").Count);
+            Assert.Equal(Records("Order").Max(r => (int)r["OrderId"]), (int)order["OrderId"]);
+            Assert.Equal(("Acme", 11.0), ((string)order["Customer"], (double)order["Total"]));
+            Assert.Equal([$"Order {order["OrderId"]} created for Acme"], Records("OrderEvent").Select(r => (string)r["Text"]));
+            Assert.EndsWith("/Orders", context.Services.GetRequiredService<NavigationManager>().Uri);
+        });
     }
 
     [Theory]
@@ -113,8 +119,11 @@ public class EntityTests : IDisposable
         Input(page, "Quantity").Change("4");
         Press(page, "Add");
         page.WaitForAssertion(() => page.Find(".e-dialog button.e-primary").Click());
-        Assert.Equal(count + 2, Records("Order").Count);
-        Assert.Equal(2, Records("OrderEvent").Count);
+        page.WaitForAssertion(() =>
+        {
+            Assert.Equal(count + 2, Records("Order").Count);
+            Assert.Equal(2, Records("OrderEvent").Count);
+        });
     }
 
     [Theory]
@@ -139,9 +148,12 @@ public class EntityTests : IDisposable
         Press(page, "Delete");
         page.WaitForAssertion(() => page.Find(".e-dialog button.e-primary").Click());
 
-        Assert.DoesNotContain(Records("Order"), r => (int)r["OrderId"] == 3);
-        Assert.Equal(["Order 3 deleted"], Records("OrderEvent").Select(r => (string)r["Text"]));
-        Assert.EndsWith("/Orders", context.Services.GetRequiredService<NavigationManager>().Uri);
+        page.WaitForAssertion(() =>
+        {
+            Assert.DoesNotContain(Records("Order"), r => (int)r["OrderId"] == 3);
+            Assert.Equal(["Order 3 deleted"], Records("OrderEvent").Select(r => (string)r["Text"]));
+            Assert.EndsWith("/Orders", context.Services.GetRequiredService<NavigationManager>().Uri);
+        });
     }
 
     [Fact]
@@ -197,7 +209,10 @@ public class EntityTests : IDisposable
         Press(page, "Update");
         page.WaitForAssertion(() => page.Find(".e-dialog button.e-primary").Click());
 
-        var admin = Records("User").Single(u => (string)u["UserName"] == "admin");
-        Assert.Equal(("Byron", "admin@sample.example"), ((string)admin["LastName"], (string)admin["Email"]));
+        page.WaitForAssertion(() =>
+        {
+            var admin = Records("User").Single(u => (string)u["UserName"] == "admin");
+            Assert.Equal(("Byron", "admin@sample.example"), ((string)admin["LastName"], (string)admin["Email"]));
+        });
     }
 }

@@ -67,8 +67,7 @@ public class FileTests : IDisposable
         Assert.Equal("notes.txt", reopened.Data.Property("Attachment").Value);
         Assert.Equal("first line\nsecond line", Encoding.UTF8.GetString((byte[])reopened.Data.Property("AttachmentData").Value));
         Assert.Equal("first line\nsecond line", view.Find("textarea.sbep-text-preview").TextContent);
-        var download = context.JSInterop.Invocations["downloadFromByteArray"].Single();
-        Assert.Contains("notes.txt", download.Arguments[0].ToString());
+        view.WaitForAssertion(() => Assert.Contains("notes.txt", context.JSInterop.Invocations["downloadFromByteArray"].Single().Arguments[0].ToString()));
     }
 
     [Theory]

@@ -139,10 +139,10 @@ public class ListTests
 
             page.FindAll("details[data-target='#1'] button").First(b => b.TextContent == "Delete").Click();
 
+            page.WaitForAssertion(() => Assert.Equal("2", Rows(page)[0][0]));
             var records = JArray.Parse(File.ReadAllText(Path.Combine(copy, "Sample", "data", "Order.json")));
             Assert.Equal(22, records.Count);
             Assert.DoesNotContain(records, r => (int)r["OrderId"] == 1);
-            page.WaitForAssertion(() => Assert.Equal("2", Rows(page)[0][0]));
         }
         finally
         {

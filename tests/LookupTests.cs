@@ -69,7 +69,7 @@ public class LookupTests : IDisposable
         Press(page, "Update");
         page.WaitForAssertion(() => page.Find(".e-dialog button.e-primary").Click());
 
-        Assert.Equal(3, (int)Record(solutions, "Order", "OrderId", 3)["CustomerId"]);
+        page.WaitForAssertion(() => Assert.Equal(3, (int)Record(solutions, "Order", "OrderId", 3)["CustomerId"]));
         page.WaitForAssertion(() => Assert.Equal("Initech", Field(page, "Customer account").QuerySelector("a")?.TextContent));
         Assert.Equal("/Customers/3", Field(page, "Customer account").QuerySelector("a").GetAttribute("href"));
     }
@@ -100,12 +100,15 @@ public class LookupTests : IDisposable
         page.Find(".ItemSelector input").Change("GLO");
         page.WaitForAssertion(() => Assert.Equal(["Globex"], page.FindAll(".ItemSelector tbody tr").Select(r => r.TextContent)), TimeSpan.FromSeconds(3));
         page.Find(".ItemSelector tbody tr").Click();
-        Assert.Contains("d-none", page.Find(".ItemSelector").ClassName);
-        Assert.Equal("Globex", Field(page, "Customer").QuerySelector("button.form-control").TextContent);
+        page.WaitForAssertion(() =>
+        {
+            Assert.Contains("d-none", page.Find(".ItemSelector").ClassName);
+            Assert.Equal("Globex", Field(page, "Customer").QuerySelector("button.form-control").TextContent);
+        });
         Press(page, "Update");
         page.WaitForAssertion(() => page.Find(".e-dialog button.e-primary").Click());
 
-        Assert.Equal(2, (int)Record(solutions, "Contact", "ContactId", 5)["CustomerId"]);
+        page.WaitForAssertion(() => Assert.Equal(2, (int)Record(solutions, "Contact", "ContactId", 5)["CustomerId"]));
     }
 
     [Fact]

@@ -45,10 +45,13 @@ public class ShellTests
         login.Find("form").Submit();
 
         var userService = context.Services.GetRequiredService<IUserService>();
-        Assert.Equal(signedIn, loggedIn);
-        Assert.Equal(signedIn, userService.GetLoggedInUser() != null);
-        Assert.Equal(!signedIn, login.Markup.Contains("Wrong user name or password."));
-        Assert.Equal(signedIn, context.JSInterop.Invocations["setCookie"].Any(call => (string)call.Arguments[0] == "SilverToken"));
+        login.WaitForAssertion(() =>
+        {
+            Assert.Equal(signedIn, loggedIn);
+            Assert.Equal(signedIn, userService.GetLoggedInUser() != null);
+            Assert.Equal(!signedIn, login.Markup.Contains("Wrong user name or password."));
+            Assert.Equal(signedIn, context.JSInterop.Invocations["setCookie"].Any(call => (string)call.Arguments[0] == "SilverToken"));
+        });
     }
 
     [Fact]
