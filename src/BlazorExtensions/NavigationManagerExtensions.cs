@@ -65,11 +65,11 @@ public static class NavigationManagerExtensions
     }
 
     /// <summary>
-    /// The current URI is appended without escaping, so its own query may run into the outer one.
+    /// The current URI is escaped before it is appended, so its own query stays inside the value.
     /// </summary>
     public static string GetReturnParameter(this NavigationManager navManager)
     {
-        var result = "returnurl=" + navManager.Uri;
+        var result = "returnurl=" + Uri.EscapeDataString(navManager.Uri);
         return result;
     }
 }
