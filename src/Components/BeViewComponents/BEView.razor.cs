@@ -35,7 +35,7 @@ namespace Silver.Blazor.Components.BeViewComponents
     /// render tree is built by hand, so each sequence number must stay constant and unique within
     /// its frame for diffing to work.
     /// </summary>
-    public class BEView : ComponentBase
+    public class BEView : ComponentBase, IDisposable
     {
 
         #region Injection section
@@ -130,12 +130,19 @@ namespace Silver.Blazor.Components.BeViewComponents
             Delete
         }
         /// <summary>
-        /// Re-renders whenever app state changes. The lambda is never unsubscribed, so the handler
-        /// keeps this component reachable from appState.
+        /// Re-renders whenever app state changes. The handler is removed on dispose, so appState
+        /// does not keep this component reachable.
         /// </summary>
         protected override void OnInitialized()
         {
-            appState.OnChange += () => StateHasChanged();
+            appState.OnChange += OnAppStateChange;
+        }
+
+        private void OnAppStateChange() => StateHasChanged();
+
+        public void Dispose()
+        {
+            appState.OnChange -= OnAppStateChange;
         }
         /// <summary>
         /// Runs on every parameter update, including after a parent re-render. It resets selection,
@@ -207,12 +214,13 @@ namespace Silver.Blazor.Components.BeViewComponents
         }
 
         /// <summary>
-        /// dashboardLayout is never assigned a reference in this render tree, so this call depends
-        /// on it being set somewhere else.
+        /// dashboardLayout is never assigned a reference in this render tree, so the refresh is
+        /// skipped while it is null.
         /// </summary>
         public async Task RefreshDashboard()
         {
-            await dashboardLayout.Refresh();
+            if (dashboardLayout != null)
+                await dashboardLayout.Refresh();
         }
 
         private void OnItemSelection(SilverBusinessEntity sbe)
