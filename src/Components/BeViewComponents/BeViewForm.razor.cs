@@ -190,10 +190,8 @@ namespace Silver.Blazor.Components.BeViewComponents
         {
             set
             {
-                if (!FormSilverInputs.Any(x => x.Sbep.PrimaryKey == value.Sbep.PrimaryKey))
-                {
-                    FormSilverInputs.Add(value);
-                }
+                FormSilverInputs.RemoveAll(x => x.Sbep.PrimaryKey == value.Sbep.PrimaryKey);
+                FormSilverInputs.Add(value);
             }
         }
 
@@ -201,10 +199,8 @@ namespace Silver.Blazor.Components.BeViewComponents
         {
             set
             {
-                if (!FormSilverLookupInputs.Any(x => x.Sbep.PrimaryKey == value.Sbep.PrimaryKey))
-                {
-                    FormSilverLookupInputs.Add(value);
-                }
+                FormSilverLookupInputs.RemoveAll(x => x.Sbep.PrimaryKey == value.Sbep.PrimaryKey);
+                FormSilverLookupInputs.Add(value);
             }
         }
 
@@ -212,10 +208,8 @@ namespace Silver.Blazor.Components.BeViewComponents
         {
             set
             {
-                if (!FormFileInputs.Any(x => x.LabelBep.PrimaryKey == value.LabelBep.PrimaryKey))
-                {
-                    FormFileInputs.Add(value);
-                }
+                FormFileInputs.RemoveAll(x => x.LabelBep.PrimaryKey == value.LabelBep.PrimaryKey);
+                FormFileInputs.Add(value);
             }
         }
        
