@@ -143,10 +143,13 @@ namespace Silver.Blazor.Components.BuildingMenus {
             StateHasChanged();
         }
         /// <summary>
-        /// Assumes a field is selected. If SelectedOmniBox is null, for example after the dialog
-        /// closed and was reopened, this throws.
+        /// Does nothing if no field is selected, for example after the dialog closed and was
+        /// reopened.
         /// </summary>
         private void Search() {
+            if (SelectedOmniBox == null) {
+                return;
+            }
             // The dialog is hidden before navigating so it does not stay open over the results
             // page.
             showSearchDialog = false;
