@@ -140,10 +140,10 @@ namespace Silver.Blazor.Components
                 {
                     builder.OpenElement(41, "td");
                     builder.OpenComponent<Syncfusion.Blazor.Buttons.SfCheckBox<bool>>(42);
-                    // The indexer throws if a record was added to Sbel after CheckPreValidation
-                    // last ran, because there is no entry for its key.
-                    builder.AddAttribute(43, "Disabled", !AvailableItems[keyValue]);
-                    builder.AddAttribute(44, "Checked", SelectedItems[keyValue]);
+                    // A record added to Sbel after CheckPreValidation last ran has no entry for its
+                    // key, so it shows as unavailable and unticked.
+                    builder.AddAttribute(43, "Disabled", !IsAvailable(keyValue));
+                    builder.AddAttribute(44, "Checked", SelectedItems.GetValueOrDefault(keyValue));
                     builder.AddAttribute(45, "CheckedChanged", EventCallback.Factory.Create<bool>(this, value => SelectedItems[keyValue] = value));
                     builder.AddAttribute(46, "CheckedExpression", (Expression<Func<bool>>)(() => SelectedItems[keyValue]));
                     builder.AddAttribute(47, "id", sbe.Data.KeyProperty.Value);
