@@ -272,7 +272,9 @@ __builder.CloseComponent();
 
             // A fresh list is assigned before fetching, so no rows from an earlier action stay
             // while the new ones load.
-            FilteredBulkSbel = new SilverBusinessEntityList();
+            var action = SelectedAction;
+            var filtered = new SilverBusinessEntityList();
+            FilteredBulkSbel = filtered;
             // Hides the table for the whole fetch and check; it is reset only at the end, so an
             // exception above leaves it true.
             IsFiltering = true;
@@ -283,7 +285,7 @@ __builder.CloseComponent();
                 {
                     // Auto actions also drop records that already have an entry in the action
                     // queue; other run types are judged on visibility and enable only.
-                    if (SelectedAction.ActionRunType == ActionRunType.Auto)
+                    if (action.ActionRunType == ActionRunType.Auto)
                     {
                         bool inQueueCheck = true;
                         foreach(var queueUser in actionQueueService.InQueueActions.Values)
@@ -294,33 +296,33 @@ __builder.CloseComponent();
                         }
                         // Visibility is checked before enable, and enable is asked only for
                         // visible records, so a record must pass both.
-                        var isVisible = await actionService.EvaluateUserActionVisibility(Solution, SelectedAction, bs.Data);
+                        var isVisible = await actionService.EvaluateUserActionVisibility(Solution, action, bs.Data);
                         if (inQueueCheck && isVisible)
                         {
-                            var isEnable = await actionService.EvaluateUserActionEnable(Solution, SelectedAction, bs.Data);
+                            var isEnable = await actionService.EvaluateUserActionEnable(Solution, action, bs.Data);
                             if (isEnable)
                             {
-                                FilteredBulkSbel.Add(bs);
+                                filtered.Add(bs);
                             }
                             
                         }
                     }
                     else
                     {
-                        var isVisible = await actionService.EvaluateUserActionVisibility(Solution, SelectedAction, bs.Data);
+                        var isVisible = await actionService.EvaluateUserActionVisibility(Solution, action, bs.Data);
                         if (isVisible)
                         {
-                            var isEnable = await actionService.EvaluateUserActionEnable(Solution, SelectedAction, bs.Data);
+                            var isEnable = await actionService.EvaluateUserActionEnable(Solution, action, bs.Data);
                             if (isEnable)
                             {
-                                FilteredBulkSbel.Add(bs);
+                                filtered.Add(bs);
                             }
                             
                         }
                     }
                 };
             // Nothing here re-renders; the caller's StateHasChanged shows the finished list.
-            IsFiltering = false;
+            if (ReferenceEquals(FilteredBulkSbel, filtered)) IsFiltering = false;
 
 
         }
