@@ -63,9 +63,9 @@ public class SilverKanbanComponent : SilverSolutionComponentBase
 
 	    public void UpdateData(SilverBusinessEntity sbe, KanbanModel kanBan)
 	    {
-		    // Status needs a lookup value; a null LookUpValue throws here, unlike the other
-		    // fields, which fall back to ValueToString.
-		    Status = sbe.Data.Property(kanBan.ColumnsSource).LookUpValue.ToString();
+		    // Status falls back to ValueToString when there is no lookup value, like the other
+		    // fields.
+		    Status = sbe.Data.Property(kanBan.ColumnsSource).LookUpValue?.ToString() ?? sbe.Data.Property(kanBan.ColumnsSource).ValueToString;
 			StatusId = sbe.Data.Property(kanBan.ColumnsSource).ValueToString;
 
 		    if (sbe.Data.Property(kanBan.ContentField).LookUpValue != null)
