@@ -340,16 +340,15 @@ namespace Silver.Blazor.Components.BusinessController.Search
                         case "int":
                             if (BaseEntityProperty.Mapping.TreatAsBoolean)
                             {
-                                // Anything other than "1" reads as false, including a missing
-                                // value. A saved criterion without a value therefore reloads as
-                                // "Exclude", not "Not set".
-                                boolValue = SearchFieldModel.Value?.ToString() == "1";
+                                // A missing value reads as null ("Not set"); any other value than
+                                // "1" reads as false.
+                                boolValue = SearchFieldModel.Value == null ? null : SearchFieldModel.Value.ToString() == "1";
                             }
                             else
                             {
                                 // If parsing fails, the previous intValue is kept instead of being
                                 // reset to zero.
-                                if (int.TryParse(SearchFieldModel.Value.ToString(), out int i))
+                                if (int.TryParse(SearchFieldModel.Value?.ToString(), out int i))
                                     intValue = i;
                                 Operator = SearchFieldModel.Operator;
                                 if ((SearchFieldModel.Operator.ToLower() == "between" || SearchFieldModel.Operator.ToLower() == "notbetween"))
@@ -363,7 +362,7 @@ namespace Silver.Blazor.Components.BusinessController.Search
                             }
                             break;
                         case "float":
-                            if (double.TryParse(SearchFieldModel.Value.ToString(), out double r))
+                            if (double.TryParse(SearchFieldModel.Value?.ToString(), out double r))
                                 doubleValue = r;
                             Operator = SearchFieldModel.Operator;
                             if ((SearchFieldModel.Operator.ToLower() == "between" || SearchFieldModel.Operator.ToLower() == "notbetween"))
