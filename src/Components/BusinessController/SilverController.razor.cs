@@ -72,6 +72,7 @@ namespace Silver.Blazor.Components.BusinessController
             {
                 // get search fields from url 
                 SearchFields = new List<SearchFieldModel>();
+                listName = null;
                 if (queryValues.ContainsKey("listname"))
                 {
                     listName = (string?)queryValues["listname"];
@@ -274,12 +275,12 @@ namespace Silver.Blazor.Components.BusinessController
         {
             if (arg.Value != null && arg.Value != "")
             {
-                // Removing the last chip reloads the controller page without a query instead of
-                // writing an empty one. forceLoad makes OnParametersSetAsync start from a clean
-                // address.
+                // Removing the last chip reloads the controller page without a search (keeping a
+                // list name) instead of writing an empty one. forceLoad makes OnParametersSetAsync
+                // start from a clean address.
                 if (SearchFields.Count == 1)
                 {
-                    navigationManager.NavigateTo(SilverBc.GetSilverControllerPageUrl(), true);
+                    navigationManager.NavigateTo(SilverBc.GetSilverControllerPageUrl() + (string.IsNullOrEmpty(listName) ? "" : "?listname=" + Uri.EscapeDataString(listName)), true);
                 }
                 else
                 {
@@ -332,6 +333,10 @@ namespace Silver.Blazor.Components.BusinessController
 
             // Only the browser address is changed. The table is refreshed separately by the
             // caller.
+            if (!string.IsNullOrEmpty(listName))
+            {
+                queryParameters.Insert(0, "listname=" + Uri.EscapeDataString(listName));
+            }
             await UpdateUrl("/" + ControllerName + "?" + string.Join<string>('&', queryParameters));
         }
 
