@@ -410,11 +410,11 @@ namespace Silver.Blazor.Components.BusinessController
 
             private void RenderEditDialog(RenderTreeBuilder builder)
             {
-                // Re-cascades the parent controller as "SilverBc" while the dialog edits a row of
-                // the sub controller, and EditSubSbe is cascaded as "SbeEditState".
+                // Cascades the sub controller as "SilverBc" while the dialog edits one of its
+                // rows, and EditSubSbe is cascaded as "SbeEditState".
                 builder.OpenComponent<CascadingValue<SilverBusinessController>>(101);
                 builder.AddComponentParameter(102, "Name", "SilverBc");
-                builder.AddComponentParameter(103, "Value", SilverBc);
+                builder.AddComponentParameter(103, "Value", SubSilverBc);
                 builder.AddAttribute(104, "ChildContent", (RenderFragment)(controllerBuilder =>
                 {
                     controllerBuilder.OpenComponent<CascadingValue<SbeEditState>>(105);
@@ -608,14 +608,14 @@ namespace Silver.Blazor.Components.BusinessController
             }
 
             /// <summary>
-            /// Empty or null chip values are ignored. While exactly one filter is left it is never
-            /// removed, and the list is only reloaded.
+            /// Empty or null chip values are ignored. Otherwise the matching filter is removed and
+            /// the list is reloaded.
             /// </summary>
             private async Task RemoveSearchField(ChipEventArgs arg)
             {
                 if (arg.Value != null && arg.Value!="")
                 {
-                    if(SearchFields.Count!=1)
+                    if(SearchFields.Count>0)
                     {
                         // Matches by PropertyName, which is also the chip Value. If two filters
                         // share a property, only the first one is removed.
