@@ -26,9 +26,8 @@ namespace Silver.Blazor.Components.BusinessController.Tables
                         __builder2.OpenElement(6, "thead");
                         __builder2.OpenElement(7, "tr");
                         // Blank header cell above the extra first cell rows add in Multiple mode;
-                        // it appears in every non-Inline mode, though rows add that cell only in
-                        // Multiple.
-                        if (!(SelectionMode == TableSelectionMode.Inline))
+                        // it appears only in Multiple, matching the rows.
+                        if (SelectionMode == TableSelectionMode.Multiple)
                         {
                             __builder2.AddMarkupContent(8, "<th></th>");
                         }
