@@ -104,7 +104,7 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents.ActionButtons
             var originalUri = navManager.Uri;
             // The current page address is passed as returnurl so the graph editor can lead back to
             // this view.
-            var returnUrl = $"/graphEditor/{SbeEditState.Solution.Configuration.ID}/{UserAction.ActionId}?returnurl={originalUri}";
+            var returnUrl = $"/graphEditor/{SbeEditState.Solution.Configuration.ID}/{UserAction.ActionId}?returnurl={Uri.EscapeDataString(originalUri)}";
             return returnUrl;
         }
 
@@ -138,11 +138,11 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents.ActionButtons
 
         void IDisposable.Dispose()
         {
-            // OnNavigate actions are cancelled when the button leaves the page; Dispose blocks
-            // until the cancel completes.
+            // OnNavigate actions are cancelled when the button leaves the page; the cancel runs
+            // without blocking Dispose.
             if (UserAction.ActionRunType == ActionRunType.OnNavigate)
             {
-                Cancel().GetAwaiter().GetResult();
+                _ = Cancel();
             }
         }
     }
