@@ -22,6 +22,7 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents
         private bool showConfirmation = false;
         private ConfirmationType confirmationType;
         private bool IsLoading = true;
+        private SbeEditState? subscribedEditState;
         [Inject]
         private ISolutionService solutionService { get; set; } = null!;
         [Inject]
@@ -46,12 +47,12 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents
         enum ConfirmationType { Save, Discard, Delete }
 
         /// <summary>
-        /// Runs on every parameter set and adds handlers each time, so this body repeats whenever
-        /// the parent re-renders; loading ends only after the handlers are attached.
+        /// Runs on every parameter set but adds handlers only once per edit state, so parent
+        /// re-renders do not attach them again; loading ends only after the handlers are attached.
         /// </summary>
         protected override void OnParametersSet()
         {
-            SubscribeToEvents();
+            if (subscribedEditState != SbeEditState) { SubscribeToEvents(); subscribedEditState = SbeEditState; }
             IsLoading = false;
         }
 
