@@ -32,13 +32,13 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents
         private string GetHtmlContent()
         {
             string htmlContent = "";
-            // Templates are matched by ControlId as text; when no template matches, FirstOrDefault
-            // returns null and reading HtmlContent throws.
+            // Templates are matched by ControlId as text; when no template matches, the content
+            // stays empty.
             if (GridBusinessEntityItem != null && GridBusinessEntityItem.TemplateId != null)
             {
                 var solutionConfiguration = solutionService.GetSolutionConfigurations(SbeEditState.Solution);
                 var template = solutionConfiguration.BusinessEntityCards.FirstOrDefault(x => x.ControlId.ToString() == GridBusinessEntityItem.TemplateId);
-                htmlContent = template.HtmlContent;
+                htmlContent = template?.HtmlContent ?? "";
             }
             else
             {
