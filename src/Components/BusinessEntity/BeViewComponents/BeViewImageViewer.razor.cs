@@ -73,6 +73,7 @@ public class BeViewImageViewer : SilverSolutionComponentBase
                 builder.OpenElement(17, "div");
                 builder.AddAttribute(18, "class", "col-3 p-0");
                 builder.AddAttribute(19, ScopeAttribute);
+                builder.AddAttribute(25, "onclick", EventCallback.Factory.Create(this, () => SelectedImage = (byte[])imageBep.Value));
                 builder.OpenElement(20, "div");
                 builder.AddAttribute(21, "class", "sub-photo-container flex");
                 builder.AddAttribute(22, ScopeAttribute);
