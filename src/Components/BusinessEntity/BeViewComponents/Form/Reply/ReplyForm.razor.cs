@@ -28,6 +28,7 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents.Form.Reply
         private bool allowEdit = false;
         private bool allowReply = false;
         private BeViewForm form;
+        private List<Error> errors;
 
         [Inject]
         private IMethodEvaluator methodEvaluator { get; set; }
@@ -110,6 +111,10 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents.Form.Reply
             builder.AddComponentParameter(27, "ShowUserActionButtons", true);
             builder.CloseComponent();
 
+            builder.OpenComponent<General.ErrorsComponent>(28);
+            builder.AddComponentParameter(29, "Errors", errors);
+            builder.CloseComponent();
+
             builder.CloseElement();
         }
 
@@ -138,6 +143,7 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents.Form.Reply
             SilverBusinessEntity sbe = await controllerService.GetSbeAsync(SbeEditState.SilverBc, SbeEditState.Sbe.Data.KeyProperty.ValueToString);
             
             SbeEditState.EditMode = false;
+            errors = null;
             // The reloaded record replaces the one in the shared edit state, so other components
             // using that state see it too.
             SbeEditState.Sbe = sbe;
@@ -147,7 +153,13 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents.Form.Reply
         {
             // Update the sbe
             await controllerService.UpdateSbeAsync(SbeEditState.Sbe.Data);
-            // Edit mode is left after the update call returns; its result is not checked here.
+            // Edit mode is left only when the update reported no errors; otherwise they are shown
+            // and the unsaved changes stay editable.
+            errors = [.. controllerService.Errors];
+            if (errors.Count > 0)
+            {
+                return;
+            }
             SbeEditState.EditMode = false;
             await form.Reload();
         }
