@@ -56,9 +56,9 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents.Form.Reply
             {
                 formBuilder.OpenComponent<ReplyForm>(6);
                 formBuilder.AddComponentParameter(7, "OnReplyClick", EventCallback.Factory.Create(this, OnReplyClick));
-                // The delete event passes the key of the main record taken from SbeEditState, not
-                // the key of the sub-reply.
-                formBuilder.AddComponentParameter(8, "OnDelete", EventCallback.Factory.Create(this, () => OnDelete.InvokeAsync(SbeEditState.Sbe.Data.KeyProperty.ValueToString)));
+                // The delete event passes the key of the reply shown by this item, taken from
+                // SubSbeEditState.
+                formBuilder.AddComponentParameter(8, "OnDelete", EventCallback.Factory.Create(this, () => OnDelete.InvokeAsync(SubSbeEditState.Sbe.Data.KeyProperty.ValueToString)));
                 formBuilder.CloseComponent();
             }));
             builder.CloseComponent();
