@@ -173,7 +173,7 @@ namespace Silver.Blazor.Components.BusinessEntity.Property
         public bool Uploading { get; set; }
         private void BeforeUploadHandler(BeforeUploadEventArgs args)
         {
-            // Set before every upload and cleared only on success or after a database read, so
+            // Set before every upload and cleared on success, on failure or after a database read, so
             // Validate rejects the form while a chunked upload is still in progress.
             Uploading = true;
             // Add new custom parameters in FormData.
@@ -200,8 +200,8 @@ namespace Silver.Blazor.Components.BusinessEntity.Property
         }
         private async Task FailedChunk(FailureEventArgs args)
         {
-            // Only HTTP 400 failures are handled. Other failures leave Uploading true, which keeps
-            // validation failing.
+            // Any failure ends the upload. Only HTTP 400 failures surface a server message.
+            Uploading = false;
             if (args?.Response?.StatusCode.ToString() == "400")
             {
                 if (!string.IsNullOrWhiteSpace(args.Response.ResponseText))
