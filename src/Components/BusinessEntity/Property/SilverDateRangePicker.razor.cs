@@ -50,14 +50,10 @@ namespace Silver.Blazor.Components.BusinessEntity.Property
                 // boxed equal dates count as a change and are passed on again.
                 if (this.value != value)
                 {
-                    // A null never replaces the stored value or reaches the edit state, so once a
-                    // start date is set, clearing the picker leaves the last date in place.
-                    if (value is not null)
-                    {
-                        this.value = value;
-                        NotifyChange(Sbep.BaseMappingBaseEntityPropertyName, value);
-                        Sbep.Value = value;
-                    }
+                    // A null is passed on as well, so clearing the picker clears the start date.
+                    this.value = value;
+                    NotifyChange(Sbep.BaseMappingBaseEntityPropertyName, value);
+                    Sbep.Value = value;
 
                 }
 
@@ -73,14 +69,12 @@ namespace Silver.Blazor.Components.BusinessEntity.Property
 
 
 
-                // Same rule as Value: only a changed, non-null end date is accepted and reported.
+                // Same rule as Value: only a changed end date is accepted and reported.
                 if (endValue != value)
                 {
-                    if (value is not null)
-                    {
-                        endValue = value;
-                        NotifyChange(EndRangeSbep.BaseMappingBaseEntityPropertyName, value);
-                    }
+                    endValue = value;
+                    NotifyChange(EndRangeSbep.BaseMappingBaseEntityPropertyName, value);
+                    EndRangeSbep.Value = value;
 
 
 
