@@ -105,7 +105,7 @@ namespace Silver.Blazor.Components.BusinessEntity.Property
             get => intValue;
             set
             {
-                if (intValue == value)
+                if (intValue == value && this.value != null)
                     return;
                 intValue = value;
                 Value = value;
@@ -119,7 +119,7 @@ namespace Silver.Blazor.Components.BusinessEntity.Property
             {
                 // Doubles are compared within double.Epsilon, which in effect only skips exact
                 // repeats; any real difference, however small, passes through.
-                if (Math.Abs(doubleValue - value) < double.Epsilon)
+                if (Math.Abs(doubleValue - value) < double.Epsilon && this.value != null)
                     return;
                 doubleValue = value;
                 Value = value;
@@ -163,7 +163,12 @@ namespace Silver.Blazor.Components.BusinessEntity.Property
             // Handlers are kept in fields so Dispose can detach the exact same delegates; an
             // inline lambda there would not match and the subscription would stay.
             formValidatedHandler = () => InvokeAsync(StateHasChanged);
-            editModeChangeHandler = () => InvokeAsync(StateHasChanged);
+            editModeChangeHandler = () =>
+            {
+                // Edit mode can create numeric boxes and sliders, which then need min and max.
+                shouldSetMinMax = true;
+                InvokeAsync(StateHasChanged);
+            };
             sbeChangeHandler = _ =>
             {
                 // Reloads only when the entity's value differs from the one shown, which keeps
