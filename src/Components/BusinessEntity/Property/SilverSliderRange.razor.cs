@@ -345,9 +345,8 @@ namespace Silver.Blazor.Components.BusinessEntity.Property
 
                 if (EndRangeSbep.Value == null)
                 {
-                    // This cast unboxes and throws unless Sbep.Value is already a boxed double,
-                    // for example when it is stored as an int.
-                    EndRangeSbep.Value = (double)Sbep.Value + Sbep.Mapping.Input.Steps;
+                    // The start value is converted to double whichever numeric type it is stored as.
+                    EndRangeSbep.Value = Convert.ToDouble(Sbep.Value) + Sbep.Mapping.Input.Steps;
                 }
 
                 // The slider is disabled when the field can't be edited on update or the property
@@ -390,16 +389,20 @@ namespace Silver.Blazor.Components.BusinessEntity.Property
         }
 
         /// <summary>
-        /// Min and Max are applied once, on first render. If the mode later switches from view to
-        /// edit, the slider appears without them.
+        /// Min and Max are applied on first render and again whenever a new slider instance
+        /// appears, such as after switching from view to edit mode.
         /// </summary>
         protected override void OnAfterRender(bool firstRender)
         {
-            if (firstRender)
+            object? slider = (object?)intSlider ?? doubleSlider;
+            if (firstRender || slider != minMaxSlider)
             {
+                minMaxSlider = slider;
                 SetMinMax();
             }
         }
+
+        object? minMaxSlider;
 
         /// <summary>
         /// The minimum comes from the start property's mapping and the maximum from the end
