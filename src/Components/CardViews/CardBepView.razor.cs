@@ -1,3 +1,4 @@
+using System;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Silver.Blazor.Components.BusinessEntity.Property;
@@ -12,8 +13,9 @@ namespace Silver.Blazor.Components.CardViews;
 /// Picks the input control for one record property according to its mapped control type, and
 /// registers that control with the shared edit state.
 /// </summary>
-public class CardBepView : SilverSolutionComponentBase
+public class CardBepView : SilverSolutionComponentBase, IDisposable
 {
+    private BeViewPeriorityState _subscribedPeriorityState;
     
     [CascadingParameter(Name = "SbeEditState")]  public SbeEditState SbeEditState { get; set; }
 
@@ -64,13 +66,24 @@ public class CardBepView : SilverSolutionComponentBase
     }
 
     /// <summary>
-    /// Subscribes to priority changes on every parameter set. A handler is added each time and is
-    /// never removed in this code.
+    /// Subscribes to priority changes once per priority state instance. The handler is removed
+    /// when the state instance changes or the component is disposed.
     /// </summary>
     protected override void OnParametersSet()
     {
         PeriorityState ??= new BeViewPeriorityState();
-        PeriorityState.PeriorityChanged += StateHasChanged;
+        if (!ReferenceEquals(_subscribedPeriorityState, PeriorityState))
+        {
+            if (_subscribedPeriorityState != null) _subscribedPeriorityState.PeriorityChanged -= StateHasChanged;
+            PeriorityState.PeriorityChanged += StateHasChanged;
+            _subscribedPeriorityState = PeriorityState;
+        }
+    }
+
+    public void Dispose()
+    {
+        if (_subscribedPeriorityState != null) _subscribedPeriorityState.PeriorityChanged -= StateHasChanged;
+        _subscribedPeriorityState = null;
     }
 
     [CascadingParameter(Name = "PeriorityState")]  
