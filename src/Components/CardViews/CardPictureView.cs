@@ -10,7 +10,7 @@ namespace Silver.Blazor.Components.CardViews
     /// Shows a picture property of the edited entity as a thumbnail. Bytes are only taken from
     /// properties whose mapping data type is "oledbimage".
     /// </summary>
-    public class CardPictureView : SilverSolutionComponentBase
+    public class CardPictureView : SilverSolutionComponentBase, IDisposable
     {
         [CascadingParameter(Name = "SbeEditState")]
         public ExtendedServices.SbeEditState SbeEditState { get; set; }
@@ -62,7 +62,9 @@ namespace Silver.Blazor.Components.CardViews
             if (PeriorityState == null)
                 PeriorityState = new BeViewPeriorityState();
 
-            // A priority change re-renders the card so that IsVisible is evaluated again.
+            // A priority change re-renders the card so that IsVisible is evaluated again. The
+            // handler is added once and removed on dispose.
+            PeriorityState.PeriorityChanged -= new Action(this.StateHasChanged);
             PeriorityState.PeriorityChanged += new Action(this.StateHasChanged);
 
             // The existence check on Mapping.PropertyName comes first, so the Property lookup
@@ -87,7 +89,7 @@ namespace Silver.Blazor.Components.CardViews
                 __builder.AddComponentParameter(3, "Href", PictureCard.Source);
                 __builder.CloseComponent();
             }
-            else
+            else if (string.IsNullOrEmpty(PictureCard.PropertyName) || IsVisible())
             {
                 __builder.OpenComponent<Silver.Blazor.Components.BusinessEntity.Property.ThumbnailImage>(4);
                 __builder.AddComponentParameter(5, "Bytes", Bytes);
@@ -95,6 +97,11 @@ namespace Silver.Blazor.Components.CardViews
                 __builder.AddComponentParameter(7, "Href", PictureCard.Source);
                 __builder.CloseComponent();
             }
+        }
+
+        public void Dispose()
+        {
+            PeriorityState.PeriorityChanged -= new Action(this.StateHasChanged);
         }
     }
 }
