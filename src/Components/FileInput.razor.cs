@@ -228,7 +228,7 @@ namespace Silver.Blazor.Components
                             break;
                         case PreviewType.Text:
                             contentBuilder.OpenElement(67, "textarea");
-                            contentBuilder.AddContent(68, Convert.ToBase64String(Value));
+                            contentBuilder.AddContent(68, System.Text.Encoding.UTF8.GetString(Value));
                             contentBuilder.CloseElement();
                             break;
                         default:
