@@ -13,19 +13,20 @@ public class BusinessEntityDataViewer : SilverSolutionComponentBase
     public string? DisplayText { get; set; }
     [Parameter]
     public BusinessEntityTreeViewModel? BusinessEntityViewModel { get; set; }
+    private BusinessEntityTreeViewModel? _ownViewModel;
 
     protected override void OnParametersSet()
     {
         // Only the root viewer builds its own node from BusinessEntity; nested viewers receive
         // their node from the parent.
-        if (BusinessEntityViewModel == null)
+        if (BusinessEntityViewModel == null || (BusinessEntityViewModel == _ownViewModel && !ReferenceEquals(BusinessEntityViewModel.Value, BusinessEntity)))
         {
-            BusinessEntityViewModel = new BusinessEntityTreeViewModel() { Path = DisplayText, Value = BusinessEntity, PropertyName = DisplayText };
+            BusinessEntityViewModel = _ownViewModel = new BusinessEntityTreeViewModel() { Path = DisplayText, Value = BusinessEntity, PropertyName = DisplayText };
         }
         
         base.OnParametersSet();
         var x = typeof(Silver.BusinessEntities.BusinessEntity).GetProperties().Where(x => x.Name == "KeyProperty" || x.Name == "UiProperties" || x.Name == "Properties" || x.Name == "Errors" || x.Name == "Configuration" || x.Name == "SearchFields" || x.Name == "DisplayText" || x.Name == "ConfigurationName");
-        var text = x.First().GetValue(BusinessEntity);
+        var text = x.First().DeclaringType?.IsInstanceOfType(BusinessEntity) == true ? x.First().GetValue(BusinessEntity) : null;
     }
     /// <summary>
     /// Expands the node once by listing the public properties of its value as child nodes; later
