@@ -19,6 +19,7 @@ using System.ComponentModel;
 
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace Silver.Blazor.Components.General.Dashboard;
@@ -50,6 +51,8 @@ public class AdvancedChartView : SilverSolutionComponentBase, IDisposable
     bool isChartLoaded;
     ReturnAction returnResult;
     Dictionary<string, List<ExpandoObject>> expandoObjects;
+    readonly SemaphoreSlim loadLock = new(1, 1);
+    int loadVersion;
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
@@ -113,14 +116,14 @@ public class AdvancedChartView : SilverSolutionComponentBase, IDisposable
 
     void BuildSeries(RenderTreeBuilder builder)
     {
-        // Applies the same filter as OnParametersSetAsync, so every series drawn here has its
-        // Source key in expandoObjects.
+        // Applies the same filter as OnParametersSetAsync, so once the method has run every series
+        // drawn here has its Source key in expandoObjects.
         foreach (var serie in AChart.ChartSeries.Where(x => isSerieValid(x)))
         {
             builder.OpenComponent<Syncfusion.Blazor.Charts.ChartSeries>(22);
-            // Throws KeyNotFoundException if expandoObjects was not filled, which happens when no
-            // source method is selected.
-            builder.AddComponentParameter(23, "DataSource", expandoObjects[serie.Source]);
+            // When expandoObjects was not filled, as when no source method is selected, the series
+            // gets an empty data list.
+            builder.AddComponentParameter(23, "DataSource", expandoObjects?.GetValueOrDefault(serie.Source) ?? new List<ExpandoObject>());
             builder.AddComponentParameter(24, "XName", serie.XValue);
             builder.AddComponentParameter(25, "Name", serie.DisplayName);
             builder.AddComponentParameter(26, "YName", serie.YValue);
@@ -158,39 +161,52 @@ public class AdvancedChartView : SilverSolutionComponentBase, IDisposable
     protected override async Task OnParametersSetAsync()
     {
         isLoading = true;
+        var version = ++loadVersion;
         await InvokeAsync(StateHasChanged);
         await Task.Run(async () =>
         {
-            // With no method selected, the titles, styles and series data are never set and
-            // loading simply ends.
-            if (AChart.IsMethodSelected())
+            await loadLock.WaitAsync();
+            try
             {
-                // The source action is switched on here regardless of its configured state, so the
-                // method always runs for this widget.
-                AChart.SourceMethodAction.IsActive = true;
-                returnResult = await methodEvaluator.RunMethodCaller<ReturnAction>(AChart.SourceMethodAction, "Grid Embbeded Item");
-                // A null result is replaced with an empty one so the value lookups below still
-                // have something to read.
-                returnResult ??= new ReturnAction();
-                //Serie seutp
-                expandoObjects = new();
-                foreach (var serie in AChart.ChartSeries.Where(x => isSerieValid(x)))
+                if (version != loadVersion)
+                    return;
+                isLoading = true;
+                // With no method selected, the titles, styles and series data are never set and
+                // loading simply ends.
+                if (AChart.IsMethodSelected())
                 {
-                    //dispaly name
-                    serie.DisplayName = valueEvalService.GetParameterValue(serie.Name, returnResult);
-                    // TryAdd loads each Source only once, so several series sharing one source
-                    // share a single data list.
-                    expandoObjects.TryAdd(serie.Source, GetSourceData(serie.Source));
-                }
-                title = valueEvalService.GetParameterValue(AChart.Title, returnResult);
-                css = valueEvalService.GetParameterValue(AChart.Style.Class, returnResult);
-                chartTitle = valueEvalService.GetParameterValue(AChart.ChartTitle, returnResult);
-                backgroundimg = valueEvalService.GetParameterValue(AChart.BackgroundImg, returnResult);
-                customCss = valueEvalService.GetParameterValue(AChart.CustomCss, returnResult);
+                    // The source action is switched on here regardless of its configured state, so the
+                    // method always runs for this widget.
+                    AChart.SourceMethodAction.IsActive = true;
+                    returnResult = await methodEvaluator.RunMethodCaller<ReturnAction>(AChart.SourceMethodAction, "Grid Embbeded Item");
+                    // A null result is replaced with an empty one so the value lookups below still
+                    // have something to read.
+                    returnResult ??= new ReturnAction();
+                    //Serie seutp
+                    var loaded = new Dictionary<string, List<ExpandoObject>>();
+                    foreach (var serie in AChart.ChartSeries.Where(x => isSerieValid(x)))
+                    {
+                        //dispaly name
+                        serie.DisplayName = valueEvalService.GetParameterValue(serie.Name, returnResult);
+                        // TryAdd loads each Source only once, so several series sharing one source
+                        // share a single data list.
+                        loaded.TryAdd(serie.Source, GetSourceData(serie.Source));
+                    }
+                    expandoObjects = loaded;
+                    title = valueEvalService.GetParameterValue(AChart.Title, returnResult);
+                    css = valueEvalService.GetParameterValue(AChart.Style.Class, returnResult);
+                    chartTitle = valueEvalService.GetParameterValue(AChart.ChartTitle, returnResult);
+                    backgroundimg = valueEvalService.GetParameterValue(AChart.BackgroundImg, returnResult);
+                    customCss = valueEvalService.GetParameterValue(AChart.CustomCss, returnResult);
 
+                }
+                isLoading = false;
+                await InvokeAsync(StateHasChanged);
             }
-            isLoading = false;
-            await InvokeAsync(StateHasChanged);
+            finally
+            {
+                loadLock.Release();
+            }
         });
     }
 
@@ -203,12 +219,14 @@ public class AdvancedChartView : SilverSolutionComponentBase, IDisposable
     {
         List<ExpandoObject> data = new();
         var tableAvM = AChart.SourceMethodAction.ReturnParameters.FirstOrDefault(x => x.ID == source);
-        var tableAV = returnResult.ReturnResults.FirstOrDefault(x => x.Name == tableAvM.Name);
-        if (tableAV.Variable is DataTable dt)
+        if (tableAvM == null)
+            return data;
+        var tableAV = returnResult?.ReturnResults?.FirstOrDefault(x => x.Name == tableAvM.Name);
+        if (tableAV?.Variable is DataTable dt)
         {
             data = dt.ToExpandoList();
         }
-        else if (tableAV.Variable is Silver.BusinessEntities.SilverBusinessEntityList sbeList)
+        else if (tableAV?.Variable is Silver.BusinessEntities.SilverBusinessEntityList sbeList)
         {
             data = sbeList.ToExpandoList();
         }
