@@ -97,8 +97,8 @@ public class DashboardBusinessEntityView : SilverSolutionComponentBase
             {
                 GridBusinessEntityItem.SourceMethodAction.IsActive = true;
                 ReturnAction returnResult = await methodEvaluator.RunMethodCaller<ReturnAction>(GridBusinessEntityItem.SourceMethodAction, "Grid BusinessEntity Item Action");
-                // If the method returns null, or no method is selected, isLoading stays true and
-                // the loading indicator never clears.
+                // If the method returns null, or no method is selected, no form is shown once
+                // loading ends.
                 if (returnResult != null)
                 {
                     title = valueEvalService.GetParameterValue(title, returnResult);
@@ -128,6 +128,8 @@ public class DashboardBusinessEntityView : SilverSolutionComponentBase
 
             }
         });
+        isLoading = false;
+        await InvokeAsync(StateHasChanged);
     }
 
 }
