@@ -31,7 +31,14 @@ namespace Silver.Blazor.Components.General.Dashboard
         protected override async Task OnParametersSetAsync()
         {
             await LoadData();
-            if (GridChartItem.ChartSettings != null)
+            if (GridChartItem.ChartSettings != null && chartWizardRef != null)
+                await chartWizardRef.LoadChartAsync(GridChartItem.ChartSettings);
+        }
+
+        protected override async Task OnAfterRenderAsync(bool firstRender)
+        {
+            await base.OnAfterRenderAsync(firstRender);
+            if (firstRender && GridChartItem.ChartSettings != null && chartWizardRef != null)
                 await chartWizardRef.LoadChartAsync(GridChartItem.ChartSettings);
         }
 
