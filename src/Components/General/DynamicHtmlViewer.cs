@@ -121,7 +121,10 @@ namespace Silver.Blazor.Components.General
                         {
                             builder.AddAttribute(seq++, attr.Name, typedValue);
                         }
-                        else
+                        else if (!type.GetProperties().Any(p =>
+                            p.GetCustomAttribute<ParameterAttribute>() != null &&
+                            p.Name.Equals(attr.Name, StringComparison.OrdinalIgnoreCase) &&
+                            !p.PropertyType.IsAssignableFrom(typeof(string))))
                         {
                             builder.AddAttribute(seq++, attr.Name, attr.Value);
                         }
@@ -169,8 +172,8 @@ namespace Silver.Blazor.Components.General
         /// - Guid
         /// - any type with a TypeConverter
         /// 
-        /// If no suitable conversion exists, returns false and the raw string
-        /// is passed to the component instead.
+        /// If no suitable conversion exists, returns false; the caller then passes the raw string,
+        /// unless the attribute names a typed parameter that a string can't be assigned to.
         /// </summary>
         private static bool TryConvertToParameterType(Type componentType, string paramName, string rawValue, out object? typedValue)
         {
@@ -257,7 +260,7 @@ namespace Silver.Blazor.Components.General
             }
             catch
             {
-                return false; // Conversion failed → fallback to string
+                return false; // Conversion failed → the caller leaves the attribute out
             }
         }
 
