@@ -119,12 +119,12 @@ namespace Silver.Blazor.Components.General.InputForm
         {
             // This runs only after an upload, which is what turns InputValue into a
             // Dictionary<string, byte[]>. Entries are keyed by file name, and the lookup here uses
-            // the uploader's file Id, so an entry is removed only when the two match.
+            // the uploader's file name as well.
             Dictionary<string, byte[]> dic = parameter.InputValue as Dictionary<string, byte[]>;
             Syncfusion.Blazor.Inputs.FileInfo fileInfo = args.FilesData.First();
-            if (dic.ContainsKey(fileInfo.Id))
+            if (dic.ContainsKey(fileInfo.Name))
             {
-                dic.Remove(fileInfo.Id);
+                dic.Remove(fileInfo.Name);
             }
         }
 
@@ -276,10 +276,14 @@ namespace Silver.Blazor.Components.General.InputForm
 
         private List<SilverComboBoxModel> GetSourceList(SourceBaseSettings sourceSettings)
         {
-            // The result can be null when no incoming variable has the configured ID, and the
-            // switch below dereferences it.
+            // The result can be null when no incoming variable has the configured ID, and an
+            // empty list is returned in that case.
             ActionVariable? TargetVariable = GetTargetVariable(sourceSettings);
             List<SilverComboBoxModel> list = new List<SilverComboBoxModel>();
+            if (TargetVariable == null)
+            {
+                return list;
+            }
             switch (TargetVariable.Type)
             {
                 case ActionVariableTypes.BusinessEntityList:
