@@ -73,7 +73,7 @@ namespace Silver.Blazor.Components
 
             // A drop-down list always loads its items; otherwise a lookup runs only when a stored
             // key has no display text yet, so the text can be filled in from the loaded rows.
-            if (Sbep.Mapping.Input.ControlType.Contains("CSSilverDropDownList") || (ValueDisplay == "" && Value != ""))
+            if (Sbep.Mapping.Input.ControlType.Contains("CSSilverDropDownList") || (string.IsNullOrEmpty(ValueDisplay) && Value != ""))
             {
                 await LoadLookup();
                 // LoadLookup opens the pop-up, so it is closed again here to keep it hidden on
@@ -111,6 +111,7 @@ namespace Silver.Blazor.Components
                 // The table filters only on LookupTableSearchTerm, so it sees the typed text once
                 // the delay has passed.
                 LookupTableSearchTerm = LookupTableSearchTermInput;
+                StateHasChanged();
             });
         }
 
@@ -133,7 +134,7 @@ namespace Silver.Blazor.Components
 
                 // A display text that is already set is kept; only an empty one is taken from the
                 // matching row.
-                if (ValueDisplay == "" && Value != null && Value != "")
+                if (string.IsNullOrEmpty(ValueDisplay) && Value != null && Value != "")
                 {
                     SilverBlazorComboBoxModel selectedCombo = ComboList.Where(x => x.ComboValue == Value).FirstOrDefault();
                     if (selectedCombo != null)
