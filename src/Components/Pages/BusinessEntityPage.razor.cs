@@ -241,7 +241,7 @@ public class BusinessEntityPage : SilverSolutionComponentBase, IDisposable
         RefreshId = Guid.NewGuid();
         var sbeResult = await AuthorizationOperations.RunAsync(() => controllerService.GetSbeAsync(ControllerName, (string)Id!));
 
-        if (!sbeResult.Succeeded)
+        if (!sbeResult.Succeeded || SbeEditState == null)
             return;
 
         SbeEditState.Sbe = sbeResult.Value;
