@@ -141,9 +141,10 @@ public class FileCleanupReport : SilverSolutionComponentBase
                             {
                                 File.Delete(file.FullPath);
                             }
-                            else if( Directory.Exists(file.FullPath))
+                            else if( Directory.Exists(file.FullPath) && !FileList.Except(OrphanFileList).Any(x => x.FullPath.StartsWith(file.FullPath + Path.DirectorySeparatorChar)))
                             {
-                                // Deletes recursively, so a GUID- or hash-named folder goes with
+                                // A folder holding a kept item is skipped; otherwise this deletes
+                                // recursively, so a GUID- or hash-named folder goes with
                                 // everything under it.
                                 Directory.Delete(file.FullPath, true);
                             }
@@ -324,9 +325,9 @@ private bool IsHash(string name)
                          }
                         var result = search.Value;
 
-                        // A result that carries errors is not taken as a match, so the search
-                        // moves on to the next property.
-                        if (result != null && result.Count > 0 && result.Errors.Count == 0)
+                        // A result that carries errors is treated like a match, so the file
+                        // is kept.
+                        if (result != null && (result.Errors.Count > 0 || result.Count > 0))
                         {
                             // mark name as Found
                             return false;
