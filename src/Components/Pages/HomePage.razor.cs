@@ -136,7 +136,7 @@ namespace Silver.Blazor.Components.Pages
             {
                 return false;
             }
-            if (externalStartPage.StartsWith("/"))
+            if (externalStartPage.StartsWith("/") && externalStartPage.Trim() != "/")
             {
                 navManager.NavigateTo(externalStartPage, false, false);
             }
