@@ -121,7 +121,7 @@ public partial class SbelTable : ComponentBase
 
     public async Task GetItems(List<SearchFieldModel> searchFields = null)
     {
-        await Task.Run(async () =>
+        await Task.Run(() =>
         {
             if (!SbelIsGiven)
             {
@@ -141,22 +141,21 @@ public partial class SbelTable : ComponentBase
                 Sbel.GetEntities(sbe, SilverBC.BusinessObjects, 0, 100000);
                 
             }
-            await OnSbelLoaded.InvokeAsync(true);
-            // The grid table is rebuilt only after listeners have been told the list is loaded.
-            CreateTableFromSbel();
-
-            // Persisted grid state is reset only on a controller change, and the name is recorded
-            // so later parameter sets skip reloading.
-            if (currentTableState != ControllerName)
-            {
-                if (sfGridObj != null)
-                    await sfGridObj.ResetPersistData();
-                currentTableState = ControllerName;
-            }
-
-            IsLoading = false;
-
         });
+        await OnSbelLoaded.InvokeAsync(true);
+        // The grid table is rebuilt only after listeners have been told the list is loaded.
+        CreateTableFromSbel();
+
+        // Persisted grid state is reset only on a controller change, and the name is recorded
+        // so later parameter sets skip reloading.
+        if (currentTableState != ControllerName)
+        {
+            if (sfGridObj != null)
+                await sfGridObj.ResetPersistData();
+            currentTableState = ControllerName;
+        }
+
+        IsLoading = false;
     }
 
     private void CreateTableFromSbel()
