@@ -303,9 +303,8 @@ namespace Silver.Blazor.Components
                     case "int":
                         if (BaseEntityProperty.Mapping.TreatAsBoolean)
                         {
-                            // A stored "0", or anything else other than "1", restores as false
-                            // rather than not set.
-                            BoolValue = SearchFieldModel.Value == "1" ? true : false;
+                            // A missing value restores as not set; anything other than "1" as false.
+                            BoolValue = SearchFieldModel.Value == null ? null : SearchFieldModel.Value == "1";
                         }
                         else
                         {
@@ -341,11 +340,13 @@ namespace Silver.Blazor.Components
                         break;
                     case "string":
                         StringValue = SearchFieldModel.Value;
+                        Operator = SearchFieldModel.Operator;
                         break;
                     case "datetime":
                         // DateTime.Parse throws on an empty or malformed value, unlike the
                         // TryParse used for numbers.
                         DateTimeValue = DateTime.Parse(SearchFieldModel.Value);
+                        Operator = SearchFieldModel.Operator;
                         if (Operator.ToLower() == "between" || Operator.ToLower() == "notbetween")
                         {
                             dateTimeValueEnd = DateTime.Parse(SearchFieldModel.ValueEnd);
