@@ -96,6 +96,7 @@ namespace Silver.Blazor.Components
         [Parameter] public string ControllerName { get; set; }
         [Parameter] public List<SearchFieldModel> SearchFields { get; set; }
         public SilverBusinessController SilverBC { get; set; }
+        private string loadedControllerName;
         [Parameter] public EventCallback OnCancel { get; set; }
         [Parameter] public EventCallback<List<SearchFieldModel>> OnSearch { get; set; }
 
@@ -105,8 +106,9 @@ namespace Silver.Blazor.Components
         /// </summary>
         protected override void OnParametersSet()
         {
-            if (ControllerName != null)
+            if (ControllerName != null && ControllerName != loadedControllerName)
             {
+                loadedControllerName = ControllerName;
                 SilverBC = controllerService.GetController(ControllerName);
                 SearchInputs = new List<SearchFieldInput>();
                 LookupInputs = new List<LookupInput>();
