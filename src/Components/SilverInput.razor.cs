@@ -102,10 +102,8 @@ namespace Silver.Blazor.Components
             get { return this.value; }
             set
             {
-                // A null assignment is ignored, so once Value holds something it can never be
-                // cleared back to null, and Validate will then always pass the required check.
-                // Reassigning the same reference also raises no notification.
-                if (this.value != value && value != null)
+                // Reassigning the same reference raises no notification.
+                if (this.value != value)
                 {
                     this.value = value;
                     NotifyChange();
@@ -159,6 +157,7 @@ namespace Silver.Blazor.Components
                     this.BepAttributes.Add("disabled", true);
 
                 //assign value accordingly
+                this.value = this.Sbep.Value;
                 switch (this.Sbep.Mapping.DataType)
                 {
                     case "int":
@@ -183,8 +182,7 @@ namespace Silver.Blazor.Components
                         break;
                     case "datetime":
                     case "date":
-                        if (this.Sbep.Value != null)
-                            value = this.dateTimeValue = (DateTime?)this.Sbep.Value;
+                        value = this.dateTimeValue = (DateTime?)this.Sbep.Value;
                         break;
                     default:
                         break;
@@ -276,8 +274,8 @@ namespace Silver.Blazor.Components
             {
                 builder.OpenElement(8, "div");
                 builder.AddAttribute(9, "class", "input-wrapper py-1");
-                // The "password" type is seeded in OnParametersSet but has no case here, so it
-                // renders an empty wrapper in edit mode.
+                // The "password" type is seeded in OnParametersSet and rendered as a masked text
+                // box in edit mode.
                 switch (Sbep.Mapping.DataType)
                 {
                     case "int":
@@ -294,6 +292,9 @@ namespace Silver.Blazor.Components
                         break;
                     case "date":
                         RenderDateInput(builder);
+                        break;
+                    case "password":
+                        RenderPasswordInput(builder);
                         break;
                     default:
                         break;
@@ -333,7 +334,8 @@ namespace Silver.Blazor.Components
                     builder.AddAttribute(13, "ChildContent", (RenderFragment)(tooltipBuilder =>
                     {
                         tooltipBuilder.OpenComponent<SfSwitch<bool>>(14);
-                        tooltipBuilder.AddAttribute(15, "Checked", true);
+                        tooltipBuilder.AddAttribute(15, "Checked", IntValue != 0);
+                        tooltipBuilder.AddAttribute(87, "CheckedChanged", EventCallback.Factory.Create<bool>(this, (bool isOn) => IntValue = isOn ? 1 : 0));
                         tooltipBuilder.CloseComponent();
                     }));
                     builder.CloseComponent();
@@ -341,7 +343,8 @@ namespace Silver.Blazor.Components
                 else
                 {
                     builder.OpenComponent<SfSwitch<bool>>(16);
-                    builder.AddAttribute(17, "Checked", true);
+                    builder.AddAttribute(17, "Checked", IntValue != 0);
+                    builder.AddAttribute(88, "CheckedChanged", EventCallback.Factory.Create<bool>(this, (bool isOn) => IntValue = isOn ? 1 : 0));
                     builder.CloseComponent();
                 }
             }
@@ -399,7 +402,8 @@ namespace Silver.Blazor.Components
             else if (Sbep.Base.Mapping.TreatAsBoolean)
             {
                 builder.OpenComponent<SfSwitch<bool>>(43);
-                builder.AddAttribute(44, "Checked", true);
+                builder.AddAttribute(44, "Checked", StringValue == "1" || string.Equals(StringValue, "true", StringComparison.OrdinalIgnoreCase));
+                builder.AddAttribute(89, "CheckedChanged", EventCallback.Factory.Create<bool>(this, (bool isOn) => StringValue = isOn ? "1" : "0"));
                 builder.CloseComponent();
             }
             else
@@ -448,6 +452,18 @@ namespace Silver.Blazor.Components
                 pickerBuilder.CloseComponent();
             }));
             builder.AddComponentReferenceCapture(70, picker => DatePickerObj = (SfDatePicker<DateTime?>)picker);
+            builder.CloseComponent();
+        }
+
+        private void RenderPasswordInput(RenderTreeBuilder builder)
+        {
+            builder.OpenComponent<SfTextBox>(80);
+            builder.AddAttribute(81, "Type", InputType.Password);
+            builder.AddAttribute(82, "Placeholder", appState.Translate(Sbep.Mapping.Input.EntryHelper));
+            builder.AddAttribute(83, "CssClass", Invalid ? "invalid" : "");
+            builder.AddAttribute(84, "Value", StringValue);
+            builder.AddAttribute(85, "ValueChanged", EventCallback.Factory.Create<string>(this, (string newValue) => StringValue = newValue));
+            builder.AddAttribute(86, "ValueExpression", (Expression<Func<string>>)(() => StringValue));
             builder.CloseComponent();
         }
 
