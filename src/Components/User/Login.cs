@@ -345,17 +345,14 @@ namespace Silver.Blazor.Components.User
                 else
                 {
                     string partnerToken = await SilverJsHandler.GetCookie(tokenPartnerCookieName);
-                    if(partnerToken != null)
+                    bool loggedIn = false;
+                    if (partnerToken != null)
                     {
-                        bool loggedIn = false;
-                        if (partnerToken != null)
-                        {
-                            loggedIn = await TryLoginWithToken(partnerToken, tokenPartnerCookieName);
-                        }
-                        if (!loggedIn)
-                        {
-                            await CheckIfStayLogin();
-                        }
+                        loggedIn = await TryLoginWithToken(partnerToken, tokenPartnerCookieName);
+                    }
+                    if (!loggedIn)
+                    {
+                        await CheckIfStayLogin();
                     }
                     
                 }
@@ -412,9 +409,10 @@ namespace Silver.Blazor.Components.User
                 bool stayLogin;
                 if (bool.TryParse(stayLoginStr, out stayLogin))
                 {
-                    LoginModel = await SilverJsHandler.GetEncryptedCookie<LoginViewModel>(loginModelCookieName);
-                    if (LoginModel is not null)
+                    LoginViewModel storedModel = await SilverJsHandler.GetEncryptedCookie<LoginViewModel>(loginModelCookieName);
+                    if (storedModel is not null)
                     {
+                        LoginModel = storedModel;
                         await UpdateLoadingText("Loging in...");
                         await LoginOnValid();
                     }
