@@ -51,92 +51,108 @@ namespace Silver.Blazor.ExtendedServices
 
             processing = true;
             List<Task> tasks = new List<Task>();
-
-            bool solutionsHasBg = false;
-
-            foreach (var solution in SilverApplication.Instance.Solutions)
+            List<IServiceScope> userScopes = new List<IServiceScope>();
+            try
             {
-                var scope = serviceScopeFactory.CreateScope();
-                actionService = scope.ServiceProvider.GetRequiredService<IActionService>();
 
-                List<BackgroundAction> bgActions = actionService.GetBackgroundActions(solution);
+                bool solutionsHasBg = false;
 
-                // A solution with no published action is skipped and does not set solutionsHasBg.
-                if (bgActions == null || bgActions.Count == 0 || !bgActions.Any(x => x.Published))
-                    continue;
-
-                solutionsHasBg = true;
-                var usersActionGroup = bgActions.GroupBy(x => x.UserId);
-
-
-                foreach (var userGroup in usersActionGroup)
+                foreach (var solution in SilverApplication.Instance.Solutions)
                 {
+                    using var scope = serviceScopeFactory.CreateScope();
+                    actionService = scope.ServiceProvider.GetRequiredService<IActionService>();
 
-                    using (var userScope = serviceScopeFactory.CreateScope())
+                    List<BackgroundAction> bgActions = actionService.GetBackgroundActions(solution);
+
+                    // A solution with no published action is skipped and does not set solutionsHasBg.
+                    if (bgActions == null || bgActions.Count == 0 || !bgActions.Any(x => x.Published))
+                        continue;
+
+                    solutionsHasBg = true;
+                    var usersActionGroup = bgActions.GroupBy(x => x.UserId);
+
+
+                    foreach (var userGroup in usersActionGroup)
                     {
-                        IUserService userService = userScope.ServiceProvider.GetRequiredService<IUserService>();
- 
-                        var user = await userService.AuthenticateUserBySilverUserId(userGroup.Key);
- 
 
-                        // A group's actions run only if the user service reports a logged-in user
-                        // after authenticating the group's user id; otherwise the whole group is
-                        // skipped.
-                        if (userService._loggedInUser != null)
+                        var userScope = serviceScopeFactory.CreateScope();
+                        userScopes.Add(userScope);
                         {
-                            foreach (BackgroundAction action in userGroup)
+                            IUserService userService = userScope.ServiceProvider.GetRequiredService<IUserService>();
+ 
+                            var user = await userService.AuthenticateUserBySilverUserId(userGroup.Key);
+ 
+
+                            // A group's actions run only if the user service reports a logged-in user
+                            // after authenticating the group's user id; otherwise the whole group is
+                            // skipped.
+                            if (userService._loggedInUser != null)
                             {
-                                if (!action.Published)
-                                    continue;
-
-                                // Actions that have not started yet, or whose EndAt has passed,
-                                // are skipped. A null EndAt means the action has no end.
-                                if (action.StartAt > DateTime.Now)
-                                    continue;
-
-                                if (action.EndAt.HasValue && action.EndAt < DateTime.Now)
-                                    continue;
-
-
-                                //One time action
-                                if (action.RecurrentValue == 0 && action.SuccessFullRuns.Count > 0)
-                                    continue;
-
-                                //Recurency with tries
-                                if (action.NumberOfTries > 0 && action.SuccessFullRuns.Count >= action.NumberOfTries)
-                                    continue;
-
-                                // Example: type minutes, RecurrentValue 15, last run at 10:00
-                                // gives a next time of 10:15, so the action is skipped on every
-                                // tick until then.
-                                if (action.RecurrentValue > 0)
+                                foreach (BackgroundAction action in userGroup)
                                 {
-                                    var nextTime = GetNextRecurrentTime(action);
-
-                                    if (nextTime > DateTime.Now)
+                                    if (!action.Published)
                                         continue;
-                                }
 
-                                // Tasks are collected across all users and solutions and awaited
-                                // together, so actions run concurrently.
-                                tasks.Add(RunAction(userScope, solution, action));
+                                    // Actions that have not started yet, or whose EndAt has passed,
+                                    // are skipped. A null EndAt means the action has no end.
+                                    if (action.StartAt > DateTime.Now)
+                                        continue;
+
+                                    if (action.EndAt.HasValue && action.EndAt < DateTime.Now)
+                                        continue;
+
+
+                                    //One time action
+                                    if (action.RecurrentValue == 0 && action.SuccessFullRuns.Count > 0)
+                                        continue;
+
+                                    //Recurency with tries
+                                    if (action.NumberOfTries > 0 && action.SuccessFullRuns.Count >= action.NumberOfTries)
+                                        continue;
+
+                                    // Example: type minutes, RecurrentValue 15, last run at 10:00
+                                    // gives a next time of 10:15, so the action is skipped on every
+                                    // tick until then.
+                                    if (action.RecurrentValue > 0)
+                                    {
+                                        var nextTime = GetNextRecurrentTime(action);
+
+                                        if (nextTime > DateTime.Now)
+                                            continue;
+                                    }
+
+                                    // Tasks are collected across all users and solutions and awaited
+                                    // together, so actions run concurrently.
+                                    tasks.Add(RunAction(userScope, solution, action));
+                                }
                             }
                         }
                     }
                 }
-            }
 
-            // When no solution has background actions there is nothing to await, and processing is
-            // cleared so the next tick can run.
-            if (!solutionsHasBg)
-            {
-                delayTime = delayTime * 2;
+                // When no solution has background actions there is nothing to await, and processing is
+                // cleared so the next tick can run.
+                if (!solutionsHasBg)
+                {
+                    delayTime = delayTime * 2;
+                    processing = false;
+                    return;
+                }
+
+                await Task.WhenAll(tasks);
                 processing = false;
-                return;
             }
-
-            await Task.WhenAll(tasks);
-            processing = false;
+            catch (Exception ex)
+            {
+                Console.WriteLine($"Error: background actions failed: {ex.Message}");
+            }
+            finally
+            {
+                await Task.WhenAll(tasks).ContinueWith(_ => { });
+                foreach (var scopeToDispose in userScopes)
+                    scopeToDispose.Dispose();
+                processing = false;
+            }
         }
 
         public async Task StartAsync(CancellationToken cancellationToken)
