@@ -98,7 +98,7 @@ public class SilverBlazorAuthenticationStateProvider(
             claims.Add(new Claim(ClaimTypes.Role, userType.ToString()));
             var userRoles = _userService.GetUserRoles();
             claims.Add(new Claim(ClaimTypes.Role, currentUser.CurrentSolution));
-            if (currentUser.CurrentUserName.Contains("BackOffice"))
+            if (userRoles.Any(r => r.Data.Property("Code").ValueToString == "BackOffice"))
             {
                 claims.Add(new Claim(ClaimTypes.Role, "Editor"));
             }
