@@ -46,8 +46,8 @@ public class SilverJsHandler : ISilverJsHandler
     /// </summary>
     public async ValueTask<bool> IsSmallScreen()
     {
-        var res = await _jsRuntime.InvokeAsync<object>("isSmallScreen");
-        return true;
+        var res = await _jsRuntime.InvokeAsync<bool>("isSmallScreen");
+        return res;
     }
 
     /// <summary>
