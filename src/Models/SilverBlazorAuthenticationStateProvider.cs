@@ -21,12 +21,14 @@ namespace Silver.Blazor.Models
     /// an anonymous principal with no identity, so authorization checks treat the user as signed
     /// out.
     /// </summary>
-    public class SilverBlazorAuthenticationStateProvider : AuthenticationStateProvider
+    public class SilverBlazorAuthenticationStateProvider : AuthenticationStateProvider, IDisposable
     {
         private readonly IUserService _userService ;
         private readonly ISilverJsHandler _jsHandler;
         private readonly IToastService _toastService;
         private readonly IAppState _appState;
+        private SilverUserSession _notificationSession;
+        private EventHandler<INotification> _notificationHandler;
 
         public SilverBlazorAuthenticationStateProvider(IUserService userService, ISilverJsHandler jsHandler, IToastService toastService, IAppState appState)
         {
@@ -54,9 +56,15 @@ namespace Silver.Blazor.Models
             // App state is loaded before claims are built, keyed by the session's current user as
             // a string.
             await _appState.LoadAsync(currentUser.CurrentUser.ToString());
-            // Each call adds another handler to the same session, so repeated state requests can
-            // show one notice as several toasts.
-            SetUserNotificationHandler(currentUser);
+            // The handler is added only once per session, so repeated state requests show each
+            // notice as a single toast; it is removed when the session changes or on dispose.
+            if (!ReferenceEquals(_notificationSession, currentUser))
+            {
+                if (_notificationSession != null)
+                    _notificationSession.OnNotification -= _notificationHandler;
+                _notificationSession = currentUser;
+                SetUserNotificationHandler(currentUser);
+            }
             var user = GetCurrentUserClaimPrincipal(currentUser);
 
             return new AuthenticationState(user);
@@ -66,7 +74,7 @@ namespace Silver.Blazor.Models
         private void SetUserNotificationHandler(SilverUserSession currentUser)
         {
             // Info maps to a success toast and Alert to an error toast; any other type is ignored.
-            currentUser.OnNotification += (object sender, INotification notification) =>
+            _notificationHandler = (object sender, INotification notification) =>
             {
                 switch (notification.TypeOfNotification)
                 {
@@ -83,6 +91,13 @@ namespace Silver.Blazor.Models
                         break;
                 }
             };
+            currentUser.OnNotification += _notificationHandler;
+        }
+
+        public void Dispose()
+        {
+            if (_notificationSession != null)
+                _notificationSession.OnNotification -= _notificationHandler;
         }
 
         private ClaimsPrincipal GetCurrentUserClaimPrincipal(SilverUserSession currentUser)
@@ -98,8 +113,8 @@ namespace Silver.Blazor.Models
             {
                 userRoles.Add(new Claim(ClaimTypes.Role, userType.ToString()));
                 var securityRights = _userService.GetUserRoles();
-                // Any user name containing "BackOffice" also gets the Editor role.
-                if (currentUser.CurrentUserName.Contains("BackOffice"))
+                // A user holding the BackOffice role also gets the Editor role.
+                if (securityRights.Any(r => r.Data.Property("Code").ValueToString == "BackOffice"))
                 {
                     userRoles.Add(new Claim(ClaimTypes.Role, "Editor"));
                 }
