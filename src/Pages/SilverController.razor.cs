@@ -61,7 +61,7 @@ namespace Silver.Blazor.Pages
         }
         private void OnRefreshHotKey()
         { 
-            sbelTable.CallRefresh();
+            sbelTable?.CallRefresh();
         }
 
         SilverBusinessEntityList BulkActionSbel { get; set; }
@@ -122,7 +122,7 @@ namespace Silver.Blazor.Pages
                 __builder.OpenElement(24, "div");
                 __builder.AddAttribute(25, "class", "search-container mr-5");
                 __builder.OpenElement(26, "button");
-                __builder.AddAttribute(27, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => sbelTable.CallRefresh()));
+                __builder.AddAttribute(27, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => sbelTable?.CallRefresh()));
                 __builder.AddAttribute(28, "class", "btn btn-primary mr-2");
                 __builder.AddAttribute(29, "id", "refreshBtn");
                 __builder.AddAttribute(30, "title", "Refresh");
@@ -270,9 +270,11 @@ namespace Silver.Blazor.Pages
                     __builder.AddAttribute(101, "ChildContent", (RenderFragment)(dialogBuilder =>
                     {
                         dialogBuilder.OpenComponent<DialogEvents>(102);
-                        // Closing the dialog in any way, including Escape or the close icon,
-                        // clears the selection and restores the list address.
+                        // Escape or the close icon first asks through DialogCloseConfirm while there
+                        // are unsaved changes; once closed, the selection is cleared and the list
+                        // address restored.
                         dialogBuilder.AddAttribute(103, "Closed", EventCallback.Factory.Create<CloseEventArgs>(this, OnDeselection));
+                        dialogBuilder.AddAttribute(104, "OnClose", EventCallback.Factory.Create<BeforeCloseEventArgs>(this, DialogCloseConfirm));
                         dialogBuilder.CloseComponent();
                         dialogBuilder.OpenComponent<DialogAnimationSettings>(105);
                         dialogBuilder.AddAttribute(106, "Duration", 200d);
@@ -404,7 +406,8 @@ namespace Silver.Blazor.Pages
         {
 
             await controllerService.UpsertSbeAsync(updatedSbe, false);
-            SelectedSbe = null;
+            await OnDeselection();
+            sbelTable?.CallRefresh();
         }
         /// <summary>
         /// When applyQueryValues is true, each query key is treated as a property name. For
@@ -442,7 +445,7 @@ namespace Silver.Blazor.Pages
             SearchFields = searchFields;
             showSearchFields = false;
             await UpdateSearchFieldQueries();
-            sbelTable.CallRefresh();
+            sbelTable?.CallRefresh();
             StateHasChanged();
         }
         private async Task Cancel()
@@ -470,7 +473,7 @@ namespace Silver.Blazor.Pages
                     SearchFields.Remove(deletedSearchField);
                     await UpdateSearchFieldQueries();
                 }
-                sbelTable.CallRefresh();
+                sbelTable?.CallRefresh();
                 StateHasChanged();
             }
         }
@@ -495,11 +498,12 @@ namespace Silver.Blazor.Pages
                     }
                 }
             }
-            await UpdateUrl($"search/{ControllerName}?{string.Join('&', items)}");
+            await UpdateUrl($"/search/{ControllerName}?{string.Join('&', items)}");
         }
         private void OnSbelLoad(SilverBusinessEntityList sbel)
         {
             BulkActionSbel = sbel;
+            _ = InvokeAsync(StateHasChanged);
         }
 
         private void BulkActionMethodExecuted()
