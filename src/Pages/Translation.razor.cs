@@ -445,8 +445,9 @@ namespace Silver.Blazor.Pages
              // the instance the inputs have been editing.
              var translation = (SilverTranslation)ctx.Model;
             langService.Translation.UpsertTranslation(translation);
-            // The success notice appears only when the service reports no errors. The list is
-            // reloaded and the dialog closes in either case.
+            // The success notice appears only when the service reports no errors. On errors the
+            // dialog stays open with the edits and each error is shown; otherwise the list is
+            // reloaded and it closes.
             if (langService.Translation.Errors.Count == 0)
             {
                 userService.SetNotification(new Notification()
@@ -455,6 +456,12 @@ namespace Silver.Blazor.Pages
                     TypeOfNotification = INotification.NotificationType.success
                 });
 
+            }
+            else
+            {
+                foreach (var error in langService.Translation.Errors)
+                    userService.SetNotification(new Notification() { Message = error.Message, Title = error.ErrorType.ToString(), TypeOfNotification = INotification.NotificationType.Error });
+                return;
             }
             var selectedTerm = SelectedTranslation.SourceTerm;
             // The list is reloaded from the service and not patched in place, so new rows and any
