@@ -14,7 +14,7 @@ using Syncfusion.Blazor.Navigations;
 
 namespace Silver.Blazor.Shared
 {
-    public class SilverMainLayout:LayoutComponentBase {
+    public class SilverMainLayout:LayoutComponentBase, IDisposable {
         [Inject]
         public IIndexButtonService IndexButtonService { get; set; }
 
@@ -160,9 +160,13 @@ namespace Silver.Blazor.Shared
         }
         protected override void OnAfterRender(bool firstRender)
         {
-            // This subscribes on every render, not only the first, so each render adds one more
-            // handler to the static event.
-            SilverApplication.OnAppReload += s =>
+            // This subscribes on the first render only, so the static event holds one handler
+            // for this layout; Dispose removes it.
+            if (!firstRender)
+            {
+                return;
+            }
+            appReloadHandler = s =>
             {
                 try
                 {
@@ -175,7 +179,14 @@ namespace Silver.Blazor.Shared
                     throw;
                 }
             };
+            SilverApplication.OnAppReload += appReloadHandler;
+        }
 
+        private Action<string> appReloadHandler;
+
+        public void Dispose()
+        {
+            SilverApplication.OnAppReload -= appReloadHandler;
         }
 
         private void Refresh()
