@@ -18,7 +18,7 @@ using System.Data;
 namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents.Form
 {
    
-    public class BeViewForm : SilverSolutionComponentBase
+    public class BeViewForm : SilverSolutionComponentBase, IDisposable
     {
         [Inject]
         private IValueEvaluatorService valEvaluatorService { get; set; }
@@ -158,11 +158,19 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents.Form
 
         /// <summary>
         /// Each handler re-renders through InvokeAsync, because these events can fire off the
-        /// renderer's thread.
+        /// renderer's thread. The app state handler is removed on dispose, so appState does not
+        /// keep this component reachable.
         /// </summary>
         protected override void OnInitialized()
         {
-            appState.OnChange += () => InvokeAsync(StateHasChanged);
+            appState.OnChange += OnAppStateChange;
+        }
+
+        private void OnAppStateChange() => InvokeAsync(StateHasChanged);
+
+        public void Dispose()
+        {
+            appState.OnChange -= OnAppStateChange;
         }
 
         private ExtendedServices.SbeEditState subscribedState;
