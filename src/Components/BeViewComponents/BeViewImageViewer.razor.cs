@@ -41,10 +41,10 @@ namespace Silver.Blazor.Components.BeViewComponents
                 {
                     builder.OpenElement(12, "div");
                     builder.AddAttribute(13, "class", "col-3 p-0");
+                    builder.AddAttribute(18, "onclick", EventCallback.Factory.Create(this, () => SelectedImage = (byte[])imageBep.Value));
                     builder.OpenElement(14, "div");
                     builder.AddAttribute(15, "class", "sub-photo-container flex");
                     builder.OpenComponent<ThumbnailImage>(16);
-                    // Thumbnails only display; none changes SelectedImage when clicked.
                     builder.AddAttribute(17, "Bytes", (object)(byte[])imageBep.Value);
                     builder.CloseComponent();
                     builder.CloseElement();
