@@ -71,10 +71,11 @@ namespace Silver.Blazor.Components.General.Dashboard
                 // The source ID selects which declared return parameter holds the table. Its name
                 // is then matched against the returned results.
                 var tableAvM = GridAccumulationChartItem.SourceMethodAction.ReturnParameters.FirstOrDefault(x => x.ID == GridAccumulationChartItem.Source);
-                ActionVariable beActionVar = returnResult.ReturnResults.FirstOrDefault(x => x.Name == tableAvM.Name)!;
+                ActionVariable beActionVar = tableAvM == null ? null : returnResult.ReturnResults.FirstOrDefault(x => x.Name == tableAvM.Name);
                 // A DataTable and a SilverBusinessEntityList are both converted into ExpandoObject
-                // rows for the chart. Any other type leaves StatisticsDetails as it was.
-                switch (beActionVar.Variable)
+                // rows for the chart. Any other type, or no matching result, leaves StatisticsDetails
+                // as it was.
+                switch (beActionVar?.Variable)
                 {
                     case DataTable dt:
                         {
@@ -84,7 +85,7 @@ namespace Silver.Blazor.Components.General.Dashboard
 
                     default:
                         {
-                            var sbel = beActionVar.Variable as SilverBusinessEntityList;
+                            var sbel = beActionVar?.Variable as SilverBusinessEntityList;
                             if (sbel != null)
                             {
                                 StatisticsDetails = sbel.ToExpandoList();
