@@ -355,7 +355,7 @@ public class LookupInput : SilverSolutionComponentBase
         // Drop-down and combo box controls always need the list. A browser input loads only when a
         // value exists without display text, so it can show that text.
         if ((Sbep.Mapping.Input.ControlType.Contains("CSSilverDropDownList") ||
-             Sbep.Mapping.Input.ControlType.Contains("CSSilverCombobox")) || ValueDisplay == "" && Value != "")
+             Sbep.Mapping.Input.ControlType.Contains("CSSilverCombobox")) || string.IsNullOrEmpty(ValueDisplay) && Value != "")
         {
             // Renders before the awaited load, so the component shows its state while the query is
             // running.
@@ -498,7 +498,7 @@ public class LookupInput : SilverSolutionComponentBase
 
             // The display text is filled from the list only when none came from the property's
             // LookUpValue. An existing display text is never overwritten here.
-            if (ValueDisplay == "" && Value != null
+            if (string.IsNullOrEmpty(ValueDisplay) && Value != null
                                    && Value != "")
             {
                 var selectedCombo = ComboList.Where(x => x.StringValue == Value).FirstOrDefault();
