@@ -140,7 +140,7 @@ namespace Silver.Blazor.Pages
             }
             string link1 = solution.BuildingConfiguration.Reception.ExternalStartpage;
             if (link1 == "") return false;
-            if (link1.StartsWith("/"))
+            if (link1.StartsWith("/") && link1.Trim() != "/")
             {
                 navManager.NavigateTo(link1, false, false);
             }
