@@ -97,8 +97,14 @@ namespace Silver.Blazor.Components.Pages
                 notification.TypeOfNotification = INotification.NotificationType.Success;
                 userService.SetNotification(notification);
             }
-            // Reloads even when the upsert reported errors, so the grid shows stored data rather
-            // than the form's unsaved edits.
+            else
+            {
+                // On errors the dialog stays open with the edits, and each error is shown.
+                foreach (var error in langService.Translation.Errors)
+                    userService.SetNotification(new Notification() { Message = error.Message, Title = error.ErrorType.ToString(), TypeOfNotification = INotification.NotificationType.Error });
+                return;
+            }
+            // Reloads after a successful upsert, so the grid shows the stored data.
             Translations = langService.Translation.GetAllTranslations();
 
             // Clearing this closes the form dialog, which is rendered only while it is non-null.
