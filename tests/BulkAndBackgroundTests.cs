@@ -174,6 +174,33 @@ public class BulkAndBackgroundTests
         finally { Directory.Delete(copy, true); }
     }
 
+    [Fact]
+    public async Task AnActionThatFailsLeavesTheOthersOfThePassToRun()
+    {
+        string copy = TestApp.LoadCopy();
+        try
+        {
+            var failing = new BackgroundAction { Name = "Failing", UserId = "1", Published = true, StartAt = DateTime.Now.AddDays(-1),
+                Controller = "NoSuch", PropertyName = "Text", Expression = "'x'" };
+            var last = new BackgroundAction { Name = "Last", UserId = "1", Published = true, StartAt = DateTime.Now.AddDays(-1),
+                Controller = "Checks", PropertyName = "Text", Expression = "'last'" };
+            File.WriteAllText(Path.Combine(copy, "Sample", "backgroundactions.json"), JsonConvert.SerializeObject(new[] { failing, last }, SilverApplication.JsonSettings));
+            using var context = TestApp.Context(copy);
+            var service = context.Services.GetServices<IHostedService>().OfType<BackgroundActionService>().Single();
+            var actions = context.Services.GetRequiredService<IActionService>();
+            var solution = SilverApplication.Instance.Solutions[0];
+
+            await service.StartAsync(default);
+            try
+            {
+                WaitFor(() => Assert.Single(actions.GetBackgroundActions(solution).Single(a => a.Name == "Last").SuccessFullRuns));
+            }
+            finally { await service.StopAsync(default); service.Dispose(); }
+            Assert.Empty(actions.GetBackgroundActions(solution).Single(a => a.Name == "Failing").SuccessFullRuns);
+        }
+        finally { Directory.Delete(copy, true); }
+    }
+
     private static void WaitFor(Action assertion)
     {
         for (var until = DateTime.Now + Wait; ; Thread.Sleep(50))

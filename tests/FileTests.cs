@@ -176,6 +176,28 @@ public class FileTests : IDisposable
     }
 
     [Fact]
+    public void CleanupKeepsAnUnreferencedGuidNamedFolderThatHoldsAReferencedFile()
+    {
+        using var context = NewContext(out string solutions);
+        string files = Path.Combine(solutions, "Sample", "files");
+        string folder = Path.Combine(files, "0c6f3b7e-2f64-4c55-9d7e-5a1e1e0c9b21");
+        string referenced = Path.Combine(folder, "fe1b4c2d-1213-4ef8-8c26-bb738fcc5974.txt");
+        Directory.CreateDirectory(folder);
+        File.Move(Path.Combine(files, Path.GetFileName(referenced)), referenced);
+
+        var dialogs = context.Render<SfDialogProvider>();
+        var report = context.Render<FileCleanupReport>();
+        report.WaitForAssertion(() => Assert.Contains(Path.GetFileName(folder), report.Find("tbody").TextContent));
+        foreach (var box in report.FindAll("tbody input[type=checkbox]"))
+            box.Change(true);
+        report.Find("button.btn-warning").Click();
+        dialogs.Find("button.btn-primary").Click();
+
+        report.WaitForAssertion(() => Assert.Contains(Path.GetFileName(folder), Assert.Single(report.FindAll("tbody tr")).TextContent));
+        Assert.True(File.Exists(referenced));
+    }
+
+    [Fact]
     public async Task ADocumentPreviewsTheTextOfItsFileServerFile()
     {
         using var context = NewContext(out _);

@@ -55,6 +55,19 @@ public class KanbanTests : IDisposable
         page.WaitForAssertion(() => Assert.Equal(board, Board(page)));
     }
 
+    [Fact]
+    public void ATaskWithoutAStatusLeavesTheOtherTasksOnTheBoard()
+    {
+        string file = Path.Combine(solutions, "Sample", "data", "Task.json");
+        var tasks = JArray.Parse(File.ReadAllText(file));
+        tasks.Add(new JObject { ["TaskId"] = 7, ["Title"] = "No status" });
+        File.WriteAllText(file, tasks.ToString());
+
+        var page = RenderTasks();
+
+        page.WaitForAssertion(() => Assert.Equal("To do:1,3,5|Doing:2|Done:4,6", Board(page)));
+    }
+
     /// <summary>To do may go to Doing only, Doing anywhere, Done back to Doing only (the columns' TransitionValues).</summary>
     [Theory]
     [InlineData(2, "Done", "3", "To do:1,3,5|Doing:|Done:2,4,6")]

@@ -113,6 +113,20 @@ public class ListTests
         Assert.Equal(chip, page.FindAll(".badge").SingleOrDefault()?.TextContent);
     }
 
+    [Fact]
+    public void RemovingSearchChipsOfANamedListKeepsTheListNameInTheAddress()
+    {
+        using var context = NewContext(TestApp.SolutionsPath);
+        var nav = context.Services.GetRequiredService<NavigationManager>();
+        var page = RenderOrders(context, "?listname=OrderCards&operatorQuantity=between&Quantity=1&QuantityEndValue=5&operatorOrderId=between&OrderId=1&OrderIdEndValue=9");
+
+        page.WaitForAssertion(() => Assert.Equal(2, page.FindAll(".badge.rounded-pill").Count));
+        page.FindAll(".badge button.btn-close")[0].Click();
+        page.WaitForAssertion(() => Assert.StartsWith("/Orders?listname=OrderCards&", (string)context.JSInterop.Invocations["replaceURL"].Last().Arguments[0]));
+        page.WaitForAssertion(() => page.Find(".badge button.btn-close").Click());
+        page.WaitForAssertion(() => Assert.EndsWith("/Orders?listname=OrderCards", nav.Uri));
+    }
+
     [Theory]
     [InlineData("{Quantity} > 100", false)]
     [InlineData("{Customer} = 'Globex'", true)]

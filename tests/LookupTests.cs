@@ -112,6 +112,15 @@ public class LookupTests : IDisposable
     }
 
     [Fact]
+    public void ABrowserInputGivenOnlyAKeyShowsTheNameOfItsRecord()
+    {
+        context.Services.GetRequiredService<NavigationManager>().NavigateTo("/Contacts/new?CustomerId=2");
+        var page = context.Render<BusinessEntityPage>(p => p.Add(x => x.ControllerName, "Contacts").Add(x => x.Id, "new"));
+
+        page.WaitForAssertion(() => Assert.Equal("Globex", Field(page, "Customer").QuerySelector("button.form-control").TextContent));
+    }
+
+    [Fact]
     public void TheListsSearchDialogFiltersByTheCustomerPickedInItsLookup()
     {
         TestApp.SignIn(context).GetAwaiter().GetResult();

@@ -70,6 +70,25 @@ public class ShellTests
     }
 
     [Fact]
+    public async Task AUserNameContainingBackOfficeGivesNoEditorRole()
+    {
+        string copy = TestApp.LoadCopy();
+        try
+        {
+            string users = Path.Combine(copy, "Sample", "data", "User.json");
+            File.WriteAllText(users, File.ReadAllText(users).Replace("\"admin\"", "\"BackOfficeAdmin\""));
+            using var context = TestApp.Context(copy);
+            await context.Services.GetRequiredService<IUserService>().Login(new LoginViewModel { UserName = "BackOfficeAdmin", Password = "silver" }, "", "");
+
+            var state = await context.Services.GetRequiredService<AuthenticationStateProvider>().GetAuthenticationStateAsync();
+
+            Assert.True(state.User.IsInRole("Admin"));
+            Assert.False(state.User.IsInRole("Editor"));
+        }
+        finally { Directory.Delete(copy, true); }
+    }
+
+    [Fact]
     public async Task LayoutShowsMenusDisplayNameSystemMenuAndTheStartPage()
     {
         using var context = NewContext();
