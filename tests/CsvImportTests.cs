@@ -9,7 +9,7 @@ using Silver.Services;
 
 namespace Silver.Tests;
 
-/// <summary>Job 25: /CSVImport and the CSV manager, on a temp copy of the sample (imports write records).</summary>
+/// <summary>/CSVImport and the CSV manager, on a temp copy of the sample (imports write records).</summary>
 [Collection(TestApp.Name)]
 public class CsvImportTests : IDisposable
 {

@@ -14,7 +14,7 @@ using Silver.Services;
 
 namespace Silver.Tests;
 
-/// <summary>Job 24: /dashboard, its panels and the methods they run, on a temp copy of the sample (tests change records).</summary>
+/// <summary>/dashboard, its panels and the methods they run, on a temp copy of the sample (tests change records).</summary>
 [Collection(TestApp.Name)]
 public class DashboardTests : IDisposable
 {

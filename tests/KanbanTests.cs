@@ -9,7 +9,7 @@ using Silver.Services;
 
 namespace Silver.Tests;
 
-/// <summary>Job 23: the Tasks page as a Kanban board of its Status lookup, on a temp copy of the sample (moves write records).</summary>
+/// <summary>the Tasks page as a Kanban board of its Status lookup, on a temp copy of the sample (moves write records).</summary>
 [Collection(TestApp.Name)]
 public class KanbanTests : IDisposable
 {
