@@ -113,13 +113,13 @@ namespace Silver.Blazor.Pages
 
 
         /// <summary>
-        /// The flag works inverted: false selects the internal start page and true the external
-        /// one. It also refreshes the cached solution that GetComponent reads.
+        /// isExternal false selects the internal start page and true the external one. It also
+        /// refreshes the cached solution that GetComponent reads.
         /// </summary>
-        bool IsComponent(bool IsInternal)
+        bool IsComponent(bool isExternal)
         {
             solution = solutionService.GetCurrentSolution();
-            if (!IsInternal)
+            if (!isExternal)
             {
                 string link = solution.BuildingConfiguration.Reception.InternalStartpage;
                 // An empty setting makes the page show the "not set" alert. Any other value counts

@@ -102,13 +102,12 @@ namespace Silver.Blazor.Components.Pages
             }
         };
 
-        private bool IsComponent(bool IsInternal)
+        private bool IsComponent(bool isExternal)
         {
             // This sets the solution field that GetComponent later reads.
             solution = solutionService.GetCurrentSolution(null);
-            // A false argument checks InternalStartpage and a true argument checks
-            // ExternalStartpage.
-            if (!IsInternal)
+            // isExternal false checks InternalStartpage and true checks ExternalStartpage.
+            if (!isExternal)
             {
                 string internalStartPage = solution.BuildingConfiguration.Reception.InternalStartpage;
                 if (internalStartPage == null || internalStartPage == "")
