@@ -66,25 +66,25 @@ namespace Silver.Blazor.Pages
         /// </summary>
         RenderFragment GetComponent(bool isExternal) => builder =>
         {
-            string ComponetName;
-            Dictionary<string, string> ParametrName = new Dictionary<string, string>();
-            string s = !isExternal ? solution.BuildingConfiguration.Reception.InternalStartpage : solution.BuildingConfiguration.Reception.ExternalStartpage;
+            string typeName;
+            Dictionary<string, string> parameters = new Dictionary<string, string>();
+            string startPage = !isExternal ? solution.BuildingConfiguration.Reception.InternalStartpage : solution.BuildingConfiguration.Reception.ExternalStartpage;
             // Index > 0 needs at least one character before '?'. A value that starts with '?' is
             // used whole as the type name.
-            int index = s.IndexOf('?',StringComparison.Ordinal);
+            int index = startPage.IndexOf('?',StringComparison.Ordinal);
             if (index > 0)
             {
-                ComponetName = s.Substring(0, index);
-                string s2 = s.Substring(index + 1, s.Length-(index+1));
-                string[] s3 = s2.Split('&');
-                foreach (string s1 in s3)
+                typeName = startPage.Substring(0, index);
+                string query = startPage.Substring(index + 1, startPage.Length-(index+1));
+                string[] pairs = query.Split('&');
+                foreach (string pair in pairs)
                 {
-                    string[] s4 = s1.Split('=');
-                    if (s4.Length > 1)
+                    string[] parts = pair.Split('=');
+                    if (parts.Length > 1)
                     {
                         // Dictionary.Add throws on a repeated key. Values are passed as strings,
                         // so the target component's parameters must accept strings.
-                        ParametrName.Add(s4[0], s4[1]);
+                        parameters.Add(parts[0], parts[1]);
                     }
                 }
                 
@@ -92,18 +92,18 @@ namespace Silver.Blazor.Pages
             }
             else
             {
-                ComponetName = s;
+                typeName = startPage;
             }
-            Type myComponentType = GetMyType(ComponetName);
+            Type componentType = GetMyType(typeName);
             // If the name resolves to no loaded type, nothing is rendered.
-            if (myComponentType != null)
+            if (componentType != null)
             {
-                builder.OpenComponent(0, myComponentType);
-                foreach (KeyValuePair<string, string> s1 in ParametrName)
+                builder.OpenComponent(0, componentType);
+                foreach (KeyValuePair<string, string> parameter in parameters)
                 {
                     // Every attribute shares sequence 1 inside one component frame, which the
                     // renderer allows for attributes.
-                    builder.AddAttribute(1, s1.Key, s1.Value);
+                    builder.AddAttribute(1, parameter.Key, parameter.Value);
                 }
 
                 builder.CloseComponent();
@@ -138,16 +138,16 @@ namespace Silver.Blazor.Pages
                 }
                 return true;
             }
-            string link1 = solution.BuildingConfiguration.Reception.ExternalStartpage;
-            if (link1 == "") return false;
-            if (link1.StartsWith("/") && link1.Trim() != "/")
+            string externalStartPage = solution.BuildingConfiguration.Reception.ExternalStartpage;
+            if (externalStartPage == "") return false;
+            if (externalStartPage.StartsWith("/") && externalStartPage.Trim() != "/")
             {
-                navManager.NavigateTo(link1, false, false);
+                navManager.NavigateTo(externalStartPage, false, false);
             }
 
-            if (link1.ToLower().StartsWith("http"))
+            if (externalStartPage.ToLower().StartsWith("http"))
             {
-                navManager.NavigateTo(link1, true);
+                navManager.NavigateTo(externalStartPage, true);
             }
             return true;
         }
