@@ -14,11 +14,11 @@ namespace Silver.Blazor.ExtendedServices
         {
             string preferencesString = JsonConvert.SerializeObject(userPreferences);
             string Id = GetUserId(authState);
-            string encriptedId = Convert.ToBase64String(Encoding.UTF8.GetBytes(preferencesString));
+            string encodedPreferences = Convert.ToBase64String(Encoding.UTF8.GetBytes(preferencesString));
             HttpResponse? response = _httpContextAccessor.HttpContext?.Response;
             if (response is not null)
             {
-                response.Cookies.Append(cookieName, encriptedId, new CookieOptions
+                response.Cookies.Append(cookieName, encodedPreferences, new CookieOptions
                 {
                     HttpOnly = true, // Ensures the cookie is not accessible via JavaScript
                     Secure = true,   // Ensures the cookie is sent over HTTPS

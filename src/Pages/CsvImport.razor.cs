@@ -198,33 +198,32 @@ public partial class CsvImport
 
     /// <summary>
     /// Returns true when the import button must stay disabled: no add/update mode chosen, no file,
-    /// no parsed rows, or no mapped columns. The flag is inverted on return, so each check clears
-    /// it.
+    /// no parsed rows, or no mapped columns. Each failed check clears valid.
     /// </summary>
     private bool IsInvalidImport()
     {
-        var invalid = true;
+        var valid = true;
 
         if (!AddRows && !UpdateRow)
         {
-            invalid = false;
+            valid = false;
         }
 
         if (csv == null)
         {
-            invalid = false;
+            valid = false;
         }
 
         if (csvExpandoObjectList == null || csvExpandoObjectList.Count == 0)
         {
-            invalid = false;
+            valid = false;
         }
 
         if (MappedColumns == null || MappedColumns.Count == 0)
         {
-            invalid = false;
+            valid = false;
         }
 
-        return !invalid;
+        return !valid;
     }
 }
