@@ -167,7 +167,7 @@ public class BusinessEntityPage : SilverSolutionComponentBase, IDisposable
         }
         else
         {
-            var sbeResult = await AuthorizationOperations.RunAsync(() => controllerService.GetSbeAsync(ControllerName, (string)Id!));
+            var sbeResult = await AuthorizationOperations.RunAsync(() => controllerService.GetSbeAsync(ControllerName, Id!));
             if (!sbeResult.Succeeded)
                 return;
             sbe = sbeResult.Value;
@@ -239,7 +239,7 @@ public class BusinessEntityPage : SilverSolutionComponentBase, IDisposable
     private async void ActionServiceRefreshRequested()
     {
         RefreshId = Guid.NewGuid();
-        var sbeResult = await AuthorizationOperations.RunAsync(() => controllerService.GetSbeAsync(ControllerName, (string)Id!));
+        var sbeResult = await AuthorizationOperations.RunAsync(() => controllerService.GetSbeAsync(ControllerName, Id!));
 
         if (!sbeResult.Succeeded || SbeEditState == null)
             return;

@@ -181,8 +181,7 @@ public class FileCleanupReport : SilverSolutionComponentBase
         {
             {
             
-                var items = new List<FileInfoModel>();
-                items = GetAllItems(directory.Path);
+                var items = GetAllItems(directory.Path);
                 if (items != null && items.Count > 0)
                 {
                     foreach (var item in items)

@@ -228,8 +228,7 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents.Form
         /// </summary>
         private BusinessEntityProperty GetBep(string propertyName)
         {
-            BusinessEntityProperty a = SbeEditState.Sbe.Data.Property(propertyName);
-            return a;
+            return SbeEditState.Sbe.Data.Property(propertyName);
         }
 
         private List<BusinessEntityProperty> GetImages()
