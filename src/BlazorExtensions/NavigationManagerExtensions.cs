@@ -69,7 +69,6 @@ public static class NavigationManagerExtensions
     /// </summary>
     public static string GetReturnParameter(this NavigationManager navManager)
     {
-        var result = "returnurl=" + Uri.EscapeDataString(navManager.Uri);
-        return result;
+        return "returnurl=" + Uri.EscapeDataString(navManager.Uri);
     }
 }

@@ -111,9 +111,7 @@ public class SilverBlazorAuthenticationStateProvider(
 
         var identity = new ClaimsIdentity(claims, "Basic");
 
-        var user = new ClaimsPrincipal(identity);
-
-        return user;
+        return new ClaimsPrincipal(identity);
     }
 
     public void NotifyAuthenticationChange()

@@ -46,8 +46,7 @@ public class SilverJsHandler : ISilverJsHandler
     /// </summary>
     public async ValueTask<bool> IsSmallScreen()
     {
-        var res = await _jsRuntime.InvokeAsync<bool>("isSmallScreen");
-        return res;
+        return await _jsRuntime.InvokeAsync<bool>("isSmallScreen");
     }
 
     /// <summary>
@@ -224,8 +223,7 @@ public class SilverJsHandler : ISilverJsHandler
     {
         try
         {
-            int result = await _jsRuntime.InvokeAsync<int>("getScrollTop", value);
-            return result;
+            return await _jsRuntime.InvokeAsync<int>("getScrollTop", value);
         }
         catch (Exception e)
         {
@@ -256,7 +254,6 @@ public class SilverJsHandler : ISilverJsHandler
 
     public async ValueTask<bool> IsDarkMode()
     {
-        var res = await _jsRuntime.InvokeAsync<bool>("isDarkMode");
-        return res;
+        return await _jsRuntime.InvokeAsync<bool>("isDarkMode");
     }
 }

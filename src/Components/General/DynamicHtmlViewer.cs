@@ -155,8 +155,7 @@ namespace Silver.Blazor.Components.General
         {
             var continer = new BaseAction();
             continer.LocalVariables.Add(new ActionVariable(continer, "Local:" + SbeEditState.Sbe.Name, SbeEditState.Sbe.Data, ActionVariableTypes.String));
-            var val = valEval.GetParameterValue(new Silver.Models.SilverModels.SilverParameter() { Value = htmlString, ParameterType = Silver.Models.SilverModels.SilverParameterType.HtmlMarkup }, continer);
-            return val;
+            return valEval.GetParameterValue(new Silver.Models.SilverModels.SilverParameter() { Value = htmlString, ParameterType = Silver.Models.SilverModels.SilverParameterType.HtmlMarkup }, continer);
         }
 
 

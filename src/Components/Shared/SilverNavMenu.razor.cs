@@ -27,10 +27,7 @@ public partial class SilverNavMenu : SilverSolutionComponentBase {
     /// A relative link, for example "Orders" gives "SilverController/Orders".
     /// </summary>
     private string GetControllerLink(string controllerName) {
-
-        var result = $"SilverController/{controllerName}";
-
-        return result;
+        return $"SilverController/{controllerName}";
     }
     [Inject]
     private IControllerService controllerService { get; set; }
