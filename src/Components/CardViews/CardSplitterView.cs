@@ -73,7 +73,7 @@ namespace Silver.Blazor.Components.CardViews
                         __builder3.AddAttribute(14, "ChildContent", new RenderFragment((__builder4) =>
                         {
                             __builder4.OpenComponent<CardView>(15);
-                            __builder4.AddComponentParameter(16, "Container", (ICardContainer)SideA);
+                            __builder4.AddComponentParameter(16, "Container", SideA);
                             __builder4.CloseComponent();
                         }));
                         __builder3.AddComponentReferenceCapture(17, (__value) => { SideAPane = (Syncfusion.Blazor.Layouts.SplitterPane)__value; });
@@ -85,7 +85,7 @@ namespace Silver.Blazor.Components.CardViews
                         __builder3.AddAttribute(22, "ChildContent", new RenderFragment((__builder4) =>
                         {
                             __builder4.OpenComponent<CardView>(23);
-                            __builder4.AddComponentParameter(24, "Container", (ICardContainer)SideB);
+                            __builder4.AddComponentParameter(24, "Container", SideB);
                             __builder4.CloseComponent();
                         }));
                         __builder3.AddComponentReferenceCapture(25, (__value) => { SideBPane = (Syncfusion.Blazor.Layouts.SplitterPane)__value; });

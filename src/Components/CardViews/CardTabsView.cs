@@ -171,7 +171,7 @@ namespace Silver.Blazor.Components.CardViews
                                 __builder4.AddAttribute(42, "style", "height:100%; width:100%;");
 
                                 __builder4.OpenComponent<CardView>(43);
-                                __builder4.AddComponentParameter(44, "Container", (ICardContainer)tabContainer);
+                                __builder4.AddComponentParameter(44, "Container", tabContainer);
                                 __builder4.CloseComponent();
 
                                 __builder4.CloseElement();

@@ -174,7 +174,7 @@ namespace Silver.Blazor.Components.DynamicMenus.SilverDynamicAccordion
             {
                 builder.OpenComponent<SDMAccordion>(62);
                 builder.AddAttribute(63, "Dept", Dept + 1);
-                builder.AddAttribute(64, "ItemsContainer", (ISilverMenuItemContainer)SilverMenuItem);
+                builder.AddAttribute(64, "ItemsContainer", SilverMenuItem);
                 builder.CloseComponent();
             }
 

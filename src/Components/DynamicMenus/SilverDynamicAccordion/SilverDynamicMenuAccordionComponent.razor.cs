@@ -31,7 +31,7 @@ public class SilverDynamicMenuAccordionComponent : SilverSolutionComponentBase
         if (Menu.Items != null && Menu.Items.Count > 0)
         {
             builder.OpenComponent<SDMAccordion>(3);
-            builder.AddAttribute(4, "ItemsContainer", (ISilverMenuItemContainer)Menu);
+            builder.AddAttribute(4, "ItemsContainer", Menu);
             builder.CloseComponent();
         }
         builder.CloseElement();

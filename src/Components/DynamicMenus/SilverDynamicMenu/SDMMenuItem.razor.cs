@@ -88,7 +88,7 @@ namespace Silver.Blazor.Components.DynamicMenus.SilverDynamicMenu
                         if (SilverMenuItem.Items != null && SilverMenuItem.Items.Count > 0)
                         {
                             childBuilder.OpenComponent<SDMMenuItems>(27);
-                            childBuilder.AddComponentParameter(28, "ItemsContainer", (ISilverMenuItemContainer)SilverMenuItem);
+                            childBuilder.AddComponentParameter(28, "ItemsContainer", SilverMenuItem);
                             childBuilder.SetKey(SilverMenuItem);
                             childBuilder.CloseComponent();
                         }
@@ -110,7 +110,7 @@ namespace Silver.Blazor.Components.DynamicMenus.SilverDynamicMenu
                             if (SilverMenuItem.Type != "Seperator" && SilverMenuItem.Type != "ThemeSelector" && SilverMenuItem.Type != "Logout" && SilverMenuItem.Type != "UserProfile")
                             {
                                 childBuilder.OpenComponent<SDMMenuItems>(33);
-                                childBuilder.AddComponentParameter(34, "ItemsContainer", (ISilverMenuItemContainer)SilverMenuItem);
+                                childBuilder.AddComponentParameter(34, "ItemsContainer", SilverMenuItem);
                                 childBuilder.SetKey(SilverMenuItem);
                                 childBuilder.CloseComponent();
                             }
@@ -134,7 +134,7 @@ namespace Silver.Blazor.Components.DynamicMenus.SilverDynamicMenu
                             if (SilverMenuItem.Type != "Seperator" && SilverMenuItem.Type != "ThemeSelector" && SilverMenuItem.Type != "Logout" && SilverMenuItem.Type != "UserProfile")
                             {
                                 childBuilder.OpenComponent<SDMMenuItems>(42);
-                                childBuilder.AddComponentParameter(43, "ItemsContainer", (ISilverMenuItemContainer)SilverMenuItem);
+                                childBuilder.AddComponentParameter(43, "ItemsContainer", SilverMenuItem);
                                 childBuilder.SetKey(SilverMenuItem);
                                 childBuilder.CloseComponent();
                             }

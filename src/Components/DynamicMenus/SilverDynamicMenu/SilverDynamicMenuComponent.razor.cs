@@ -78,7 +78,7 @@ namespace Silver.Blazor.Components.DynamicMenus.SilverDynamicMenu
                     if (Menu.Items != null && Menu.Items.Count > 0)
                     {
                         menuBuilder.OpenComponent<SDMMenuItems>(8);
-                        menuBuilder.AddComponentParameter(9, "ItemsContainer", (ISilverMenuItemContainer)Menu);
+                        menuBuilder.AddComponentParameter(9, "ItemsContainer", Menu);
                         menuBuilder.SetKey(Menu);
                         menuBuilder.CloseComponent();
                     }

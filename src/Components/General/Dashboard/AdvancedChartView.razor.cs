@@ -57,7 +57,7 @@ public class AdvancedChartView : SilverSolutionComponentBase, IDisposable
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         builder.OpenComponent<GridItemWrapper>(0);
-        builder.AddComponentParameter(1, "BaseItem", (GridBaseItem)AChart);
+        builder.AddComponentParameter(1, "BaseItem", AChart);
         // The chart and the loading indicator render as the wrapper's child content, so both sit
         // inside the grid item frame.
         builder.AddAttribute(2, "ChildContent", (RenderFragment)BuildWrapperContent);

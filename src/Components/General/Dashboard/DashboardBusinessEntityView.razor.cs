@@ -46,7 +46,7 @@ public class DashboardBusinessEntityView : SilverSolutionComponentBase
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         builder.OpenComponent<GridItemWrapper>(0);
-        builder.AddComponentParameter(1, "BaseItem", (GridBaseItem)GridBusinessEntityItem);
+        builder.AddComponentParameter(1, "BaseItem", GridBusinessEntityItem);
         builder.AddComponentParameter(2, "CssClass", css);
         builder.AddComponentParameter(3, "Title", title);
         builder.AddAttribute(4, "ChildContent", (RenderFragment)(content =>

@@ -116,7 +116,7 @@ namespace Silver.Blazor.Components.General.Dashboard
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         builder.OpenComponent<GridItemWrapper>(0);
-        builder.AddComponentParameter(1, "BaseItem", (GridBaseItem)GridAccumulationChartItem);
+        builder.AddComponentParameter(1, "BaseItem", GridAccumulationChartItem);
         builder.AddAttribute(2, "ChildContent", (RenderFragment)(wrapperBuilder =>
         {
             // The chart renders only after loading finishes with data and with both the title and

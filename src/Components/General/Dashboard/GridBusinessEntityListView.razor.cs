@@ -53,7 +53,7 @@ public class GridBusinessEntityListView : SilverSolutionComponentBase
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         builder.OpenComponent<GridItemWrapper>(0);
-        builder.AddComponentParameter(1, "BaseItem", (GridBaseItem)GridBusinessEntityList);
+        builder.AddComponentParameter(1, "BaseItem", GridBusinessEntityList);
         builder.AddComponentParameter(2, "CssClass", css);
         builder.AddComponentParameter(3, "Title", title);
         builder.AddAttribute(4, "ChildContent", (RenderFragment)(wrapperBuilder =>
