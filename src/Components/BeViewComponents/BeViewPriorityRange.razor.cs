@@ -129,9 +129,9 @@ namespace Silver.Blazor.Components.BeViewComponents
         {
             builder.OpenComponent<ButtonGroupButton>(29);
             // The list button is selected in the non-compact layout; its handler switches compact
-            // view off despite its name.
+            // view off.
             builder.AddAttribute(30, "Selected", !appState.CompactView);
-            builder.AddAttribute(31, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ChangeToComapact));
+            builder.AddAttribute(31, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ChangeToList));
             builder.AddAttribute(32, "ChildContent", (RenderFragment)(content => content.AddMarkupContent(33, "<i class=\"fas fa-list\"></i>")));
             builder.CloseComponent();
             builder.OpenComponent<ButtonGroupButton>(34);
@@ -142,7 +142,7 @@ namespace Silver.Blazor.Components.BeViewComponents
             builder.CloseComponent();
         }
 
-        private async Task ChangeToComapact()
+        private async Task ChangeToList()
         {
             await appState.SetCompactView(false);
           

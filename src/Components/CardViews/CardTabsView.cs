@@ -49,9 +49,9 @@ namespace Silver.Blazor.Components.CardViews
 
         private OverflowMode GetShowMoreStyle(string ofStr)
         {
-            Enum.TryParse(ofStr, out OverflowMode swMode);
+            Enum.TryParse(ofStr, out OverflowMode overflowMode);
 
-            return swMode;
+            return overflowMode;
         }
 
         /// <summary>
