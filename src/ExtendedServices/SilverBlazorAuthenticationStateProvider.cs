@@ -43,7 +43,7 @@ public class SilverBlazorAuthenticationStateProvider(
         var currentUser = _userService.GetLoggedInUser(silverToken);
         if (silverPartnerToken != null)
         {
-            var partner = _userService.GetLoggedInPartner(silverPartnerToken);
+            _userService.GetLoggedInPartner(silverPartnerToken);
         }
 
         if (currentUser == null)

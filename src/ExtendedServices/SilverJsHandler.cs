@@ -58,7 +58,7 @@ public class SilverJsHandler : ISilverJsHandler
     {
         if (content is not null)
         {
-            bool result = await _jsRuntime.InvokeAsync<bool>("downloadFromByteArray", new { content, fileName });
+            await _jsRuntime.InvokeAsync<bool>("downloadFromByteArray", new { content, fileName });
         }
 
 

@@ -261,8 +261,7 @@ public class FileCleanupReport : SilverSolutionComponentBase
 
     private bool IsGuid(string name)
     {
-        Guid guid;
-        return Guid.TryParse(name, out guid);
+        return Guid.TryParse(name, out _);
     }
 
 /// <summary>

@@ -311,7 +311,7 @@ namespace Silver.Blazor.Components.User
         protected override async Task OnParametersSetAsync()
         {
             // Load all external login options
-            IEnumerable<AuthenticationScheme> ExternalLogins = await _schemes.GetAllSchemesAsync();
+            await _schemes.GetAllSchemesAsync();
         }
 
         protected override async Task OnAfterRenderAsync(bool firstRender)

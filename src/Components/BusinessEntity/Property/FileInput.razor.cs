@@ -76,7 +76,6 @@ namespace Silver.Blazor.Components.BusinessEntity.Property
         }
         private void NotifyNameChange()
         {
-            var result = new Tuple<string, object>(LabelBep.MappingPropertyName, FileName);
             SbeEditState.UpdateItem(LabelBep.BaseMappingBaseEntityPropertyName, FileName);
         }
         public Dictionary<string, object> BepAttributes { get; set; }
