@@ -25,8 +25,6 @@ public class BusinessEntityDataViewer : SilverSolutionComponentBase
         }
         
         base.OnParametersSet();
-        var x = typeof(Silver.BusinessEntities.BusinessEntity).GetProperties().Where(x => x.Name == "KeyProperty" || x.Name == "UiProperties" || x.Name == "Properties" || x.Name == "Errors" || x.Name == "Configuration" || x.Name == "SearchFields" || x.Name == "DisplayText" || x.Name == "ConfigurationName");
-        var text = x.First().DeclaringType?.IsInstanceOfType(BusinessEntity) == true ? x.First().GetValue(BusinessEntity) : null;
     }
     /// <summary>
     /// Expands the node once by listing the public properties of its value as child nodes; later
