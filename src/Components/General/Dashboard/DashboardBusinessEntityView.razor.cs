@@ -121,9 +121,6 @@ public class DashboardBusinessEntityView : SilverSolutionComponentBase
                     // Assigned only after the card is resolved, since the render checks this field
                     // to decide whether the form appears.
                     SbeEditState = new SbeEditState(Solution, sbc, sbe, card, serviceProvider);
-
-                    isLoading = false;
-                    await InvokeAsync(StateHasChanged);
                 }
 
             }
