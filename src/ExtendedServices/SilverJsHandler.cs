@@ -13,6 +13,9 @@ public class SilverJsHandler : ISilverJsHandler
 {
     private readonly IJSRuntime _jsRuntime;
 
+    /// <summary>This server process's secret, which keys the encrypted cookies together with their names.</summary>
+    private static readonly string CookieSecret = Convert.ToHexString(System.Security.Cryptography.RandomNumberGenerator.GetBytes(32));
+
     /// <summary>
     /// Initializes a new instance of the <see cref="SilverJsHandler" /> class.
     /// </summary>
@@ -87,7 +90,7 @@ public class SilverJsHandler : ISilverJsHandler
     public async Task SetEncryptedCookie<T>(string name, T value, bool shareddomain)
     {
         string serializedValue = JsonConvert.SerializeObject(value);
-        IEncryptor encryptor = new Encryptor(GenerateKey(name, 10));
+        IEncryptor encryptor = new Encryptor(GenerateKey(CookieSecret + name, 10));
 
         await SetCookie(name, encryptor.Encrypt(serializedValue), shareddomain);
     }
@@ -101,7 +104,7 @@ public class SilverJsHandler : ISilverJsHandler
             string? serializedValue = await GetCookie(name);
             if (serializedValue is not null)
             {
-                IDecryptor decryptor = new Decryptor(GenerateKey(name, 10));
+                IDecryptor decryptor = new Decryptor(GenerateKey(CookieSecret + name, 10));
                 var deserializedString = decryptor.Decrypt(serializedValue);
                 result = JsonConvert.DeserializeObject<T>(deserializedString);
             }
