@@ -55,6 +55,34 @@ public class ShellTests
     }
 
     [Fact]
+    public async Task StayLoggedInKeepsASessionTokenNotThePasswordAndSignsInAgainInANewBrowserSession()
+    {
+        string stored;
+        using (var context = NewContext())
+        {
+            var login = context.Render<Login>();
+            login.WaitForElement(".form-check").Click();
+            login.Find("#UserName").Change("admin");
+            login.Find("#password").Change("silver");
+            login.Find("form").Submit();
+            login.WaitForAssertion(() => Assert.Contains(context.JSInterop.Invocations["setCookie"], call => (string)call.Arguments[0] == "loginModel"));
+            stored = (string)context.JSInterop.Invocations["setCookie"].Last(call => (string)call.Arguments[0] == "loginModel").Arguments[1];
+
+            context.JSInterop.Setup<string>("getCookie", "loginModel").SetResult(stored);
+            var model = await context.Services.GetRequiredService<Silver.Blazor.ExtendedServices.ISilverJsHandler>().GetEncryptedCookie<LoginViewModel>("loginModel");
+            Assert.Null(model?.Password);
+        }
+
+        using var later = NewContext();
+        later.JSInterop.Setup<string>("getCookie", "stay-login").SetResult("True");
+        later.JSInterop.Setup<string>("getCookie", "loginModel").SetResult(stored);
+        bool loggedIn = false;
+        var again = later.Render<Login>(parameters => parameters.Add(p => p.LoggedIn, () => loggedIn = true));
+        again.WaitForAssertion(() => Assert.True(loggedIn));
+        Assert.Equal("admin", later.Services.GetRequiredService<IUserService>().GetLoggedInUser().CurrentUserName);
+    }
+
+    [Fact]
     public async Task SignedInSampleUserIsInternalWithTheAdminRoleAndHisRecord()
     {
         using var context = NewContext();

@@ -389,7 +389,7 @@ namespace Silver.Blazor.Components.User
 
         /// <summary>
         ///     Executes tasks to make the user stay logedin.
-        ///     This means it will store the hascode and the login data on the browser cookies.
+        ///     This means it will store a session token (never the password) on the browser cookies.
         ///     And will auto login if there is no more session stored or has been tampered.
         /// </summary>
         /// <returns></returns>
@@ -403,18 +403,18 @@ namespace Silver.Blazor.Components.User
 
             try
             {
-                // get the user login and user model to maintaint the session alive.
+                // get the stored session token to maintaint the session alive.
                 string stayLoginStr = await SilverJsHandler.GetCookie(stayLoginCookieName);
 
                 bool stayLogin;
                 if (bool.TryParse(stayLoginStr, out stayLogin))
                 {
-                    LoginViewModel storedModel = await SilverJsHandler.GetEncryptedCookie<LoginViewModel>(loginModelCookieName);
-                    if (storedModel is not null)
+                    string storedToken = await SilverJsHandler.GetEncryptedCookie<string>(loginModelCookieName);
+                    if (storedToken is not null)
                     {
-                        LoginModel = storedModel;
                         await UpdateLoadingText("Loging in...");
-                        await LoginOnValid();
+                        if (await TryLoginWithToken(storedToken, loginModelCookieName))
+                            await LoggedIn.InvokeAsync();
                     }
                 }
 
@@ -545,7 +545,7 @@ namespace Silver.Blazor.Components.User
                     try
                     {
                         await SilverJsHandler.SetCookie(stayLoginCookieName, true, appState.AllowCrossAuthentication);
-                        await SilverJsHandler.SetEncryptedCookie(loginModelCookieName, LoginModel, appState.AllowCrossAuthentication);
+                        await SilverJsHandler.SetEncryptedCookie(loginModelCookieName, RequirePartnerLogin ? userService.GenerateToken(userService._partnerSession?.CurrentPartner, true) : userService.GenerateToken(), appState.AllowCrossAuthentication);
 
                     }
                     catch (Exception e)
