@@ -157,6 +157,20 @@ public class EntityTests : IDisposable
     }
 
     [Fact]
+    public async Task ADeleteThatFailsShowsItsErrorRunsNoOnDeleteAndStaysOnTheRecord()
+    {
+        var page = Open("3");
+        Press(page, "Delete");
+        var controllers = context.Services.GetRequiredService<IControllerService>();
+        controllers.DeleteSbe((await controllers.GetSbeAsync(controllers.GetController("Orders"), "3")).Data, true, false);
+        page.WaitForAssertion(() => page.Find(".e-dialog button.e-primary").Click());
+
+        page.WaitForAssertion(() => Assert.Contains("Orders with id 3 not found!", page.Markup));
+        Assert.Empty(Records("OrderEvent"));
+        Assert.EndsWith("/Orders/3", context.Services.GetRequiredService<NavigationManager>().Uri);
+    }
+
+    [Fact]
     public void AnUnknownIdShowsNotFound()
     {
         context.Services.GetRequiredService<NavigationManager>().NavigateTo("/Orders/999");

@@ -199,10 +199,13 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents
         }
         private async Task Delete()
         {
-            // The OnDelete event action and completion callback run whatever the result holds,
-            // since the result is not inspected.
+            // A failed delete shows its errors; the OnDelete event action and completion callback
+            // run only after a successful one.
             SilverActionResult result = await controllerService.DeleteSbeAsync(SbeEditState.Sbe.Data, null, false, false);
+            errors = [.. result.Errors];
+            showConfirmation = false;
             await InvokeAsync(StateHasChanged);
+            if (result.Result != SilverActionResult.SilverActionsResults.Success) return;
             await actionService.RunEventAction(SbeEditState.Solution, SbeEditState.Sbe, EventActionType.OnDelete);
             await OnCompelete.InvokeAsync();
         }
