@@ -354,13 +354,14 @@ namespace Silver.Blazor.Components.BeViewComponents
 
         /// <summary>
         /// The delete is called without commit and without reload. The parent gets the entity
-        /// identifier and decides what follows. The result is not checked, so the parent is
-        /// notified even if the delete did not succeed.
+        /// identifier and decides what follows. The parent is notified only when the delete
+        /// succeeded.
         /// </summary>
         private async Task Delete()
         {
             var result = await Task.FromResult(controllerService.DeleteSbe(MainSbe.Data, commit: false, reloadSbe: false));
-            await OnSbeDelete.InvokeAsync(MainSbe.Data.EntityIdentifier);
+            if (result.Result == SilverActionResult.SilverActionsResults.Success)
+                await OnSbeDelete.InvokeAsync(MainSbe.Data.EntityIdentifier);
         }
 
         /// <summary>
