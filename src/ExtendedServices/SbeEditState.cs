@@ -29,7 +29,7 @@ namespace Silver.Blazor.ExtendedServices
     /// Holds the edit state of one entity form: registered inputs, validation, and the events the
     /// form raises to its host.
     /// </summary>
-    public class SbeEditState
+    public class SbeEditState : IDisposable
     {
         public BeViewPeriorityState PeriorityState { get; set; }
         public bool DesignerMode { get; set; } = false;
@@ -185,9 +185,15 @@ namespace Silver.Blazor.ExtendedServices
 
         public event Action<string, SilverActionRequest, TaskCompletionSource<SilverActionResult>, CancellationTokenSource> OnSbeFormSubmit;
 
+        private Action<AlertAction, TaskCompletionSource<bool>, CancellationTokenSource> confirmActionHandler;
+        private Action<string, InputAction, TaskCompletionSource<bool>, CancellationTokenSource> inputActionHandler;
+        private Action<string, SilverActionRequest, TaskCompletionSource<SilverActionResult>, CancellationTokenSource> sbeFormSubmitHandler;
+        private Action<Guid, string, byte[], TaskCompletionSource<bool>?, CancellationTokenSource> downloadFileHandler;
+        private Action<bool, string, Guid, CancellationTokenSource> loadingHandler;
+
         /// <summary>
-        /// The action-service handlers subscribed here are never unsubscribed, so the service keeps
-        /// this state alive as long as the service itself lives.
+        /// The action-service handlers subscribed here stay until Dispose, which the owner of the
+        /// state calls when it replaces or drops it.
         /// </summary>
         public SbeEditState(SilverSolution solution, SilverBusinessController SilverBc, SilverBusinessEntity sbe, BeCard card, IServiceProvider serviceProvider)
         {
@@ -206,7 +212,7 @@ namespace Silver.Blazor.ExtendedServices
             UserActions = actionService.GetUserActions(solution, sbe.Configuration.Name);
             valueEvaluatorService = serviceProvider.GetRequiredService<IValueEvaluatorService>();
 
-            actionService.OnConfirmActionRequest += async (AlertAction AlertAction, TaskCompletionSource<bool> taskCompletionSource,CancellationTokenSource ct) =>
+            actionService.OnConfirmActionRequest += confirmActionHandler = async (AlertAction AlertAction, TaskCompletionSource<bool> taskCompletionSource,CancellationTokenSource ct) =>
             {
                 cancelationTokenSource = ct;
                 DialogOptions dialogOptions = new DialogOptions()
@@ -244,14 +250,14 @@ namespace Silver.Blazor.ExtendedServices
                
                
             };
-            actionService.OnInputActionRequest += async (string userActionId, InputAction inputAction, TaskCompletionSource<bool> taskCompletionSource, CancellationTokenSource ct) =>
+            actionService.OnInputActionRequest += inputActionHandler = async (string userActionId, InputAction inputAction, TaskCompletionSource<bool> taskCompletionSource, CancellationTokenSource ct) =>
             {
                 cancelationTokenSource = ct;
                 await Task.Delay(100);
                 OnInputActionRequest?.Invoke(userActionId, inputAction, taskCompletionSource,ct);
             };
 
-            actionService.OnSbeFormSubmit += async (string userActionId, SilverActionRequest updateEntityformAction, TaskCompletionSource<SilverActionResult> taskCompletionSource, CancellationTokenSource ct) =>
+            actionService.OnSbeFormSubmit += sbeFormSubmitHandler = async (string userActionId, SilverActionRequest updateEntityformAction, TaskCompletionSource<SilverActionResult> taskCompletionSource, CancellationTokenSource ct) =>
             {
                 cancelationTokenSource = ct;
                 await Task.Delay(100);
@@ -259,7 +265,7 @@ namespace Silver.Blazor.ExtendedServices
             };
             // Every open form receives this event; only the one whose StateId matches serves the
             // download and completes the source.
-            actionService.OnDownloadFile += async (Guid stateid,string filename, byte[] data, TaskCompletionSource<bool>? taskCompletionSource, CancellationTokenSource ct) =>
+            actionService.OnDownloadFile += downloadFileHandler = async (Guid stateid,string filename, byte[] data, TaskCompletionSource<bool>? taskCompletionSource, CancellationTokenSource ct) =>
             {
                 cancelationTokenSource = ct;
                 if (StateId == stateid)
@@ -269,7 +275,7 @@ namespace Silver.Blazor.ExtendedServices
                     taskCompletionSource.SetResult(true);
                 }
             };
-            actionService.OnLoading += (bool state, string message,Guid stateId, CancellationTokenSource ct) => {
+            actionService.OnLoading += loadingHandler = (bool state, string message,Guid stateId, CancellationTokenSource ct) => {
                 cancelationTokenSource = ct;
                 OnLoading?.Invoke(state, message,stateId, ct);
             };
@@ -399,6 +405,16 @@ namespace Silver.Blazor.ExtendedServices
             }
         }
         
+
+        /// <summary>Removes this state's handlers from the action service, so a dropped state handles no more requests.</summary>
+        public void Dispose()
+        {
+            actionService.OnConfirmActionRequest -= confirmActionHandler;
+            actionService.OnInputActionRequest -= inputActionHandler;
+            actionService.OnSbeFormSubmit -= sbeFormSubmitHandler;
+            actionService.OnDownloadFile -= downloadFileHandler;
+            actionService.OnLoading -= loadingHandler;
+        }
 
         public void SetSbeChange(bool change)
         {

@@ -577,6 +577,7 @@ namespace Silver.Blazor.Components.BusinessController
             {
                 // Clearing EditSubSbe removes the dialog from the render tree. The list is then
                 // reloaded so the edits show up in the rows.
+                EditSubSbe?.Dispose();
                 EditSubSbe = null;
                 await this.LoadSbel();
             }

@@ -129,6 +129,7 @@ public class BusinessEntityPage : SilverSolutionComponentBase, IDisposable
         {
             SbeEditState.OnLoading -= OnLoadingSbe;
             SbeEditState.OnRefreshRequest -= RefreshRequested;
+            SbeEditState.Dispose();
         }
 
         SbeEditState = null;
@@ -290,6 +291,7 @@ public class BusinessEntityPage : SilverSolutionComponentBase, IDisposable
             SbeEditState.OnLoading -= OnLoadingSbe;
             SbeEditState.OnRefreshRequest -= RefreshRequested;
             SbeEditState.InvokeCancel();
+            SbeEditState.Dispose();
         }
     }
 }

@@ -217,6 +217,7 @@ public class SilverKanbanComponent : SilverSolutionComponentBase
     /// </summary>
     private async Task CloseUpsertSbePopup()
     {
+	    SbeEditState?.Dispose();
 	    SbeEditState = null;
 
 	    await LoadData();
