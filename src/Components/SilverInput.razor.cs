@@ -478,8 +478,8 @@ namespace Silver.Blazor.Components
             }
             else if (Sbep.Mapping.Base.TreatAsBoolean)
             {
-                // "0" shows the green check and anything else the red cross.
-                if (Sbep.ValueToString == "0")
+                // "1" or "true" shows the green check and anything else the red cross.
+                if (Sbep.ValueToString == "1" || string.Equals(Sbep.ValueToString, "true", StringComparison.OrdinalIgnoreCase))
                     builder.AddMarkupContent(74, "<i class=\"fas fa-check text-success\"></i>");
                 else
                     builder.AddMarkupContent(75, "<i class=\"fas fa-times text-danger\"></i>");
