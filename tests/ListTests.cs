@@ -93,6 +93,9 @@ public class ListTests
 
         await Click("th#HeaderMenuTotal button", "Sort Desc");
         page.WaitForAssertion(() => Assert.Equal([180, 179.5, 107.7, 100, 90, 71.8, 71.8, 71.8, 60, 49], Column(5)));
+        page.WaitForAssertion(() => Assert.Contains(page.FindAll("th#HeaderMenuTotal button"), b => b.TextContent == "Sort Asc"));
+        await Click("th#HeaderMenuTotal button", "Sort Asc");
+        page.WaitForAssertion(() => Assert.Equal(Column(5).Order(), Column(5)));
         await Click("th#HeaderMenuStatus button", "Group");
         page.WaitForAssertion(() => Assert.Equal(["Closed", "Open"], page.FindAll("tr.group-row").Select(r => r.TextContent.Trim())));
     }

@@ -193,18 +193,18 @@ namespace Silver.Blazor.Components.BusinessController.Tables
                 }
                 if (SortField != null)
                 {
-                    // For the sorted column, the opposite direction's item is left out, along with
-                    // a Remove Sort item.
+                    // For the sorted column, only the opposite direction's item is offered, along
+                    // with a Remove Sort item.
                     if (SortField.Name == Property.MappingPropertyName)
                     {
                         // Item is currently sorted.
                         if (SortField.Direction == "ascending")
                         {
-                            MenuItems.Add(new() { Id = "sortAsc", Text = "Sort Asc", IconCss = "fas fa-sort-alpha-down-alt" });
+                            MenuItems.Add(new() { Id = "sortDesc", Text = "Sort Desc", IconCss = "fas fa-sort-alpha-up" });
                         }
                         else
                         {
-                            MenuItems.Add(new() { Id = "sortDesc", Text = "Sort Desc", IconCss = "fas fa-sort-alpha-up" });
+                            MenuItems.Add(new() { Id = "sortAsc", Text = "Sort Asc", IconCss = "fas fa-sort-alpha-down-alt" });
                         }
                         MenuItems.Add(new() { Id = "sortNone", Text = "Remove Sort" });
                     }
