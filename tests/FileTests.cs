@@ -213,6 +213,7 @@ public class FileTests : IDisposable
     [Theory]
     [InlineData("{\"a\": 1}", null, null, "pre code.language-json")]
     [InlineData("plain words", null, null, "textarea.sbep-text-preview")]
+    [InlineData("<root>xml words</root>", null, null, "textarea:contains('xml words')")]
     [InlineData("\0\u0001\u0002\u0003", null, null, "a[target=_blank]")]
     [InlineData(null, "/api/fileserver/x.png", "x.png", "img[src='http://localhost/api/fileserver/x.png']")]
     public void PreviewShowsEachKindOfFileInItsOwnWay(string data, string link, string fileName, string shown)
@@ -223,5 +224,18 @@ public class FileTests : IDisposable
             .Add(x => x.Data, data == null ? null : Encoding.UTF8.GetBytes(data)).Add(x => x.Link, link).Add(x => x.FileName, fileName));
 
         Assert.Single(preview.FindAll(shown));
+    }
+
+    [Fact]
+    public void AnOfficeDocumentGivenAsDataIsPreviewedFromItsAbsoluteAddress()
+    {
+        using var context = NewContext(out _);
+        var docx = new MemoryStream();
+        using (var zip = new System.IO.Compression.ZipArchive(docx, System.IO.Compression.ZipArchiveMode.Create, true))
+            zip.CreateEntry("word/document.xml");
+
+        var preview = context.Render<Silver.Blazor.Components.General.DataPreviewComponent>(p => p.Add(x => x.Data, docx.ToArray()));
+
+        Assert.Contains("src=http%3A%2F%2Flocalhost%2Fapi%2Ffiles%2F", preview.Find("iframe.sbep-office-preview").GetAttribute("src"));
     }
 }

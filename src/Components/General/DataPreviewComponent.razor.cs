@@ -76,8 +76,8 @@ public class DataPreviewComponent : SilverSolutionComponentBase
     }
     protected override async Task OnParametersSetAsync()
     {
-        // Only text formats (code, Text, Markdown, Log) may need their text fetched; every other
-        // format is fully handled synchronously.
+        // Only text formats (code, Text, Markdown, Log, Csv, Xml) may need their text fetched;
+        // every other format is fully handled synchronously.
         switch (previewType)
         {
             case FileFormat.HTML:
@@ -87,6 +87,8 @@ public class DataPreviewComponent : SilverSolutionComponentBase
             case FileFormat.Text:
             case FileFormat.Markdown:
             case FileFormat.Log:
+            case FileFormat.Csv:
+            case FileFormat.Xml:
                 // handle in code below
                 break;
             default:
@@ -130,9 +132,8 @@ public class DataPreviewComponent : SilverSolutionComponentBase
             default:
                 break;
         }
-        // Text, Markdown and Log are decoded too; Csv and Xml are not, so their text area shows
-        // empty content.
-        if (type is FileFormat.HTML or FileFormat.Json or FileFormat.CS or FileFormat.SCSS or FileFormat.Text or FileFormat.Markdown or FileFormat.Log)
+        // Text, Markdown, Log, Csv and Xml are decoded too, for their text area.
+        if (type is FileFormat.HTML or FileFormat.Json or FileFormat.CS or FileFormat.SCSS or FileFormat.Text or FileFormat.Markdown or FileFormat.Log or FileFormat.Csv or FileFormat.Xml)
             content = Encoding.UTF8.GetString(bytes);
     }
 
@@ -242,9 +243,9 @@ public class DataPreviewComponent : SilverSolutionComponentBase
             case FileFormat.Odp:
                 builder.OpenElement(27, "iframe");
                 builder.AddAttribute(28, "class", "sbep-preview sbep-office-preview");
-                // A Data source is the relative path "/api/files/{token}", which is passed to the
-                // external viewer as is.
-                builder.AddAttribute(29, "src", BuildOfficeViewerUrl(ResolvedSrc));
+                // A Data source is the relative path "/api/files/{token}", made absolute for the
+                // external viewer.
+                builder.AddAttribute(29, "src", BuildOfficeViewerUrl(MakeAbsoluteIfNeeded(ResolvedSrc)));
                 builder.CloseElement();
                 break;
             default:
