@@ -40,6 +40,16 @@ public class DashboardTests : IDisposable
             .Select(g => g.Key + g.Sum(r => Convert.ToDecimal(r["Total"]))).ToArray();
 
     [Fact]
+    public void ALinkPanelWithoutASourceMethodShowsItsOwnTitleAndAddress()
+    {
+        var item = new GridLinkItem { Title = new() { Value = "All orders" }, NavigationUrl = new() { Value = "/Orders" } };
+
+        var view = context.Render<GridLinkView>(p => p.Add(x => x.GridLinkItem, item));
+
+        view.WaitForAssertion(() => Assert.Equal("All orders", view.Find("a[href='/Orders']").TextContent));
+    }
+
+    [Fact]
     public void ChartPanelShowsTotalsPerCustomerOfTheStoredOrdersAndAFailingPanelItsErrorInItsFrame()
     {
         var chart = Solution.SolutionConfigurations.UserDashboardLayouts.Single(d => d.LayoutName == "Overview").LayoutItems.OfType<GridChartItem>().Single();

@@ -23,25 +23,23 @@ public partial class GridLinkView : SilverSolutionComponentBase
     public GridLinkItem GridLinkItem { get; set; }
 
     /// <summary>
-    /// Fields stay null until a method result arrives, so without a source method the link and
-    /// title render empty.
+    /// Title, link and class come from the item, resolved against the source method's result when
+    /// there is one.
     /// </summary>
     protected override async Task OnParametersSetAsync()
     {
+        Silver.Models.Actions.ReturnAction returnResult = null;
         if (GridLinkItem.SourceMethodAction != null)
         {
             // The method action is switched on before every run, so the shared item is changed in
             // place.
             GridLinkItem.SourceMethodAction.IsActive = true;
-            var returnResult = await methodEvaluator.RunMethodCaller<Silver.Models.Actions.ReturnAction>(GridLinkItem.SourceMethodAction, "Grid Link Item action");
-            if (returnResult != null)
-            {
-                // Each value is resolved against the method result; a null result leaves the
-                // earlier values in place.
-                title = valueEvalService.GetParameterValue(GridLinkItem.Title, returnResult);
-                css = valueEvalService.GetParameterValue(GridLinkItem.Style.Class, returnResult);
-                link = valueEvalService.GetParameterValue(GridLinkItem.NavigationUrl, returnResult);
-            }
+            returnResult = await methodEvaluator.RunMethodCaller<Silver.Models.Actions.ReturnAction>(GridLinkItem.SourceMethodAction, "Grid Link Item action");
         }
+        // Each value is resolved against the method result; without one, the item's own values
+        // are shown.
+        title = valueEvalService.GetParameterValue(GridLinkItem.Title, returnResult);
+        css = valueEvalService.GetParameterValue(GridLinkItem.Style.Class, returnResult);
+        link = valueEvalService.GetParameterValue(GridLinkItem.NavigationUrl, returnResult);
     }
 }
