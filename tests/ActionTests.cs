@@ -44,6 +44,25 @@ public class ActionTests
     private static async Task<string> Stored(BunitContext context, string id, string property) =>
         (await context.Services.GetRequiredService<IControllerService>().GetSbeAsync("Orders", id)).Data.Property(property).ValueToString;
 
+    [Theory]
+    [InlineData("Name", true)]
+    [InlineData("Nmae", false)]
+    public void AnInputListedFromATableShowsItsRowsAndNoneWhenAColumnNameIsMisspelt(string textColumn, bool listed)
+    {
+        using var context = Context();
+        var table = new System.Data.DataTable();
+        table.Columns.Add("Code");
+        table.Columns.Add("Name");
+        table.Rows.Add("A", "Alpha");
+        var parameter = new InputActionParameter { Id = "pick", InputType = InputActionTypes.Dropdown, InputValue = "",
+            InputSettings = new SourceBaseSettings { SourceType = InputSourceType.Variable, TargetVariable = "rows", DataTableIdColumn = "Code", DataTableTextColumn = textColumn } };
+        var action = new InputAction { InputParameters = [parameter], IncomingVariable = [new ActionVariable(null, "rows", table, ActionVariableTypes.DataTable)] };
+
+        var form = context.Render<Silver.Blazor.Components.General.InputForm.InputFormComponent>(p => p.Add(x => x.InputAction, action).Add(x => x.InputParameter, parameter));
+
+        Assert.Equal(listed, form.Markup.Contains("Alpha"));
+    }
+
     [Fact]
     public async Task ReviewButtonAsksForInputsRefusesAnEmptyOneConfirmsWritesTheOrderAndDownloadsTheFile()
     {

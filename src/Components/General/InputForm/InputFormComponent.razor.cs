@@ -323,7 +323,7 @@ namespace Silver.Blazor.Components.General.InputForm
                         DataTable table = TargetVariable.Variable as DataTable;
                         // Column 0 is the default for both id and text when no column name is set,
                         // so an unconfigured table shows its first column as both value and label.
-                        // A misspelt name gives IndexOf -1.
+                        // A misspelt name gives IndexOf -1, and then no options are listed.
                         int idColumn = 0;
                         int dataColumn = 0;
                         if (!string.IsNullOrEmpty(sourceSettings.DataTableIdColumn))
@@ -336,14 +336,17 @@ namespace Silver.Blazor.Components.General.InputForm
                             dataColumn = table.Columns.IndexOf(sourceSettings.DataTableTextColumn);
                         }
 
-                        foreach (var item in table.Rows)
+                        if (idColumn >= 0 && dataColumn >= 0)
                         {
-                            System.Data.DataRow dataRow = item as DataRow;
-                            list.Add(new SilverComboBoxModel()
+                            foreach (var item in table.Rows)
                             {
-                                Text = dataRow[dataColumn].ToString(),
-                                StringValue = dataRow[idColumn].ToString()
-                            });
+                                System.Data.DataRow dataRow = item as DataRow;
+                                list.Add(new SilverComboBoxModel()
+                                {
+                                    Text = dataRow[dataColumn].ToString(),
+                                    StringValue = dataRow[idColumn].ToString()
+                                });
+                            }
                         }
                     }
                     break;
