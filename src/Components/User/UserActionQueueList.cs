@@ -14,7 +14,7 @@ namespace Silver.Blazor.Components.User
     /// holds a modal dialog that lists those actions through UserActionQueueTable, using the same
     /// AccessType.
     /// </summary>
-    public class UserActionQueueList : SilverSolutionComponentBase
+    public class UserActionQueueList : SilverSolutionComponentBase, IDisposable
     {
         [CascadingParameter(Name = "SbeEditState")]
         public SbeEditState SbeEditState { get; set; } = null!;
@@ -84,20 +84,21 @@ namespace Silver.Blazor.Components.User
             // Queue events can be raised outside the renderer's synchronization context.
             // InvokeAsync moves the re-render onto it, so the spinner appears and disappears as
             // actions start and complete and as a user's debounce finishes.
-            actionQueueService.OnUserDebounceCompletion += async user =>
-            {
-                await InvokeAsync(StateHasChanged);
-            };
+            actionQueueService.OnUserDebounceCompletion += OnUserDebounceCompletion;
+            actionQueueService.OnActionHandlerCompleted += OnActionHandlerChanged;
+            actionQueueService.OnActionHandlerStarted += OnActionHandlerChanged;
+        }
 
-            actionQueueService.OnActionHandlerCompleted += async ah =>
-            {
-                await InvokeAsync(StateHasChanged);
-            };
+        private async void OnUserDebounceCompletion(string user) => await InvokeAsync(StateHasChanged);
 
-            actionQueueService.OnActionHandlerStarted += async ah =>
-            {
-                await InvokeAsync(StateHasChanged);
-            };
+        private async void OnActionHandlerChanged(ActionHandler ah) => await InvokeAsync(StateHasChanged);
+
+        /// <summary>The queue service outlives this component, so its handlers are removed here.</summary>
+        public void Dispose()
+        {
+            actionQueueService.OnUserDebounceCompletion -= OnUserDebounceCompletion;
+            actionQueueService.OnActionHandlerCompleted -= OnActionHandlerChanged;
+            actionQueueService.OnActionHandlerStarted -= OnActionHandlerChanged;
         }
 
 

@@ -11,7 +11,7 @@ namespace Silver.Blazor.Components.User
     /// Dialog body. It renders one heading and one table per user key in InQueueActions. Rows are
     /// filtered by AccessType with the same rules as UserActionQueueList.CheckQueuedActions.
     /// </summary>
-    public class UserActionQueueTable : SilverSolutionComponentBase
+    public class UserActionQueueTable : SilverSolutionComponentBase, IDisposable
     {
         [Parameter]
         public UserActionQueueList.ActionHandlerAccessLevel AccessType { get; set; }
@@ -110,15 +110,17 @@ namespace Silver.Blazor.Components.User
         /// </summary>
         protected override void OnInitialized()
         {
-            actionQueueService.OnActionHandlerStarted += async ah =>
-            {
-                await InvokeAsync(StateHasChanged);
-            };
+            actionQueueService.OnActionHandlerStarted += OnActionHandlerChanged;
+            actionQueueService.OnActionHandlerCompleted += OnActionHandlerChanged;
+        }
 
-            actionQueueService.OnActionHandlerCompleted += async ah =>
-            {
-                await InvokeAsync(StateHasChanged);
-            };
+        private async void OnActionHandlerChanged(ActionHandler ah) => await InvokeAsync(StateHasChanged);
+
+        /// <summary>The queue service outlives this component, so its handlers are removed here.</summary>
+        public void Dispose()
+        {
+            actionQueueService.OnActionHandlerStarted -= OnActionHandlerChanged;
+            actionQueueService.OnActionHandlerCompleted -= OnActionHandlerChanged;
         }
 
         /// <summary>

@@ -14,8 +14,10 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents;
 /// Page layout for one entity: control bar, action buttons, then either a plain form or tabs for
 /// the record and its sub-controllers.
 /// </summary>
-public class DefaultBeViewLayout : SilverSolutionComponentBase
+public class DefaultBeViewLayout : SilverSolutionComponentBase, IDisposable
 {
+    private SbeEditState subscribedEditState;
+
     [CascadingParameter(Name = "SbeEditState")]
     public SbeEditState SbeEditState { get; set; }
 
@@ -128,14 +130,24 @@ public class DefaultBeViewLayout : SilverSolutionComponentBase
     }
 
     /// <summary>
-    /// This subscribes again on every parameter set and never unsubscribes, so handlers pile up on
-    /// the shared edit state across re-renders.
+    /// Subscribes once per edit state; the handler is removed when the state changes or the
+    /// layout is disposed.
     /// </summary>
     protected override void OnParametersSet()
     {
-        // The event may fire off the render thread, so the re-render is marshalled through
-        // InvokeAsync.
-        SbeEditState.OnEditModeChange += () => InvokeAsync(StateHasChanged);
+        if (subscribedEditState == SbeEditState) return;
+        if (subscribedEditState != null) subscribedEditState.OnEditModeChange -= OnEditModeChange;
+        SbeEditState.OnEditModeChange += OnEditModeChange;
+        subscribedEditState = SbeEditState;
+    }
+
+    // The event may fire off the render thread, so the re-render is marshalled through
+    // InvokeAsync.
+    private void OnEditModeChange() => InvokeAsync(StateHasChanged);
+
+    public void Dispose()
+    {
+        if (subscribedEditState != null) subscribedEditState.OnEditModeChange -= OnEditModeChange;
     }
     
     /// <summary>
