@@ -56,6 +56,20 @@ public class KanbanTests : IDisposable
     }
 
     [Fact]
+    public void ACardTemplateDrawsEachTaskFromItsRecord()
+    {
+        var solution = Silver.Application.SilverApplication.Instance.Solutions[0];
+        var card = new Silver.Models.Template.BeCard { ControlId = Guid.NewGuid(), HtmlContent = "<b class=\"task-card\">Task {TaskId}: {Title}</b>" };
+        solution.SolutionConfigurations.BusinessEntityCards.Add(card);
+        solution.Controllers.Single(c => c.Configuration.Name == "Tasks").Configuration.Kanban.CardTemplate = card.ControlId.ToString();
+
+        var page = RenderTasks();
+
+        page.WaitForAssertion(() => Assert.Equal(6, page.FindAll(".e-card b.task-card").Count));
+        Assert.StartsWith("Task 1: ", page.Find(".e-card b.task-card").TextContent);
+    }
+
+    [Fact]
     public void ATaskWithoutAStatusLeavesTheOtherTasksOnTheBoard()
     {
         string file = Path.Combine(solutions, "Sample", "data", "Task.json");

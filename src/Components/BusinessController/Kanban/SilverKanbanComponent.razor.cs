@@ -19,10 +19,11 @@ namespace Silver.Blazor.Components.BusinessController.Kanban;
 /// Board that shows the controller's records as cards in status columns, saves a new status when a
 /// card moves, and opens a record in a modal edit dialog.
 /// </summary>
-public class SilverKanbanComponent : SilverSolutionComponentBase
+public class SilverKanbanComponent : SilverSolutionComponentBase, IDisposable
 {
 	[Inject] IServiceProvider serviceProvider { get; set; } = null!;
 	[Inject] IControllerService controllerService { get; set; } = null!;
+	[Inject] ISolutionService solutionService { get; set; } = null!;
     [CascadingParameter(Name = "SbeEditState")]
     public SbeEditState? SbeEditState { get; set; }
 
@@ -36,6 +37,8 @@ public class SilverKanbanComponent : SilverSolutionComponentBase
 
     public List<SilverComboBoxModel> statusFields;
     public SilverBusinessEntityList Sbel;
+    // With a card template, each card's edit state (its record and the template), by card id.
+    private Dictionary<string, SbeEditState> cardStates = new();
 
     /// <summary>
     /// Flat card row for the board; Status holds the lookup text, which the board uses as the
@@ -139,6 +142,9 @@ public class SilverKanbanComponent : SilverSolutionComponentBase
 		{
 			Tasks.Add(new KanbanTaskModel(sbe, SilverBc.Configuration.Kanban));
 		}
+		foreach (SbeEditState state in cardStates.Values) state.Dispose();
+		Silver.Models.Template.BeCard? card = solutionService.GetSolutionConfigurations(Solution).BusinessEntityCards.FirstOrDefault(x => x.ControlId.ToString() == SilverBc.Configuration.Kanban.CardTemplate);
+		cardStates = card == null ? new() : Sbel.ToDictionary(sbe => sbe.Data.KeyProperty.ValueToString, sbe => new SbeEditState(Solution, SilverBc, sbe, card, serviceProvider));
 
 		// Short delay before re-rendering after the card list is rebuilt.
 		await Task.Delay(100);
@@ -209,6 +215,12 @@ public class SilverKanbanComponent : SilverSolutionComponentBase
     public async Task OnDragStop(DragEventArgs<KanbanTaskModel> args)
     {
 	    
+    }
+
+    /// <summary>Releases the cards' edit states.</summary>
+    public void Dispose()
+    {
+	    foreach (SbeEditState state in cardStates.Values) state.Dispose();
     }
 
     /// <summary>
@@ -289,17 +301,28 @@ public class SilverKanbanComponent : SilverSolutionComponentBase
 			    kanbanBuilder.AddAttribute(31, "ContentField", "Summary");
 			    kanbanBuilder.AddAttribute(32, "Template", (RenderFragment<object>)(context => cardBuilder =>
 			    {
-				    // A default card body is drawn only when no CardTemplate is configured;
-				    // otherwise this template outputs nothing.
-				    if (SilverBc.Configuration.Kanban.CardTemplate == null)
+				    // A configured CardTemplate is drawn for the card's record; without one, or
+				    // when it names no card, a default card body is drawn.
+				    KanbanTaskModel t = (KanbanTaskModel)context;
+				    if (!cardStates.TryGetValue(t.Id, out SbeEditState cardState))
 				    {
-					    KanbanTaskModel t = (KanbanTaskModel)context;
-
 					    cardBuilder.OpenElement(33, "div");
 					    cardBuilder.AddAttribute(34, "class", "p-2");
 					    cardBuilder.AddAttribute(35, "id", t.Id);
 					    cardBuilder.AddContent(36, t.Summary);
 					    cardBuilder.CloseElement();
+				    }
+				    else
+				    {
+					    cardBuilder.OpenComponent<CascadingValue<SbeEditState>>(100);
+					    cardBuilder.AddAttribute(101, "Name", "SbeEditState");
+					    cardBuilder.AddAttribute(102, "Value", cardState);
+					    cardBuilder.AddAttribute(103, "ChildContent", (RenderFragment)(stateBuilder =>
+					    {
+						    stateBuilder.OpenComponent<BeTemplateView>(104);
+						    stateBuilder.CloseComponent();
+					    }));
+					    cardBuilder.CloseComponent();
 				    }
 			    }));
 			    kanbanBuilder.CloseComponent();
