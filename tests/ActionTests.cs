@@ -98,8 +98,8 @@ public class ActionTests
 
         view.WaitForElement("button:contains('Ship')", Wait).Click();
 
+        view.WaitForAssertion(() => Assert.True(refreshed), Wait);
         Assert.Equal("Shipped", await Stored(context, "3", "Status"));
-        Assert.True(refreshed);
     }
 
     [Theory]
